@@ -1,0 +1,10 @@
+using System.Web;
+namespace AppCode.BO
+{
+    public class PharmacyDetail
+    {
+        public PharmacyDetail()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using System.Web;
+namespace AppCode.BO
+{
+    public class TPADetailSponserList : List<TPADetailSponser>
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace Common
+{
+   public class PageTitle
+    {
+       public PageTitle()
+       {
+
+       }
+
+       public static readonly string XYLO_HOME = " WELCOME";
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+
+namespace Database.Common
+{
+    public class ForeignKeyList : List<ForeignKey>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace Database.Common
+{
+    public class SQLParameterList : List<SqlParameter>
+    {
+    }
+}

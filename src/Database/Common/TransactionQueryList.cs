@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Database.Common
+{
+    public class TransactionQueryList : List<TransactionQuery>
+    {
+    }
+}

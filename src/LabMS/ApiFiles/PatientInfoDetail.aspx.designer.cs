@@ -1,0 +1,7 @@
+namespace LabMS.ApiFiles
+{
+    public partial class PatientInfoDetail
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}

@@ -1,0 +1,9 @@
+namespace LabMS.Masterpage
+{
+    public partial class ExamOnline
+    {
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder head;
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder ContentPlaceHolder1;
+    }
+}

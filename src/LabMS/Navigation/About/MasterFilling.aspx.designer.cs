@@ -1,0 +1,11 @@
+namespace LabMS.Navigation.About
+{
+    public partial class MasterFilling
+    {
+        protected global::System.Web.UI.WebControls.HiddenField hdfpapersetid;
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

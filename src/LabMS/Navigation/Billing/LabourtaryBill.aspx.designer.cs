@@ -1,0 +1,14 @@
+namespace LabMS.Navigation.Billing
+{
+    public partial class LabourtaryBill
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl EditHeadTitle;
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+        protected global::System.Web.UI.WebControls.HiddenField hdfbillid;
+        protected global::System.Web.UI.WebControls.HiddenField hdfreceiptid;
+        protected global::System.Web.UI.WebControls.HiddenField hdfid;
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

@@ -1,0 +1,15 @@
+namespace LabMS.Navigation.Dashboard
+{
+    public partial class UserTracking
+    {
+        protected global::System.Web.UI.WebControls.HiddenField hdftrackingId;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

@@ -1,0 +1,15 @@
+namespace LabMS.Navigation.MIS
+{
+    public partial class MISReporting
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl EditHeadTitle;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

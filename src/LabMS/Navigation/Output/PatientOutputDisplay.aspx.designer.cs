@@ -1,0 +1,15 @@
+namespace LabMS.Navigation.Output
+{
+    public partial class PatientOutputDisplay
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::CrystalDecisions.Web.CrystalReportViewer CrystalReportViewer1;
+
+        protected global::System.Web.UI.WebControls.Panel pnlError;
+
+        protected global::System.Web.UI.WebControls.Label lblErrorMessage;
+    }
+}

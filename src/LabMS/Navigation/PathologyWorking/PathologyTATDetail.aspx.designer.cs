@@ -1,0 +1,19 @@
+namespace LabMS.Navigation.PathologyWorking
+{
+    public partial class PathologyTATDetail
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl EditHeadTitle;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdforderid;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfid;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

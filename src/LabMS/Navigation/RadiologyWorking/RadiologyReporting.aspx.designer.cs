@@ -1,0 +1,21 @@
+namespace LabMS.Navigation.RadiologyWorking
+{
+    public partial class RadiologyReporting
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl EditHeadTitle;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdforderid;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfid;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

@@ -1,0 +1,13 @@
+namespace LabMS.Navigation.SoftwareInfo
+{
+    public partial class SoftwareSetting
+    {
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}

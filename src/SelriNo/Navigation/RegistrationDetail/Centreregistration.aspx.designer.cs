@@ -1,0 +1,15 @@
+namespace SelriNo.Navigation.RegistrationDetail
+{
+    public partial class Centreregistration
+    {
+        protected global::System.Web.UI.WebControls.HiddenField hdfcentreid;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfadd;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfupdate;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfprint;
+
+        protected global::System.Web.UI.WebControls.HiddenField hdfdelete;
+    }
+}
