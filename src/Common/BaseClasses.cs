@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Claims;
 using System.Security;
-using CrystalDecisions.CrystalReports.Engine;
 using System.Web.UI.HtmlControls;
 using System.Security.Principal;
 

@@ -51,7 +51,7 @@ namespace Common
             try
             {
                 QRCodeGenerator qrEmbedCode = new QRCodeGenerator();
-                QRCodeGenerator.QRCode qrOb = qrEmbedCode.CreateQrCode(QRcodestring, QRCodeGenerator.ECCLevel.Q);
+                QRCode qrOb = new QRCode(qrEmbedCode.CreateQrCode(QRcodestring, QRCodeGenerator.ECCLevel.Q));
                 var qrImage = new System.Web.UI.WebControls.Image();
                 qrImage.Height = 1000;
                 qrImage.Width = 1000;

@@ -69,7 +69,7 @@ namespace Security
                     return false;
 
                 QRCodeGenerator qrGenerator = new QRCodeGenerator();
-                QRCodeGenerator.QRCode qrCode = qrGenerator.CreateQrCode(code, QRCodeGenerator.ECCLevel.Q);
+                QRCode qrCode = new QRCode(qrGenerator.CreateQrCode(code, QRCodeGenerator.ECCLevel.Q));
                 Image QRcode = new Image();
                 QRcode.Height = Unit.Pixel(1000);
                 QRcode.Width = Unit.Pixel(100);

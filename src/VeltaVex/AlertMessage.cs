@@ -311,7 +311,7 @@ namespace VeltaVex
         {
             string Url = text;
             QRCoder.QRCodeGenerator qrGenerator = new QRCoder.QRCodeGenerator();
-            QRCoder.QRCodeGenerator.QRCode qrCode = qrGenerator.CreateQrCode(Url, QRCoder.QRCodeGenerator.ECCLevel.Q);
+            QRCoder.QRCode qrCode = new QRCoder.QRCode(qrGenerator.CreateQrCode(Url, QRCoder.QRCodeGenerator.ECCLevel.Q));
             Image imgBarCode = new Image();
             imgBarCode.Height = 30;
             imgBarCode.Width = 30;

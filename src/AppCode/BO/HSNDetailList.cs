@@ -9,4 +9,7 @@ namespace AppCode.BO
 
         }
     }
+    public class HSNDetail
+    {
+    }
 }

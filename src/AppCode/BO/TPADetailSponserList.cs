@@ -6,4 +6,7 @@ namespace AppCode.BO
     {
 
     }
+    public class TPADetailSponser
+    {
+    }
 }

@@ -129,4 +129,7 @@ namespace AppCode.BO
     {
 
     }
+    public class MenuDetail
+    {
+    }
 }

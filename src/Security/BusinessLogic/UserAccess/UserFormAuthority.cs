@@ -1,4 +1,3 @@
-using Security.DataAccessLayer.UserAccess;
 using System;
 
 namespace Security.BusinessLogic.UserAccess

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="MainHelper.cs" Inherits="SelriNo.MainHelper" %>

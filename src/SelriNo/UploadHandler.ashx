@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="UploadHandler.cs" Class="SelriNo.UploadHandler" %>

@@ -1,0 +1,44 @@
+#!/usr/bin/env bash
+# Builds the site and starts it on http://127.0.0.1:8080/ : PostgreSQL (a fresh database loaded from db/),
+# the SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:1433, fastcgi-mono-server4 and nginx.
+# Everything it starts runs from .run/ and is ended by ./stop.sh.
+set -euo pipefail
+ROOT=$(cd "$(dirname "$0")" && pwd)
+RUN="$ROOT/.run"
+PGBIN=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
+PGPORT=${PGPORT:-54320}
+"$ROOT/stop.sh" >/dev/null 2>&1 || true
+mkdir -p "$RUN"
+
+wait_port() { for _ in $(seq 1 "${3:-120}"); do (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.5; done; echo "$2 did not start" >&2; return 1; }
+
+echo "== build"
+dotnet build "$ROOT/src/SelriNo.csproj" -c Release -nologo -v q
+dotnet build "$ROOT/stubs/SqlServer" -c Release -nologo -v q
+
+echo "== database"
+rm -rf "$RUN/pg"; mkdir -p "$RUN/pg"; chown postgres "$RUN/pg"; chmod 700 "$RUN/pg"
+runuser -u postgres -- "$PGBIN/initdb" -D "$RUN/pg" -U postgres -A trust -E UTF8 --locale=C.UTF-8 >"$RUN/initdb.log"
+runuser -u postgres -- "$PGBIN/pg_ctl" -D "$RUN/pg" -l "$RUN/postgres.log" -w \
+  -o "-c listen_addresses=127.0.0.1 -c port=$PGPORT -c unix_socket_directories=/tmp" start >/dev/null
+PSQL=(psql -h 127.0.0.1 -p "$PGPORT" -U postgres -v ON_ERROR_STOP=1 -q)
+"${PSQL[@]}" -d postgres -c "create database selrino"
+for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$ROOT/db/$f" >/dev/null; done
+
+echo "== SQL Server stand-in"
+nohup dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" --port 1433 --schema "$ROOT/db" \
+  --pg "Host=127.0.0.1;Port=$PGPORT;Username=postgres;Database=selrino" >"$RUN/standin.log" 2>&1 &
+echo $! >"$RUN/standin.pid"
+wait_port 1433 "the SQL Server stand-in"
+
+echo "== site"
+cd "$ROOT/site"
+MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$ROOT/site" --socket=tcp:127.0.0.1:9000 \
+  --printlog --loglevels=Standard >"$RUN/fastcgi.log" 2>&1 &
+echo $! >"$RUN/fastcgi.pid"
+wait_port 9000 "fastcgi-mono-server4"
+sed "s|@RUN@|$RUN|g; s|@SITE@|$ROOT/site|g" "$ROOT/nginx.conf" >"$RUN/nginx.conf"
+nginx -c "$RUN/nginx.conf" -p "$RUN" -g "pid $RUN/nginx.pid;"
+wait_port 8080 "nginx"
+curl -s -o /dev/null --max-time 300 http://127.0.0.1:8080/Default.aspx || true
+echo "started: http://127.0.0.1:8080/Default.aspx"

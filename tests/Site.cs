@@ -1,0 +1,86 @@
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Npgsql;
+
+namespace SelriNo.Tests;
+
+/// <summary>A browser of the running site (./start.sh): its own cookies, so its own session.</summary>
+public sealed class Site : IDisposable
+{
+    public static readonly Uri Root = new("http://127.0.0.1:8080/");
+    public readonly CookieContainer Cookies = new();
+    private readonly HttpClient http;
+
+    public Site(bool followRedirects = true)
+    {
+        var handler = new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = followRedirects };
+        http = new HttpClient(handler) { BaseAddress = Root, Timeout = TimeSpan.FromMinutes(5) };
+    }
+
+    public Task<HttpResponseMessage> GetAsync(string path) => http.GetAsync(path);
+
+    public async Task<string> GetTextAsync(string path) => await (await http.GetAsync(path)).Content.ReadAsStringAsync();
+
+    /// <summary>Posts the form of <paramref name="html"/> back with its hidden fields and the given ones.</summary>
+    public Task<HttpResponseMessage> PostBackAsync(string path, string html, IDictionary<string, string> fields)
+    {
+        var form = HiddenFields(html);
+        foreach (var f in fields) form[f.Key] = f.Value;
+        return http.PostAsync(path, new FormUrlEncodedContent(form));
+    }
+
+    /// <summary>Calls a page method the way the page's script does and gives back its "d".</summary>
+    public async Task<JsonElement> CallAsync(string page, string method, object args = null)
+    {
+        var response = await CallRawAsync(page, method, args);
+        var text = await response.Content.ReadAsStringAsync();
+        Assert.True(response.IsSuccessStatusCode, $"{page}/{method}: {(int)response.StatusCode} {text}");
+        return JsonDocument.Parse(text).RootElement.GetProperty("d");
+    }
+
+    public Task<HttpResponseMessage> CallRawAsync(string page, string method, object args = null)
+    {
+        var content = new StringContent(JsonSerializer.Serialize(args ?? new { }), Encoding.UTF8, "application/json");
+        return http.PostAsync(page + "/" + method, content);
+    }
+
+    /// <summary>Signs in through Default.aspx and Login.aspx as a user does; gives back the page it ends on.</summary>
+    public async Task<HttpResponseMessage> SignInAsync(string user = "admin", string password = "admin", bool remember = false)
+    {
+        await GetTextAsync("Default.aspx");
+        var login = await GetTextAsync("Login.aspx");
+        var fields = new Dictionary<string, string>
+        {
+            ["txtuserid"] = user, ["txtpass"] = password, ["hdfum"] = "test-browser", ["Btnlogin"] = "Login"
+        };
+        if (remember) fields["chkRembme"] = "on";
+        return await PostBackAsync("Login.aspx", login, fields);
+    }
+
+    public static Dictionary<string, string> HiddenFields(string html)
+    {
+        var fields = new Dictionary<string, string>();
+        foreach (Match m in Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+            fields[m.Groups[1].Value] = WebUtility.HtmlDecode(m.Groups[2].Value);
+        return fields;
+    }
+
+    public void Dispose() => http.Dispose();
+}
+
+/// <summary>The app's PostgreSQL database behind the stand-in, for test data made by SQL with parameters.</summary>
+public static class Db
+{
+    private const string ConnectionString = "Host=127.0.0.1;Port=54320;Username=postgres;Database=selrino";
+
+    public static object Scalar(string sql, params (string Name, object Value)[] parameters)
+    {
+        using var connection = new NpgsqlConnection(ConnectionString);
+        connection.Open();
+        using var command = new NpgsqlCommand(sql, connection);
+        foreach (var (name, value) in parameters) command.Parameters.AddWithValue(name, value ?? DBNull.Value);
+        return command.ExecuteScalar();
+    }
+}
