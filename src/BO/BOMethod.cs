@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BO
+namespace AppCode.BO
 {
     /// <summary>
     /// Method record holding an ID, a code and a name, with a list type for returning several.

@@ -1,6 +1,4 @@
 using AppCode.BO;
-using AppCode.BusinessLogic;
-using AppCode.BusinessLogic.Patient;
 using Common;
 using Database.Common;
 using Database.DatabaseHelper;

@@ -1,5 +1,4 @@
 using Common;
-using LabMS.AppCode.BO;
 using System;
 using System.Web;
 using System.Web.Script.Serialization;

@@ -11,9 +11,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Services;
 using System.Web.UI;
-using System.Web.UI.DataVisualization;
-using static ClosedXML.Excel.XLPredefinedFormat;
-using static IronPdf.Logging.Logger;
 
 namespace LabMS.Navigation.About
 {

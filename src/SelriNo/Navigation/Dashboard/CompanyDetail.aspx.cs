@@ -3,7 +3,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using AppCode;
+using BO = AppCode.BO;
 using Common;
 using Security;
 using System.Data;
