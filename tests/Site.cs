@@ -59,6 +59,14 @@ public sealed class Site : IDisposable
         return await PostBackAsync("Login.aspx", login, fields);
     }
 
+    /// <summary>A new browser, signed in as the given user.</summary>
+    public static async Task<Site> SignedInAsync(string user)
+    {
+        var site = new Site();
+        await site.SignInAsync(user);
+        return site;
+    }
+
     public static Dictionary<string, string> HiddenFields(string html)
     {
         var fields = new Dictionary<string, string>();
@@ -74,6 +82,12 @@ public sealed class Site : IDisposable
 public static class Db
 {
     private const string ConnectionString = "Host=127.0.0.1;Port=54320;Username=postgres;Database=selrino";
+
+    /// <summary>A staff user of role 1 (rights by role, or with userType 1 by user) on the given centre, signing in with password "admin" (the administrator's stored one).</summary>
+    public static int CreateUser(string loginName, int centreId = 1, DateTime? dob = null, int userType = 0) => (int)Scalar(
+        "insert into User_UserDetail (RoleID, FullName, UserName, LoginName, Password, UserType, CompanyID, CentreID, DOB) " +
+        "select 1, @name, @name, @name, Password, @type, 1, @centre, @dob from User_UserDetail where UserID = 1 returning UserID",
+        ("name", loginName), ("type", userType), ("centre", centreId), ("dob", dob ?? new DateTime(1990, 1, 1)));
 
     public static object Scalar(string sql, params (string Name, object Value)[] parameters)
     {

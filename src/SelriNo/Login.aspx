@@ -6,7 +6,7 @@
 </head>
 <body>
     <form id="form1" runat="server" onsubmit="document.getElementById('hdfum').value = navigator.userAgent + '|' + screen.width + 'x' + screen.height;">
-        <asp:HiddenField ID="hdfum" runat="server" />
+        <asp:HiddenField ID="hdfum" runat="server" Value="unknown" />
         <asp:HiddenField ID="txtisoimage" runat="server" />
         <asp:HiddenField ID="finguredetail" runat="server" />
         <asp:HiddenField ID="lbldeviceinfo" runat="server" />

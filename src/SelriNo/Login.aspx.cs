@@ -108,7 +108,7 @@ namespace SelriNo
                         if (s == "0")
                             VeltaVex.AlertMessage.Insert("insert into Chat_OnlineUserDetail (usermachine,userID,LoginDate,OnlineTime,LastLoginTime,Active) values('" + VeltaVex.AlertMessage.Encrypt(hdfum.Value.ToString()) + "','" + Common.GlobalProperties.UserLogin.UserID.ToString() + "','" + DateTime.Now.ToShortDateString() + "','" + DateTime.Now.ToShortDateString() + "','" + DateTime.Now.ToShortDateString() + "','1')", out res);
                         else
-                            VeltaVex.AlertMessage.Insert("update Chat_OnlineUserDetail set LoginDate='" + DateTime.Now.ToShortDateString() + "',MachineName='" + VeltaVex.AlertMessage.Encrypt(hdfum.Value.ToString()) + "',OnlineTime='" + DateTime.Now.ToShortDateString() + "',LastLoginTime='" + DateTime.Now.ToShortDateString() + "',Active='1' where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'", out res);
+                            VeltaVex.AlertMessage.Insert("update Chat_OnlineUserDetail set LoginDate='" + DateTime.Now.ToShortDateString() + "',usermachine='" + VeltaVex.AlertMessage.Encrypt(hdfum.Value.ToString()) + "',OnlineTime='" + DateTime.Now.ToShortDateString() + "',LastLoginTime='" + DateTime.Now.ToShortDateString() + "',Active='1' where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'", out res);
 
                         Response.Redirect("~/Navigation/Dashboard/UserHome.aspx", false);
                         SavePasswordCookie();

@@ -236,7 +236,7 @@ namespace SelriNo
                     st = dt.Rows[0]["Occasion"].ToString();
                     st = st + "*" + dt.Rows[0]["Detail"].ToString();
                 }
-                string _SQL1 = "select count(*) from User_UserDetail with (nolock) where  convert(date,((convert(varchar(6),DOB,110)+right(convert(varchar(11),getdate(),110),4))))='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' ";
+                string _SQL1 = "select count(*) from User_UserDetail with (nolock) where  convert(date,((convert(varchar(6),DOB,103)+right(convert(varchar(11),getdate(),103),4))))='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' ";
                 string DOB = VeltaVex.AlertMessage.Get_details(_SQL1);
                 if (DOB == "0")
                     st += "*";
