@@ -13,23 +13,25 @@ mkdir -p "$RUN"
 wait_port() { for _ in $(seq 1 "${3:-120}"); do (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0; sleep 0.5; done; echo "$2 did not start" >&2; return 1; }
 
 echo "== build"
-dotnet build "$ROOT/src/SelriNo.csproj" -c Release -nologo -v q
-dotnet build "$ROOT/stubs/SqlServer" -c Release -nologo -v q
+dotnet build "$ROOT/src/SelriNo.csproj" -c Release -nologo -v q -clp:ErrorsOnly
+dotnet build "$ROOT/stubs/SqlServer" -c Release -nologo -v q -clp:ErrorsOnly
 
-echo "== database"
+echo "== PostgreSQL"
 rm -rf "$RUN/pg"; mkdir -p "$RUN/pg"; chown postgres "$RUN/pg"; chmod 700 "$RUN/pg"
+touch "$RUN/postgres.log"; chown postgres "$RUN/postgres.log"
 runuser -u postgres -- "$PGBIN/initdb" -D "$RUN/pg" -U postgres -A trust -E UTF8 --locale=C.UTF-8 >"$RUN/initdb.log"
 runuser -u postgres -- "$PGBIN/pg_ctl" -D "$RUN/pg" -l "$RUN/postgres.log" -w \
   -o "-c listen_addresses=127.0.0.1 -c port=$PGPORT -c unix_socket_directories=/tmp" start >/dev/null
 PSQL=(psql -h 127.0.0.1 -p "$PGPORT" -U postgres -v ON_ERROR_STOP=1 -q)
 "${PSQL[@]}" -d postgres -c "create database selrino"
-for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$ROOT/db/$f" >/dev/null; done
 
 echo "== SQL Server stand-in"
+# It applies its own T-SQL functions and operators first; the app's schema is loaded after them.
 nohup dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" --port 1433 --schema "$ROOT/db" \
   --pg "Host=127.0.0.1;Port=$PGPORT;Username=postgres;Database=selrino" >"$RUN/standin.log" 2>&1 &
 echo $! >"$RUN/standin.pid"
 wait_port 1433 "the SQL Server stand-in"
+for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$ROOT/db/$f" >/dev/null; done
 
 echo "== site"
 cd "$ROOT/site"

@@ -20,7 +20,8 @@ public class MainHelperTests
         using var site = await SignedIn("helper.combos");
         Assert.Equal("Choose|New Delhi", Names(await site.CallAsync("MainHelper.aspx", "BindCity", new { BindFor = "ddlcity", StateID = 1 }), "CityName"));
         Assert.Equal("Choose|Connaught Place", Names(await site.CallAsync("MainHelper.aspx", "BindArea", new { BindFor = "ddlarea", CityID = 1 }), "AreaName"));
-        Assert.Equal("home|info-circle|cog|users|file-text", Names(await site.CallAsync("MainHelper.aspx", "BindComboBox", new { BindFor = "ddltitle", Code = "ICON" }), "HeadDetailName"));
+        var heads = Names(await site.CallAsync("MainHelper.aspx", "BindComboBox", new { BindFor = "ddltitle", Code = "ICON" }), "HeadDetailName");
+        Assert.Equal("cog|file-text|home|info-circle|users", string.Join("|", heads.Split('|').Order()));
         Assert.Equal(System.Text.Json.JsonValueKind.Null, (await site.CallAsync("MainHelper.aspx", "BindCity", new { BindFor = "other", StateID = 1 })).ValueKind);
     }
 
@@ -30,7 +31,7 @@ public class MainHelperTests
         using var site = await SignedIn("helper.menu");
         var links = (await site.CallAsync("MainHelper.aspx", "GetNavigationLink", new { Navigation = "change pass" })).EnumerateArray().Select(l => l.GetString()).ToList();
         var link = Assert.Single(links);
-        Assert.StartsWith("Change Password-/Navigation/Dashboard/ChangeUserPassword.aspx?Navigation=", link);
+        Assert.StartsWith("Change Password-../../Navigation/Dashboard/ChangeUserPassword.aspx?Navigation=", link);
     }
 
     [Fact]

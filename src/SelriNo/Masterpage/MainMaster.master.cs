@@ -138,10 +138,10 @@ namespace SelriNo.Masterpage
                         CreateNavigation();
                     }
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is System.Threading.ThreadAbortException))
                 {
                     // Any failure while loading the header or menu sends the user back to the
-                    // start page.
+                    // start page; the end of a redirect above (under Mono a catchable abort) is not one.
                     this.Response.Redirect(this.ResolveClientUrl("~/Default.aspx"));
                 }
             }
