@@ -40,7 +40,7 @@ MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$ROOT/site" --socket
 echo $! >"$RUN/fastcgi.pid"
 wait_port 9000 "fastcgi-mono-server4"
 sed "s|@RUN@|$RUN|g; s|@SITE@|$ROOT/site|g" "$ROOT/nginx.conf" >"$RUN/nginx.conf"
-nginx -c "$RUN/nginx.conf" -p "$RUN" -g "pid $RUN/nginx.pid;"
+nginx -c "$RUN/nginx.conf" -p "$RUN"
 wait_port 8080 "nginx"
 curl -s -o /dev/null --max-time 300 http://127.0.0.1:8080/Default.aspx || true
 echo "started: http://127.0.0.1:8080/Default.aspx"
