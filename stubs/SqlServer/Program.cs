@@ -3,8 +3,8 @@
 // T-SQL into PostgreSQL (TSql.cs), runs it through Npgsql and answers in TDS (Tds.cs). It holds no data and no app
 // logic: tables, views and the "stored procedures" (functions pro_x(p_a ...)) all live in PostgreSQL; tsql.sql adds
 // the T-SQL built-ins and operators (schema "tsql") at start.
-// Usage: dotnet SqlServerStandIn.dll [--port 1433] [--pg "Host=..;Database=.."] [--schema ../../db] [--load-schema]
-//   or env TDS_PORT, TDS_PG, TDS_SCHEMA_DIR, TDS_LOAD_SCHEMA=1, TDS_LOG=1 (log each statement to stderr).
+// Usage: dotnet SqlServerStandIn.dll [--port 1433] [--pg "Host=..;Database=.."] [--schema ../../db]
+//   or env TDS_PORT, TDS_PG, TDS_SCHEMA_DIR, TDS_LOG=1 (log each statement to stderr).
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Net;
@@ -29,7 +29,6 @@ static class Program
         int port = int.Parse(Arg(args, "--port", "TDS_PORT", "1433"));
         string pg = Arg(args, "--pg", "TDS_PG", "Host=127.0.0.1;Port=5432;Username=postgres;Database=postgres");
         string schema = Arg(args, "--schema", "TDS_SCHEMA_DIR", null);
-        bool load = args.Contains("--load-schema") || Environment.GetEnvironmentVariable("TDS_LOAD_SCHEMA") == "1";
 
         var files = schema != null && Directory.Exists(schema)
             ? Directory.GetFiles(schema, "*.sql", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal).ToArray() : Array.Empty<string>();
@@ -37,11 +36,6 @@ static class Program
         {
             c.Open();
             new NpgsqlCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "tsql.sql")), c).ExecuteNonQuery();
-            if (load)
-            {
-                new NpgsqlCommand("set search_path = public, tsql, pg_catalog; set DateStyle = 'ISO, DMY'", c).ExecuteNonQuery();
-                foreach (var f in files) new NpgsqlCommand(File.ReadAllText(f), c).ExecuteNonQuery();
-            }
         }
         foreach (var f in files) TSql.AddNames(TSql.SchemaNames, TSql.Lex(File.ReadAllText(f)));
         PgConn = new NpgsqlConnectionStringBuilder(pg) { SearchPath = "public,tsql,pg_catalog", Options = "-c DateStyle=ISO,DMY" }.ConnectionString;
