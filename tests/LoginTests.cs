@@ -60,6 +60,9 @@ public class LoginTests
         var result = await site.CallAsync("Login.aspx", "UserLogin", new { User = id });
         Assert.Equal("login success", result.GetProperty("MessageName").GetString());
         Assert.Equal(id, (await site.CallAsync("MainHelper.aspx", "userprofile")).GetProperty("UserID").GetInt32());
+        await site.CallAsync("Login.aspx", "GetSettingDetail");
+        await site.CallAsync("MainHelper.aspx", "GetUserTrack", new { navigation = "finger check" });
+        Assert.Equal(1L, Db.Scalar("select count(*) from software_UserTracking where UserID = @id", ("id", id)));
     }
 
     [Fact]
