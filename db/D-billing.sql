@@ -246,8 +246,6 @@ where not b.Deleted;
 -- Pro_DashboardFilterInformation @UserID, @Type, @FromDate, @ToDate: one row of figures for
 -- the bills of the user's permitted centres in the period. @Type: 'D' / 'C' = @FromDate to
 -- @ToDate (whole days), 'W' / 'M' / 'Y' = the last 7 / 30 / 365 days up to now (as GetBillDetail).
--- Sample and report counts come from Labourtary_SampleCollection / Labourtary_PathologyReporting
--- (ResultStatus 'B'/'I' incomplete, 'C' complete, 'V'/'P' validated) when those tables exist.
 create function pro_dashboardfilterinformation(
     p_userid integer DEFAULT NULL, p_type varchar DEFAULT NULL,
     p_fromdate timestamp DEFAULT NULL, p_todate timestamp DEFAULT NULL)
@@ -301,24 +299,8 @@ begin
       and b.CentreID in (select cp.CentreID from Company_CentrePermissionDetail cp
                          where cp.UserID = p_userid and cp.Status);
 
-    if to_regclass('labourtary_samplecollection') is not null then
-        begin
-            execute 'select count(*)::integer, count(*) filter (where s.Received)::integer
-                     from Labourtary_SampleCollection s where s.BillID = any($1)'
-              into v_scollect, v_sreceive using v_bills;
-        exception when others then v_scollect := 0; v_sreceive := 0;
-        end;
-    end if;
-    if to_regclass('labourtary_pathologyreporting') is not null then
-        begin
-            execute 'select count(distinct r.OrderID) filter (where upper(r.ResultStatus) in (''B'',''I''))::integer,
-                            count(distinct r.OrderID) filter (where upper(r.ResultStatus) = ''C'')::integer,
-                            count(distinct r.OrderID) filter (where upper(r.ResultStatus) in (''V'',''P''))::integer
-                     from Labourtary_PathologyReporting r where r.BillID = any($1)'
-              into v_rinc, v_rcom, v_rval using v_bills;
-        exception when others then v_rinc := 0; v_rcom := 0; v_rval := 0;
-        end;
-    end if;
+    -- The sample and report counts stay 0 until the lab working tables (sample collection, reporting) exist;
+    -- the area that brings them counts them here.
 
     return query select v_booking, v_amount, (v_receipt - v_refund)::numeric(18,2), v_balance, v_new, v_old,
                         v_receipt, v_refund, v_scollect, v_sreceive, v_rinc, v_rcom, v_rval;
