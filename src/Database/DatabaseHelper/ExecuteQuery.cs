@@ -9,6 +9,12 @@ namespace Database.DatabaseHelper
 {
     public class ExecuteQuery
     {
+        /// <summary>The one connection (OBROTECLAB); pages pass it as ExecuteNonQuery's Size, so it stays 0.</summary>
+        public static class DataBaseType
+        {
+            public const int ApplicationConnection = 0;
+        }
+
         private static SqlCommand BuildSqlCommand(SqlConnection conn, SqlTransaction transaction, CommandType cmdType, string procedureName, ParameterList SQLParam, int Size=0)
         {
             SqlCommand cmd = new SqlCommand();
