@@ -59,6 +59,17 @@ public sealed class Site : IDisposable
         return await PostBackAsync("Login.aspx", login, fields);
     }
 
+    /// <summary>Opens a page of the user's menu as a click on it does: its link from the menu search (?Navigation=
+    /// encoded id). Its Page_Load runs (and sets what its page methods read) before the master's expiry redirect.</summary>
+    public async Task<string> OpenAsync(string navigation)
+    {
+        var links = (await CallAsync("MainHelper.aspx", "GetNavigationLink", new { Navigation = navigation })).EnumerateArray()
+            .Select(l => l.GetString()).Where(l => l.StartsWith(navigation + "-")).ToList();
+        var link = Assert.Single(links)[(navigation.Length + 1)..].Replace("../../", "");
+        await GetAsync(link);
+        return link;
+    }
+
     /// <summary>A new browser, signed in as the given user.</summary>
     public static async Task<Site> SignedInAsync(string user)
     {
