@@ -15,6 +15,7 @@ public class StartTests
         Assert.Contains("<span id=\"lblcompany\">Selrino Diagnostics</span>", html);
         Assert.Contains("<span id=\"lblworking\">SelriNo LabMS</span>", html);
         Assert.Contains($"src=\"{logo.Split('.')[0]}/{logo}\"", html);
+        Assert.Equal(HttpStatusCode.OK, (await site.GetAsync($"{logo.Split('.')[0]}/{logo}")).StatusCode);
     }
 
     [Theory]
