@@ -15,7 +15,6 @@ using static VeltaVex.AlertMessage;
 using System.Security.Principal;
 using System.Web.Hosting;
 using System.Drawing.Printing;
-using CrystalDecisions.Shared;
 using System.Web.Configuration;
 namespace LabMS
 {

@@ -6,7 +6,6 @@ using Security.BusinessLogic.UserAccess;
 using System;
 using System.Security.Cryptography;
 using System.Web;
-using System.Web.Helpers;
 using System.Web.Security;
 using System.Web.SessionState;
 using System.Web.UI;

@@ -90,7 +90,7 @@ namespace LabMS.Navigation.Onlineexamination
             try
             {
                 HttpContext.Current.Session["PaperSetID"] = ID;
-                return HttpContext.Current.Handler.ResolveUrl("~//Navigation/Onlineexamination/ExamPaperInstruction.aspx");
+                return ((System.Web.UI.Control)HttpContext.Current.Handler).ResolveUrl("~//Navigation/Onlineexamination/ExamPaperInstruction.aspx");
             }
             catch (Exception ex)
             {

@@ -44,7 +44,7 @@ namespace LabMS.Navigation.Onlineexamination
                     AlertMessage.Insert(sql, out output2);
                 }
                 HttpContext.Current.Session["PaperSetID"] = ID;
-                return HttpContext.Current.Handler.ResolveUrl("~//Navigation/Onlineexamination/StudentLiveExam.aspx");
+                return ((System.Web.UI.Control)HttpContext.Current.Handler).ResolveUrl("~//Navigation/Onlineexamination/StudentLiveExam.aspx");
             }
             catch(Exception ex)
             {

@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Security.BusinessLogic.UserAccess;
 using Common;
-using AppCode.BAL;
 using AppCode.BO;
 using System.Data;
 using System.Web.Services;

@@ -9,11 +9,9 @@ using System.Web.UI.WebControls;
 using Database;
 using System.Collections.Generic;
 using Security;
-using Security.DatabaseAccess;
 using Database.Common;
 using Security.BusinessLogic.UserAccess;
 using System.Web.Services;
-using DataManager;
 using VeltaVex;
 
 namespace LabMS.Navigation.SchoolRegistration
@@ -422,7 +420,7 @@ namespace LabMS.Navigation.SchoolRegistration
                 transactionQueryList.Add(Tran);
 
 
-                DatabaseHelper.ExecuteQuery.ExecuteNonQuery(transactionQueryList);
+                Database.DatabaseHelper.ExecuteQuery.ExecuteNonQuery(transactionQueryList);
                 return Convert.ToInt32(transactionQueryList[0].SQLParameters.GetParameterByName("@StudentRecordID").ParameterValue);
             }
             catch (Exception ex)
