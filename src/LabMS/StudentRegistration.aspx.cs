@@ -200,7 +200,7 @@ namespace LabMS
         }
         protected void btnstudentlogin_Click(object sender, EventArgs e)
         {
-            Response.Redirect("studentLogin.aspx");
+            Response.Redirect("StudentLogin.aspx");
         }
         protected void btnstudentregistration_Click(object sender, EventArgs e)
         {
