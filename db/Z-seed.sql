@@ -84,6 +84,18 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 17: school and online examination
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (700, 'School',                 '#',                                                       'users', 'School',                 0,   50),
+    (701, 'School Class',           'Navigation/SchoolMaster/SchoolClassDetail.aspx',          '',      'School Class',           700, 1),
+    (702, 'School Section',         'Navigation/SchoolMaster/SchoolClassSectionDetail.aspx',   '',      'School Section',         700, 2),
+    (703, 'School Subject',         'Navigation/SchoolMaster/SchoolSubjectDetail.aspx',        '',      'School Subject',         700, 3),
+    (704, 'School Class Subject',   'Navigation/SchoolMaster/SchoolClassSubjectDetail.aspx',   '',      'School Class Subject',   700, 4),
+    (705, 'School Paper Set',       'Navigation/SchoolMaster/SchoolPaperSetDetail.aspx',       '',      'School Paper Set',       700, 5),
+    (706, 'School Question Upload', 'Navigation/SchoolMaster/SchoolQuestionuploadDetail.aspx', '',      'School Question Upload', 700, 6),
+    (707, 'School Assign Paper',    'Navigation/SchoolMaster/SchoolAssignPaperDetail.aspx',    '',      'School Assign Paper',    700, 7),
+    (708, 'Student Registration',   'Navigation/SchoolRegistration/StudentRegistrationInfo.aspx', '',   'Student Registration',   700, 8),
+    (709, 'Student Record',         'Navigation/SchoolRegistration/StudentRecordDetail.aspx',  '',      'Student Record',         700, 9);
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 
