@@ -131,5 +131,19 @@ namespace AppCode.BO
     }
     public class MenuDetail
     {
+        public int NavigationID { get; set; }
+        public string Navigation { get; set; }
+        public string Path { get; set; }
+        public string Icon { get; set; }
+        public string Title { get; set; }
+        public string MainMenu { get; set; }
+        public int MainMenuID { get; set; }
+        public string OrderNo { get; set; }
+        public bool Active { get; set; }
+        public bool Access { get; set; }
+        public bool Save { get; set; }
+        public bool Update { get; set; }
+        public bool Delete { get; set; }
+        public bool Print { get; set; }
     }
 }

@@ -4,7 +4,7 @@ namespace SelriNo.Navigation.SoftwareInfo {
     using Database.Common;
     using Database.DatabaseHelper;
     using VeltaVex;
-    using SelriNo.Security.BusinessLogic.UserAccess;
+    using Security.BusinessLogic.UserAccess;
     using System;
     using System.Data;
     using System.Web.UI;

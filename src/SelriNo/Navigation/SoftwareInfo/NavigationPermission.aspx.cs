@@ -8,7 +8,7 @@ namespace SelriNo.Navigation.SoftwareInfo {
     using System.Data;
     using System.Web.UI;
     using System.Web.UI.WebControls;
-    using SelriNo.Security.BusinessLogic.UserAccess;
+    using Security.BusinessLogic.UserAccess;
 
     public class NavigationPermission : System.Web.UI.Page {
 
