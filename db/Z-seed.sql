@@ -84,6 +84,21 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 7: settings pages (Navigation/SoftwareInfo)
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (100, 'Settings',              '#',                                                 'cog', 'Settings',              0,   90),
+    (101, 'State Master',          'Navigation/SoftwareInfo/StateInfoDetail.aspx',      '',    'State Master',          100, 1),
+    (102, 'City Master',           'Navigation/SoftwareInfo/CityInfoDetail.aspx',       '',    'City Master',           100, 2),
+    (103, 'Area Master',           'Navigation/SoftwareInfo/AreaInfoDetail.aspx',       '',    'Area Master',           100, 3),
+    (104, 'Email Setting',         'Navigation/SoftwareInfo/EmailSetting.aspx',         '',    'Email Setting',         100, 4),
+    (105, 'User Role',             'Navigation/SoftwareInfo/RoleDetail.aspx',           '',    'User Role',             100, 5),
+    (106, 'TPA Sponsor',           'Navigation/SoftwareInfo/TPASponser.aspx',           '',    'TPA Sponsor',           100, 6),
+    (107, 'Master Head',           'Navigation/SoftwareInfo/MasterHead.aspx',           '',    'Master Head',           100, 7),
+    (108, 'Master Head Detail',    'Navigation/SoftwareInfo/MasterHeadDetail.aspx',     '',    'Master Head Detail',    100, 8),
+    (109, 'Menu Navigation',       'Navigation/SoftwareInfo/NavigationDetail.aspx',     '',    'Menu Navigation',       100, 9),
+    (110, 'Menu Permission',       'Navigation/SoftwareInfo/NavigationPermission.aspx', '',    'Menu Permission',       100, 10),
+    (111, 'User Registration',     'Navigation/SoftwareInfo/UserRegistration.aspx',     '',    'User Registration',     100, 11);
+
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 
