@@ -6,13 +6,11 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Database.DatabaseHelper;
 using Database.Common;
-using LabMS.Security.BusinessLogic.CommonFunction;
 using System.Web.Services;
-using Encryption = LabMS.Security.Encryption;
+using Encryption = Security.Encryption;
 using VeltaVex;
 using Common;
 using AppCode.BO;
-using Security.EncryptionDecryption;
 
 namespace LabMS.Navigation.Payroll
 {
@@ -52,7 +50,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollWorkingDetailList GetEmployeeLeaveDetail()
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollWorkingDetailList objlist = new PayrollWorkingDetailList();
             try
             {
@@ -96,7 +94,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollWorkingDetailList GetEmployeeLeaveDetailByEmployeeID(int ID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollWorkingDetailList objlist = new PayrollWorkingDetailList();
             try
             {
@@ -140,7 +138,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollWorkingDetailList GetEmployeeLeaveDetailByEmployeeHeadID(int ID, int SlipID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollWorkingDetailList objlist = new PayrollWorkingDetailList();
             try
             {
@@ -184,7 +182,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollWorkingDetail GetPayrollWorkingDetailByID(int ID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollWorkingDetail obj = new PayrollWorkingDetail();
             try
             {
@@ -225,7 +223,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollWorkingDetail GetEmployeeLeaveDetailByID(int EmpID, int SlipID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollWorkingDetail obj = new PayrollWorkingDetail();
             try
             {
@@ -266,7 +264,7 @@ namespace LabMS.Navigation.Payroll
         public static MessageDetail Save(PayrollWorkingDetail obj)
         {
             MessageDetail objMsg = new MessageDetail();
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             try
             {
                 ParameterList parameter = new ParameterList();
@@ -320,7 +318,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static object BindComboBox(string BindFor, string Code)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             try
             {
                 if (BindFor == "ddlhead" || BindFor == "ddlguardiantitle" || BindFor == "ddlguardianrelation" || BindFor == "ddlidtype" || BindFor == "ddlcaste" || BindFor == "ddlreligion" || BindFor == "ddlmartialstatus" || BindFor == "ddlbloodgroup" || BindFor == "ddloccupation" || BindFor == "ddlnationality" || BindFor == "ddlmlctype" || BindFor == "ddlkinrelation" || BindFor == "ddlpatientcategory")
@@ -373,7 +371,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static MessageDetail DeleteEmployeeleaveDetail(int ID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             MessageDetail objmsg = new MessageDetail();
             try
             {

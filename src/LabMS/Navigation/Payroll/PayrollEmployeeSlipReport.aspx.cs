@@ -6,12 +6,10 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Database.DatabaseHelper;
 using Database.Common;
-using LabMS.Security.BusinessLogic.CommonFunction;
 using System.Web.Services;
-using Encryption = LabMS.Security.Encryption;
+using Encryption = Security.Encryption;
 using VeltaVex;
 using Common;
-using Security.EncryptionDecryption;
 using AppCode.BO;
 
 namespace LabMS.Navigation.Payroll
@@ -53,7 +51,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static PayrollEmployeeList GetEmployeeSlipDetail(string Search)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             PayrollEmployeeList objlist = new PayrollEmployeeList();
             try
             {
@@ -87,7 +85,7 @@ namespace LabMS.Navigation.Payroll
         [WebMethod]
         public static string PrintPayrollEmployeeSlip(int EmpID, int ID)
         {
-            if (!LabMS.Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             try
             {
                 if (ID > 0)

@@ -1,6 +1,6 @@
 using Common;
 using VeltaVex;
-using LabMS.AppCode.BO;
+using AppCode.BO;
 using System;
 using System.Data;
 using System.Web.UI;
