@@ -84,6 +84,25 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 12: payroll
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (600, 'Payroll',                '#',                                                    'money', 'Payroll',                0,   60),
+    (601, 'Pay Head',               'Navigation/Payroll/PayrollHead.aspx',                  '',      'Pay Head',               600, 1),
+    (602, 'Employee Salary',        'Navigation/Payroll/PayrollEmployeeDetail.aspx',        '',      'Employee Salary',        600, 2),
+    (603, 'Employee Pay Head',      'Navigation/Payroll/PayrollEmployeeWorking.aspx',       '',      'Employee Pay Head',      600, 3),
+    (604, 'Attendance And Leave',   'Navigation/Payroll/PayrollEmployeeLeave.aspx',         '',      'Attendance And Leave',   600, 4),
+    (605, 'Pay Slip Generation',    'Navigation/Payroll/PayrollEmployeeWorkingGeneration.aspx', '',  'Pay Slip Generation',    600, 5),
+    (606, 'Pay Slip Print',         'Navigation/Payroll/PayrollEmployeeSlipReport.aspx',    '',      'Pay Slip Print',         600, 6);
+insert into Menu_MenuProcedure (NavigationID, ProcedureName) values (606, 'Pro_Report_PayrollEmployeeSlip');
+-- Pay head types (PayrollHead 'ddlhead': TypeID = HeadID), payment modes (EPM), pay periods (PMONTH:
+-- the months of this year and the next, made when the database is made).
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values
+    (600, 'PWHE', 'Earning'), (601, 'PWHD', 'Deduction'), (602, 'EPM', 'Payment Mode'), (603, 'PMONTH', 'Pay Month');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (6000, 602, 'CASH', 'Cash'), (6001, 602, 'BANK', 'Bank Transfer'), (6002, 602, 'CHEQUE', 'Cheque');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName)
+select 6009 + n, 603, to_char(m, 'MMYYYY'), to_char(m, 'FMMonth YYYY')
+from generate_series(date_trunc('year', now()), date_trunc('year', now()) + interval '23 months', interval '1 month') with ordinality g(m, n);
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

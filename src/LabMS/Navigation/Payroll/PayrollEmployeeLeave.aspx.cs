@@ -376,7 +376,7 @@ namespace LabMS.Navigation.Payroll
             try
             {
                 string strMsg = "";
-                string strsql = "select * from Payroll_EmployeeSlip with (nolock) where SlipID=" + ID + "";
+                string strsql = "select * from Payroll_EmployeeSlip with (nolock) where SlipID=(select SlipID from Payroll_WorkingDetail where WDID=" + ID + ") and EmployeeID=(select EmployeeID from Payroll_WorkingDetail where WDID=" + ID + ")";
                 DataTable ds = AlertMessage.FillDataTable(strsql);
                 if (ds.Rows.Count > 0)
                 {

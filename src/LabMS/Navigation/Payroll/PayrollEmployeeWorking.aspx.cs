@@ -252,7 +252,7 @@ namespace LabMS.Navigation.Payroll
             try
             {
                 string Str = "";
-                string Str1 = "select * from Payroll_EmployeeSlip with (nolock) where WDID=" + ID;
+                string Str1 = "select * from Payroll_EmployeeSlip with (nolock) where WDID=(select WDID from Payroll_EmployeeWorkingDetail where EDID=" + ID + ") and EmployeeID=(select EmployeeID from Payroll_EmployeeWorkingDetail where EDID=" + ID + ")";
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(Str1);
                 if (dt.Rows.Count > 0)
                 {
