@@ -7,9 +7,8 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using AppCode.BO;
-using AppCode.BOL;
-using AppCode.BLL;
 using Database;
+using DatabaseHelper = Database.DatabaseHelper;
 using Database.Common;
 using System.Data.SqlClient;
 using Common;
@@ -20,6 +19,8 @@ using UserAccess = Security.BusinessLogic.UserAccess;
 
 namespace SelriNo.Navigation.Labourtary
 {
+    using BO = AppCode.BO;
+
     public partial class InvestigationDetail : System.Web.UI.Page
     {
         #region PageLoadEvent
