@@ -84,6 +84,25 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 9: Lab masters (tests, profiles, packages, samples, comments, rate lists, analysers)
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (300, 'Lab Masters',           '#',                                              'file-text', 'Lab Masters',           0,   20),
+    (301, 'Investigation',         'Navigation/Labourtary/InvestigationDetail.aspx', '',          'Investigation',         300, 1),
+    (302, 'Investigation Profile', 'Navigation/Labourtary/InvestigationProfile.aspx', '',         'Investigation Profile', 300, 2),
+    (303, 'Investigation Package', 'Navigation/Labourtary/InvestigationPackage_.aspx', '',        'Investigation Package', 300, 3),
+    (304, 'Sample Type',           'Navigation/Labourtary/SampleDetail.aspx',        '',          'Sample Type',           300, 4),
+    (305, 'Investigation Comment', 'Navigation/Labourtary/InvestigationComment.aspx', '',         'Investigation Comment', 300, 5),
+    (306, 'Item Rate List',        'Navigation/RateList/ItemRateList.aspx',          '',          'Item Rate List',        300, 6),
+    (307, 'Machine',               'Navigation/Machine/MachineDetail.aspx',          '',          'Machine',               300, 7),
+    (308, 'Machine Order',         'Navigation/Machine/MachineOrderDetail.aspx',     '',          'Machine Order',         300, 8),
+    (309, 'Machine Result',        'Navigation/Machine/MachineResultDetail.aspx',    '',          'Machine Result',        300, 9);
+-- Head lists: patient types (rate lists 'PT'), report types (tests 'ddlreporttype')
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (300, 'PT', 'Patient Type'), (301, 'RT', 'Report Type');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (3000, 300, 'GEN', 'General'),
+    (3001, 300, 'STF', 'Staff'),
+    (3010, 301, 'PATH', 'Pathology'),
+    (3011, 301, 'RADIO', 'Radiology');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

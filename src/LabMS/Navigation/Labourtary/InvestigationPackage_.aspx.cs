@@ -41,7 +41,7 @@ namespace LabMS.Navigation.Labourtary
                 hdfadd.Value = navigationAuthority.Rows[0]["P_Save"].ToString();
                 hdfupdate.Value = navigationAuthority.Rows[0]["P_Update"].ToString();
                 hdfdelete.Value = navigationAuthority.Rows[0]["P_Delete"].ToString();
-                hdfprint.Value = navigationAuthority.Rows[0]["P_Print1"].ToString();
+                hdfprint.Value = navigationAuthority.Rows[0]["P_Print"].ToString();
             }
             catch (Exception ex)
             {

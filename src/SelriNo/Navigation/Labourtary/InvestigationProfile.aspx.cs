@@ -48,7 +48,7 @@ namespace SelriNo.Navigation.Labourtary
                 hdfadd.Value = navigationAuthority.Rows[0]["P_Save"].ToString();
                 hdfupdate.Value = navigationAuthority.Rows[0]["P_Update"].ToString();
                 hdfdelete.Value = navigationAuthority.Rows[0]["P_Delete"].ToString();
-                hdfprint.Value = navigationAuthority.Rows[0]["P_Print1"].ToString();
+                hdfprint.Value = navigationAuthority.Rows[0]["P_Print"].ToString();
             }
             catch (Exception ex)
             {
