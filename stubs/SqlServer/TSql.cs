@@ -233,6 +233,8 @@ static class TSql
             if (w.StartsWith("@@")) { sb.Append(w is "@@identity" ? "scope_identity()" : w == "@@rowcount" ? "0" : w); return i; }
             if (w.StartsWith('@') && prms != null && prms.TryGetValue(w, out var pv)) { sb.Append(Lit(pv)); return i; }
             if (w == "dbo" && nx < b && t[nx].T == ".") return nx;
+            if (w == "delete" && PrevSig(i, a) < a && nx < b && t[nx].K is K.Word or K.QId && !t[nx].Is("from") && !t[nx].Is("top"))
+            { sb.Append(k.T).Append(" from"); return i; } // DELETE without FROM
             if (w == "with" && call)
             {
                 int rp = Close(nx);
@@ -254,7 +256,11 @@ static class TSql
                 case "getdate" or "sysdatetime" or "current_timestamp" when args.Count == 0: sb.Append("localtimestamp"); return close;
                 case "getutcdate" or "sysutcdatetime" when args.Count == 0: sb.Append("(now() at time zone 'utc')"); return close;
                 case "isnull" when args.Count == 2:
-                    sb.Append(Str(args[1]) == "" ? $"coalesce(({A(0)})::text, '')" : $"coalesce({A(0)}, {A(1)})");
+                    {
+                        int d = Sig(args[1].a, args[1].b);
+                        bool intLit = t[d].K == K.Num && !t[d].T.Contains('.') && Sig(d + 1, args[1].b) == args[1].b;
+                        sb.Append(Str(args[1]) == "" ? $"coalesce(({A(0)})::text, '')" : intLit ? $"tsql.isnull({A(0)}, {A(1)})" : $"coalesce({A(0)}, {A(1)})");
+                    }
                     return close;
                 case "iif" when args.Count == 3: sb.Append($"(case when {A(0)} then {A(1)} else {A(2)} end)"); return close;
                 case "datediff" or "dateadd" or "datepart" or "datename" when args.Count >= 2:

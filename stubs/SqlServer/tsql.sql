@@ -104,6 +104,10 @@ SELECT CASE part
 CREATE OR REPLACE FUNCTION tsql.datename(part text, d timestamp) RETURNS text LANGUAGE sql IMMUTABLE AS $$
 SELECT CASE part WHEN 'month' THEN to_char(d, 'FMMonth') WHEN 'weekday' THEN to_char(d, 'FMDay') ELSE tsql.datepart(part, d)::text END $$;
 
+-- isnull(x, <integer>): also for a bit x (isnull(bitcol, 0) gives a bit)
+CREATE OR REPLACE FUNCTION tsql.isnull(anycompatible, anycompatible) RETURNS anycompatible LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2) $$;
+CREATE OR REPLACE FUNCTION tsql.isnull(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce($1, $2 <> 0) $$;
+
 -- SQL Server converts 1/0 to bit on insert/update: let integer → boolean be an assignment cast (needs superuser)
 DO $$ BEGIN
   UPDATE pg_catalog.pg_cast SET castcontext = 'a'
