@@ -10,7 +10,6 @@ using VeltaVex;
 using Newtonsoft.Json;
 using System.Data.SqlClient;
 using Database;
-using Statics;
 using Database.Common;
 using Common;
 using Security;

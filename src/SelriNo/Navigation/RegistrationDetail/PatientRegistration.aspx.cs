@@ -11,7 +11,6 @@ using AppCode.BO;
 using System.IO;
 using System.Drawing.Printing;
 using Security;
-using AppCode.BO.Master;
 using VeltaVex;
 using Database.Common;
 
