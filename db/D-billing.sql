@@ -244,11 +244,11 @@ left join lateral (
 where not b.Deleted;
 
 -- Pro_DashboardFilterInformation @UserID, @Type, @FromDate, @ToDate: one row of figures for
--- the bills of the user's permitted centres in the period. @Type: 'D' / 'C' = @FromDate to
+-- the bills of the user's permitted centres (or of centre @CentreID) in the period. @Type: 'D' / 'C' = @FromDate to
 -- @ToDate (whole days), 'W' / 'M' / 'Y' = the last 7 / 30 / 365 days up to now (as GetBillDetail).
 create function pro_dashboardfilterinformation(
     p_userid integer DEFAULT NULL, p_type varchar DEFAULT NULL,
-    p_fromdate timestamp DEFAULT NULL, p_todate timestamp DEFAULT NULL)
+    p_fromdate timestamp DEFAULT NULL, p_todate timestamp DEFAULT NULL, p_centreid integer DEFAULT NULL)
 returns table (TotalBooking integer, TotalBookingAmount numeric(18,2), TotalCollection numeric(18,2),
                TotalBalance numeric(18,2), NewPatient integer, OldPatient integer,
                TotalReceipt numeric(18,2), TotalRefund numeric(18,2), TotalSampleCollect integer,
@@ -277,7 +277,8 @@ begin
     where not b.Deleted
       and b.BillOpenDate between v_from and v_to
       and b.CentreID in (select cp.CentreID from Company_CentrePermissionDetail cp
-                         where cp.UserID = p_userid and cp.Status);
+                         where cp.UserID = p_userid and cp.Status)
+      and (p_centreid is null or b.CentreID = p_centreid);
 
     select count(*), coalesce(sum(v.NetAmount), 0), coalesce(sum(v.ReceiptBalance), 0)
       into v_booking, v_amount, v_balance
@@ -297,7 +298,8 @@ begin
     where not r.Deleted
       and r.ReceiptDate between v_from and v_to
       and b.CentreID in (select cp.CentreID from Company_CentrePermissionDetail cp
-                         where cp.UserID = p_userid and cp.Status);
+                         where cp.UserID = p_userid and cp.Status)
+      and (p_centreid is null or b.CentreID = p_centreid);
 
     -- The sample and report counts stay 0 until the lab working tables (sample collection, reporting) exist;
     -- the area that brings them counts them here.

@@ -84,6 +84,27 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 10: registration, centres and doctors
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (400, 'Registration',             '#',                                                    'users', 'Registration',             0,   10),
+    (401, 'Centre Registration',      'Navigation/RegistrationDetail/Centreregistration.aspx',        '', 'Centre Registration',      400, 1),
+    (402, 'Doctor Registration',      'Navigation/RegistrationDetail/ConsultationRegistration.aspx',  '', 'Doctor Registration',      400, 2),
+    (403, 'Patient Registration',     'Navigation/RegistrationDetail/DirectPatientregistration.aspx', '', 'Patient Registration',     400, 3),
+    (404, 'Patient Master',           'Navigation/RegistrationDetail/PatientRegistration.aspx',       '', 'Patient Master',           400, 4),
+    (405, 'Patient Information',      'Navigation/PatientInformation/PatientInfoDetail.aspx',         '', 'Patient Information',      400, 5),
+    (406, 'Centre Account Dashboard', 'Navigation/CentreInformation/CentreAccountDashboard.aspx',     '', 'Centre Account Dashboard', 400, 6),
+    (407, 'Centre Accounts',          'Navigation/CentreInformation/CentreAccountInformation.aspx',   '', 'Centre Accounts',          400, 7),
+    (408, 'Centre Dashboard',         'Navigation/CentreInformation/CentreDetailDashboard.aspx',      '', 'Centre Dashboard',         400, 8),
+    (409, 'Centre Information',       'Navigation/CentreInformation/CentreInformation.aspx',          '', 'Centre Information',       400, 9),
+    (410, 'Doctor Flat Cut',          'Navigation/DoctorInformation/DoctorFlatCut.aspx',              '', 'Doctor Flat Cut',          400, 10),
+    (411, 'Doctor Multi Cut',         'Navigation/DoctorInformation/DoctorMultiCut.aspx',             '', 'Doctor Multi Cut',         400, 11),
+    (412, 'Biomedical Waste',         'Navigation/BioChemicalWaste/BioChemicalWaste.aspx',            '', 'Biomedical Waste',         400, 12);
+-- Doctor registration combos: consultant type (CT) and specialisation (CS)
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (400, 'CT', 'Consultant Type'), (401, 'CS', 'Specialisation');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (4000, 400, 'CON', 'Consultant'), (4001, 400, 'REF', 'Referring Doctor'),
+    (4002, 401, 'PAT', 'Pathologist'), (4003, 401, 'RAD', 'Radiologist'), (4004, 401, 'GP', 'General Physician');
+
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

@@ -78,7 +78,7 @@ namespace LabMS.Navigation.BioChemicalWaste
                         objGenorder.WasteType = dt.Rows[i]["WasteType"].ToString();
                         objGenorder.GreenWaste = Convert.ToDecimal(dt.Rows[i]["GreenWaste"]);
                         objGenorder.YellowWaste = Convert.ToDecimal(dt.Rows[i]["YellowWaste"]);
-                        objGenorder.YellowWaste = Convert.ToDecimal(dt.Rows[i]["YellowWaste"]);
+                        objGenorder.RedWaste = Convert.ToDecimal(dt.Rows[i]["RedWaste"]);
                         objGenorder.BlueWaste = Convert.ToDecimal(dt.Rows[i]["BlueWaste"]);
                         objGenorder.Active = Convert.ToBoolean(dt.Rows[i]["Active"]);
                         List.Add(objGenorder);
@@ -114,7 +114,7 @@ namespace LabMS.Navigation.BioChemicalWaste
                         List.WasteType = dt.Rows[i]["WasteType"].ToString();
                         List.GreenWaste = Convert.ToDecimal(dt.Rows[i]["GreenWaste"]);
                         List.YellowWaste = Convert.ToDecimal(dt.Rows[i]["YellowWaste"]);
-                        List.YellowWaste = Convert.ToDecimal(dt.Rows[i]["YellowWaste"]);
+                        List.RedWaste = Convert.ToDecimal(dt.Rows[i]["RedWaste"]);
                         List.BlueWaste = Convert.ToDecimal(dt.Rows[i]["BlueWaste"]);
                         List.Active = Convert.ToBoolean(dt.Rows[i]["Active"]);
                     }

@@ -593,7 +593,7 @@ namespace SelriNo.Navigation.RegistrationDetail
                         PatientDetail.Active = Convert.ToBoolean(Resource.Rows[i]["Active"]);
                         #region PatientRecordDetail
                         PatientRecordDetail objrec = new PatientRecordDetail();
-                        objrec.RecordID = Convert.ToInt32(Resource.Rows[i]["DoctorID"]);
+                        objrec.RecordID = Convert.ToInt32(Resource.Rows[i]["RecordID"]);
                         objrec.PID = Convert.ToInt32(Resource.Rows[i]["PID"]);
                         objrec.Type = Convert.ToInt32(Resource.Rows[i]["Type"]);
                         objrec.VisitNo = Resource.Rows[i]["VisitNo"].ToString();
