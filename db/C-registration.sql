@@ -7,6 +7,64 @@
 -- =====================================================================================
 
 -- -------------------------------------------------------------------------------------
+-- Doctors (ConsultationRegistration.aspx): the table and its grid view stand in B-settings.sql.
+-- -------------------------------------------------------------------------------------
+create function pro_master_consultantdetail(
+    INOUT p_doctorid integer DEFAULT NULL,
+    p_doctorcode varchar DEFAULT NULL, p_doctorname varchar DEFAULT NULL, p_departmentid integer DEFAULT NULL,
+    p_doctortypeid integer DEFAULT NULL, p_centreid integer DEFAULT NULL, p_qualification varchar DEFAULT NULL,
+    p_specializationid varchar DEFAULT NULL, p_clinicphone varchar DEFAULT NULL, p_mobile varchar DEFAULT NULL,
+    p_residensephone varchar DEFAULT NULL, p_licenseno varchar DEFAULT NULL, p_address varchar DEFAULT NULL,
+    p_emailid varchar DEFAULT NULL, p_isotdoctor boolean DEFAULT NULL, p_isopd boolean DEFAULT NULL,
+    p_isipd boolean DEFAULT NULL, p_validitydays integer DEFAULT NULL, p_novisit integer DEFAULT NULL,
+    p_opdroomid integer DEFAULT NULL, p_opdlimit integer DEFAULT NULL, p_ipdshowonbill boolean DEFAULT NULL,
+    p_photo varchar DEFAULT NULL, p_isallowsign boolean DEFAULT NULL, p_signphoto varchar DEFAULT NULL,
+    p_smsmobileno varchar DEFAULT NULL, p_active boolean DEFAULT NULL, p_stateid integer DEFAULT NULL,
+    p_cityid integer DEFAULT NULL, p_areaid integer DEFAULT NULL, p_isratelist boolean DEFAULT NULL,
+    p_loginid integer DEFAULT NULL, p_accountpost boolean DEFAULT NULL, p_accountposttype integer DEFAULT NULL,
+    p_action varchar DEFAULT NULL)
+language plpgsql as $$
+begin
+    if coalesce(p_action, 'I') = 'U' then
+        update Doctor_DoctorDetail set
+            DoctorCode = coalesce(p_doctorcode, ''), DoctorName = coalesce(p_doctorname, ''),
+            DepartmentID = coalesce(p_departmentid, 0), DoctorTypeID = coalesce(p_doctortypeid, 0),
+            CentreID = coalesce(p_centreid, 0), Qualification = coalesce(p_qualification, ''),
+            SpecializationID = coalesce(p_specializationid, ''), ClinicPhone = coalesce(p_clinicphone, ''),
+            Mobile = coalesce(p_mobile, ''), ResidensePhone = coalesce(p_residensephone, ''),
+            LicenseNo = coalesce(p_licenseno, ''), Address = coalesce(p_address, ''), EmailID = coalesce(p_emailid, ''),
+            IsOTDoctor = coalesce(p_isotdoctor, false), IsOPD = coalesce(p_isopd, false), IsIPD = coalesce(p_isipd, false),
+            ValidityDays = coalesce(p_validitydays, 0), NoVisit = coalesce(p_novisit, 0),
+            OPDRoomId = coalesce(p_opdroomid, 0), OPDLimit = coalesce(p_opdlimit, 0),
+            IPDShowOnBill = coalesce(p_ipdshowonbill, false), Photo = coalesce(p_photo, ''),
+            IsAllowSign = coalesce(p_isallowsign, false), IsReporting = coalesce(p_isallowsign, false),
+            SignPhoto = coalesce(p_signphoto, SignPhoto), SMSMobileNo = coalesce(p_smsmobileno, ''),
+            Active = coalesce(p_active, true), StateID = coalesce(p_stateid, 0), CityID = coalesce(p_cityid, 0),
+            AreaID = coalesce(p_areaid, 0), IsRateList = coalesce(p_isratelist, false),
+            AccountPost = coalesce(p_accountpost, false), AccountPostType = coalesce(p_accountposttype, 0),
+            MBY = p_loginid, MAT = now()
+        where DoctorID = p_doctorid;
+    else
+        insert into Doctor_DoctorDetail (DoctorCode, DoctorName, DepartmentID, DoctorTypeID, CentreID, Qualification,
+            SpecializationID, ClinicPhone, Mobile, ResidensePhone, LicenseNo, Address, EmailID, IsOTDoctor, IsOPD, IsIPD,
+            ValidityDays, NoVisit, OPDRoomId, OPDLimit, IPDShowOnBill, Photo, IsAllowSign, IsReporting, SignPhoto,
+            SMSMobileNo, Active, StateID, CityID, AreaID, IsRateList, AccountPost, AccountPostType, CBY)
+        values (coalesce(p_doctorcode, ''), coalesce(p_doctorname, ''), coalesce(p_departmentid, 0),
+            coalesce(p_doctortypeid, 0), coalesce(p_centreid, 0), coalesce(p_qualification, ''),
+            coalesce(p_specializationid, ''), coalesce(p_clinicphone, ''), coalesce(p_mobile, ''),
+            coalesce(p_residensephone, ''), coalesce(p_licenseno, ''), coalesce(p_address, ''), coalesce(p_emailid, ''),
+            coalesce(p_isotdoctor, false), coalesce(p_isopd, false), coalesce(p_isipd, false),
+            coalesce(p_validitydays, 0), coalesce(p_novisit, 0), coalesce(p_opdroomid, 0), coalesce(p_opdlimit, 0),
+            coalesce(p_ipdshowonbill, false), coalesce(p_photo, ''), coalesce(p_isallowsign, false),
+            coalesce(p_isallowsign, false), coalesce(p_signphoto, ''), coalesce(p_smsmobileno, ''),
+            coalesce(p_active, true), coalesce(p_stateid, 0), coalesce(p_cityid, 0), coalesce(p_areaid, 0),
+            coalesce(p_isratelist, false), coalesce(p_accountpost, false), coalesce(p_accountposttype, 0),
+            coalesce(p_loginid, 0))
+        returning DoctorID into p_doctorid;
+    end if;
+end $$;
+
+-- -------------------------------------------------------------------------------------
 -- Commission per test group (Type 'Doctor', TypeID = DoctorID). The booking reads it with
 -- "IsDeleted=0 and IsActive=1".
 -- -------------------------------------------------------------------------------------

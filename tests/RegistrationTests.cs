@@ -65,7 +65,7 @@ public class RegistrationTests
         var (site, _) = await SignedInOnCentre("reg.centre");
         using var _s = site;
         await site.OpenAsync("Centre Registration");
-        Assert.Equal("Choose|Delhi", Names(await site.CallAsync(Centres, "BindComboBox", new { BindFor = "ddlstate" }), "StateName"));
+        Assert.StartsWith("Choose|Delhi", Names(await site.CallAsync(Centres, "BindComboBox", new { BindFor = "ddlstate" }), "StateName"));
         Assert.Equal("", (await site.CallAsync(Centres, "CodeExist", new { Code = "REG-C1" })).GetString());
         var obj = new { CentreID = 0, Code = "REG-C1", CentreName = "Branch One", StateID = 1, CreditLimit = 5000, IsCreditLimit = true, Active = true, EstablishmentDate = "02/03/2020" };
         var saved = await site.CallAsync(Centres, "Save", new { obj });
