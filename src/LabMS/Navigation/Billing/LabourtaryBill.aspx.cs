@@ -1,4 +1,4 @@
-using LabMS.AppCode.BO;
+using AppCode.BO;
 using Common;
 using VeltaVex;
 using Security;

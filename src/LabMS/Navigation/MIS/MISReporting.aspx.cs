@@ -1,6 +1,4 @@
 using AppCode.BO;
-using Common.ConnectionInformation;
-using Common.GlobalFunctions.AlertMessage;
 using Database.Common;
 using Database.DatabaseHelper;
 using VeltaVex;
@@ -18,7 +16,6 @@ using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using Security.BusinessLogic.Security;
 using System.Web.Script.Serialization;
 
 namespace LabMS.Navigation.MIS
