@@ -84,6 +84,35 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 11: billing, patient wallet, MIS; the report procedure of each print and MIS report
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (500, 'Billing',             '#',                                           'file-text', 'Billing',             0, 50),
+    (501, 'Laboratory Bill',     'Navigation/Billing/LabourtaryBill.aspx',        '', 'Laboratory Bill',     500, 1),
+    (502, 'Payment Detail',      'Navigation/Billing/LabourtaryPaymentDetail.aspx', '', 'Payment Detail',    500, 2),
+    (503, 'Receipt',             'Navigation/Billing/LabourtaryReceipt.aspx',     '', 'Receipt',             500, 3),
+    (504, 'Refund',              'Navigation/Billing/LabourtaryRefund.aspx',      '', 'Refund',              500, 4),
+    (505, 'Voucher',             'Navigation/Billing/VoucherDetail.aspx',         '', 'Voucher',             500, 5),
+    (506, 'Voucher Return',      'Navigation/Billing/VoucherReturnDetail.aspx',   '', 'Voucher Return',      500, 6),
+    (507, 'Digital Card',        'Navigation/DigitalCard/DigitalCardDetail.aspx', '', 'Digital Card',        500, 7),
+    (508, 'Digital Card Refund', 'Navigation/DigitalCard/DigitalCardRefund.aspx', '', 'Digital Card Refund', 500, 8),
+    (509, 'MIS Reporting',       'Navigation/MIS/MISReporting.aspx',              '', 'MIS Reporting',       500, 9);
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (501, 0, '', 'Bill', 'Pro_Report_BillDetail'),
+    (502, 0, '', 'Receipt', 'Pro_Report_ReceiptDetail'),
+    (503, 0, '', 'Receipt', 'Pro_Report_ReceiptDetail'),
+    (504, 0, '', 'Refund', 'Pro_Report_ReceiptDetail'),
+    (505, 0, '', 'Voucher', 'Pro_Report_VoucherDetail'),
+    (506, 0, '', 'Voucher Return', 'Pro_Report_VoucherDetail'),
+    (507, 0, '', 'Digital Card', 'Pro_Report_DigitalCardDetail'),
+    (508, 0, '', 'Digital Card Refund', 'Pro_Report_DigitalCardDetail'),
+    (509, 500, 'Bill Register', 'Bills booked in the period', 'Pro_MIS_BillRegister'),
+    (509, 501, 'Receipt Register', 'Receipts and refunds taken in the period', 'Pro_MIS_ReceiptRegister');
+insert into Menu_MenuProcedurePermission (ButtonID, RoleID, UserID) values (500, 1, 0), (501, 1, 0);
+-- Head lists of the payment and voucher combos
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (500, 'PAYMODE', 'Payment Mode'), (501, 'VOUCHERTYPE', 'Voucher Type');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (5000, 500, 'CASH', 'Cash'), (5001, 500, 'CARD', 'Card'), (5002, 500, 'CHEQUE', 'Cheque'), (5003, 500, 'EWALLET', 'E-Wallet'),
+    (5010, 501, 'ADV', 'Advance'), (5011, 501, 'SET', 'Settlement');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

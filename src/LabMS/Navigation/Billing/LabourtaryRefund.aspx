@@ -1,0 +1,14 @@
+<%@ Page Language="C#" MasterPageFile="~/Masterpage/MainMaster.master" AutoEventWireup="true" CodeBehind="LabourtaryRefund.aspx.cs" Inherits="LabMS.Navigation.Billing.LabourtaryRefund" %>
+<%@ Register Src="~/CommonDetail/Payment.ascx" TagPrefix="uc" TagName="Payment" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="head" runat="server" />
+<asp:Content ID="Content2" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h4 id="EditHeadTitle" runat="server"></h4>
+    <asp:HiddenField ID="hdfadd" runat="server" />
+    <asp:HiddenField ID="hdfbillid" runat="server" />
+    <asp:HiddenField ID="hdfreceiptid" runat="server" />
+    <asp:HiddenField ID="hdfid" runat="server" />
+    <asp:HiddenField ID="hdfupdate" runat="server" />
+    <asp:HiddenField ID="hdfprint" runat="server" />
+    <asp:HiddenField ID="hdfdelete" runat="server" />
+    <uc:Payment ID="Payment" runat="server" />
+</asp:Content>
