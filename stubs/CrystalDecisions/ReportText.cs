@@ -47,17 +47,26 @@ namespace CrystalDecisions.CrystalReports.Engine
                 PdfPage page = null;
                 XGraphics graphics = null;
                 double y = 0;
-                foreach (var line in lines.SelectMany(l => Wrap(l)))
+                foreach (var text in lines)
                 {
-                    if (graphics == null || y > page.Height.Point - 40)
+                    if (graphics == null)
                     {
-                        graphics?.Dispose();
                         page = document.AddPage();
                         graphics = XGraphics.FromPdfPage(page);
                         y = 40;
                     }
-                    graphics.DrawString(line, font, XBrushes.Black, 30, y);
-                    y += 11;
+                    foreach (var line in Wrap(text, s => graphics.MeasureString(s, font).Width, page.Width.Point - 60))
+                    {
+                        if (y > page.Height.Point - 40)
+                        {
+                            graphics.Dispose();
+                            page = document.AddPage();
+                            graphics = XGraphics.FromPdfPage(page);
+                            y = 40;
+                        }
+                        graphics.DrawString(line, font, XBrushes.Black, 30, y);
+                        y += 11;
+                    }
                 }
                 graphics?.Dispose();
                 using (var stream = new MemoryStream())
@@ -69,12 +78,12 @@ namespace CrystalDecisions.CrystalReports.Engine
         }
 
         /// <summary>Breaks a line at its " | " separators so that each piece fits the page width.</summary>
-        private static IEnumerable<string> Wrap(string line, int width = 120)
+        private static IEnumerable<string> Wrap(string line, Func<string, double> measure, double width)
         {
             var current = "";
             foreach (var part in line.Split(new[] { " | " }, StringSplitOptions.None))
             {
-                if (current.Length > 0 && current.Length + 3 + part.Length > width)
+                if (current.Length > 0 && measure(current + " | " + part) > width)
                 {
                     yield return current;
                     current = "";
