@@ -16,11 +16,14 @@ public class BillingTests
         public int Centre, Patient;
         public string Name;
 
-        public static async Task<Desk> OpenAsync(string name)
+        /// <param name="setting">a setting turned on for the user (rights by user: userType 1)</param>
+        public static async Task<Desk> OpenAsync(string name, string setting = null)
         {
             var desk = new Desk { Name = name };
             desk.Centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName) values (@n, @n) returning CentreID", ("n", name));
-            var user = Db.CreateUser(name, desk.Centre);
+            var user = Db.CreateUser(name, desk.Centre, userType: setting == null ? 0 : 1);
+            if (setting != null)
+                Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = @s", ("u", user), ("s", setting));
             Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", desk.Centre));
             desk.Patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, Mobile) values (@n, @p, '9000000011') returning PatientID", ("n", name), ("p", name + " patient"));
             Db.Scalar("insert into Patient_PatientRecord (PID, CentreID) values (@p, @c)", ("p", desk.Patient), ("c", desk.Centre));
@@ -78,6 +81,16 @@ public class BillingTests
         Assert.StartsWith("%PDF-", pdf);
         foreach (var text in new[] { "(SUBRPT_Bill.rpt) Tj", "bill.print-1 | " + Today, "bill.print patient", "9000000011 | bill.print |  | 750.00 | 0.00 | 750.00", "1 | 77 | 750.00 | 1.00 | 0.00 | 750.00" })
             Assert.Contains(text, pdf);
+    }
+
+    [Fact]
+    public async Task BillListLeavesOutBillsWithABalanceWhenSettingPBPIsOn()
+    {
+        using var desk = await Desk.OpenAsync("bill.pbp", "PBP");
+        desk.Bill("bill.pbp-due", 300, 100);
+        desk.Bill("bill.pbp-paid", 300, 300);
+        var list = await desk.Call("Billing/LabourtaryBill.aspx", "GetBillDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "" });
+        Assert.Equal("bill.pbp-paid", Names(list, "BillNo"));
     }
 
     [Fact]
