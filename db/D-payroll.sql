@@ -296,14 +296,6 @@ left join Master_HeadListdetail p on p.HeadDetailID = s.SlipID
 left join lateral (select d.BasicSalary from Payroll_EmployeeDetail d
                    where d.EmployeeID = s.EmployeeID and not d.Deleted order by d.EDID desc limit 1) e on true;
 
--- -------------------------------------------------------------------------------------
--- shared with issue 11: Menu_MenuProcedure
--- -------------------------------------------------------------------------------------
-create table Menu_MenuProcedure (
-    NavigationID  integer not null default 0,
-    ProcedureName varchar(200) not null default ''
-);
-
 -- Slip print (PayrollEmployeeSlipReport.PrintPayrollEmployeeSlip → Navigation/Output/OutputDisplay.aspx):
 -- @ID = SlipID (pay period), @EmpID = employee, all given as strings. First result set: the slip's
 -- lines (employee, period, attendance, head, amount, the slip's earnings and deductions); second: the report file.

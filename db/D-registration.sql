@@ -204,15 +204,6 @@ join Bill_BillDetail b on b.BillID = v.BillID
 left join Master_HeadListdetail hd on hd.HeadDetailID = b.DiscountBy
 left join Master_HeadListdetail he on he.HeadDetailID = b.ExtraBy;
 
-create view View_AllReceiptrefundDetail as
-select r.ReceiptID, r.BillID, v.CentreID, v.Code, v.CentreName, v.PatientID, v.PatientName, v.UHID, v.Mobile, v.EmailID,
-       v.BillNo, v.TestList, v.BillAmount, v.NetAmount, v.BookingDate as BillOpenDate,
-       r.ReceiptType, r.ReceiptNo, r.ReceiptDate, r.PaidAmount, r.CashAmount, r.CardAmount, r.ChequeAmount,
-       r.EwalletAmount
-from Bill_ReceiptDetail r
-join View_BillBalanceDetail v on v.BillID = r.BillID
-where not r.Deleted;
-
 -- -------------------------------------------------------------------------------------
 -- Doctors: commission per test group (every live group, with the doctor's figures or 0),
 -- and the bills of a referring doctor for settling the commission.
