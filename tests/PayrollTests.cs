@@ -127,6 +127,11 @@ public class PayrollTests
         Assert.Equal((period, employee, "March " + DateTime.Today.Year, "30000.00"), (found.GetProperty("SlipID").GetInt32(), found.GetProperty("UserID").GetInt32(), Text(found, "Paydetail"), Text(found, "BasicSalary")));
         var print = (await site.CallAsync(Slip, "PrintPayrollEmployeeSlip", new { EmpID = employee, ID = period })).GetString();
         Assert.Matches(@"^/Navigation/Output/OutputDisplay\.aspx\?@NavigationID=[^&]+&@ID=[^&]+&@EmpID=[^&]+&ProcedureName=[^&]+$", print);
+        var pdf = await site.GetAsync(print.TrimStart('/'));
+        Assert.Equal("application/pdf", pdf.Content.Headers.ContentType?.MediaType);
+        var text = System.Text.Encoding.Latin1.GetString(await pdf.Content.ReadAsByteArrayAsync());
+        Assert.Contains("(Report_PayrollSlip.rpt) Tj", text);
+        Assert.All(expected.Split(' '), amount => Assert.Contains(amount, text));
         Assert.Equal("Error", (await site.CallAsync(Slip, "PrintPayrollEmployeeSlip", new { EmpID = employee, ID = 0 })).GetString());
     }
 
