@@ -10,6 +10,8 @@ using AppCode;
 
 namespace SelriNo.Navigation.GeneralMaster
 {
+    using BO = AppCode.BO;
+
     public class DepartmentDetail : System.Web.UI.Page
     {
         protected HiddenField hdfdepartmentid;
