@@ -84,6 +84,26 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
+-- Issue 8: administration pages; head lists of the department (HA) and group type (GT) combos
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (200, 'Administration',          '#',                                               'cog', 'Administration',          0,   90),
+    (201, 'Centre Permission',       'Navigation/SoftwareInfo/AssignCentrePermission.aspx', '', 'Centre Permission',       200, 1),
+    (202, 'Client Detail',           'Navigation/SoftwareInfo/ClientDetail.aspx',       '',    'Client Detail',           200, 2),
+    (203, 'Coupon Detail',           'Navigation/SoftwareInfo/CouponDetail.aspx',       '',    'Coupon Detail',           200, 3),
+    (204, 'Doctor Group Permission', 'Navigation/SoftwareInfo/DoctorGroupPermission.aspx', '', 'Doctor Group Permission', 200, 4),
+    (205, 'MIS Permission',          'Navigation/SoftwareInfo/MISPermission.aspx',      '',    'MIS Permission',          200, 5),
+    (206, 'Occasion Detail',         'Navigation/SoftwareInfo/OccasionDetail.aspx',     '',    'Occasion Detail',         200, 6),
+    (207, 'SMS Setting',             'Navigation/SoftwareInfo/SMSSetting.aspx',         '',    'SMS Setting',             200, 7),
+    (208, 'Software Setting',        'Navigation/SoftwareInfo/SoftwareSetting.aspx',    '',    'Software Setting',        200, 8),
+    (209, 'Department Master',       'Navigation/GeneralMaster/Department.aspx',        '',    'Department Master',       200, 9),
+    (210, 'Group Master',            'Navigation/GeneralMaster/Group.aspx',             '',    'Group Master',            200, 10),
+    (211, 'Staff Chat',              'Navigation/Chat/ChatDetail.aspx',                 '',    'Staff Chat',              200, 11),
+    (212, 'Notification Detail',     'Navigation/Chat/NotificationDetail.aspx',         '',    'Notification Detail',     200, 12),
+    (213, 'Compliment Type',         'Navigation/Compliment/ComplimentTypeDetail.aspx', '',    'Compliment Type',         200, 13);
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (200, 'HA', 'Account Head'), (201, 'GT', 'Group Type');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (2000, 200, 'PATH', 'Pathology'), (2001, 200, 'RADIO', 'Radiology'),
+    (2002, 201, 'PATH', 'Pathology'), (2003, 201, 'RADIO', 'Radiology');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" MasterPageFile="~/Masterpage/MainMaster.master" AutoEventWireup="true" CodeBehind="AssignCentrePermission.aspx.cs" Inherits="LabMS.Navigation.SoftwareInfo.AssignCentrePermission" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="head" runat="server" />
+<asp:Content ID="Content2" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <asp:HiddenField ID="hdfadd" runat="server" />
+    <asp:HiddenField ID="hdfupdate" runat="server" />
+    <asp:HiddenField ID="hdfprint" runat="server" />
+    <asp:HiddenField ID="hdfdelete" runat="server" />
+</asp:Content>

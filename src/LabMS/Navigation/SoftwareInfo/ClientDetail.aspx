@@ -1,0 +1,9 @@
+<%@ Page Language="C#" MasterPageFile="~/Masterpage/MainMaster.master" AutoEventWireup="true" CodeBehind="ClientDetail.aspx.cs" Inherits="LabMS.Navigation.SoftwareInfo.ClientDetail" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="head" runat="server" />
+<asp:Content ID="Content2" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <asp:HiddenField ID="hdfclientid" runat="server" />
+    <asp:HiddenField ID="hdfadd" runat="server" />
+    <asp:HiddenField ID="hdfupdate" runat="server" />
+    <asp:HiddenField ID="hdfprint" runat="server" />
+    <asp:HiddenField ID="hdfdelete" runat="server" />
+</asp:Content>
