@@ -3,6 +3,7 @@ using System.Net;
 namespace SelriNo.Tests;
 
 /// <summary>A14 to A20: the helper page methods every form uses, and the upload handler.</summary>
+[Collection("Header greeting")]
 public class MainHelperTests
 {
     private static Task<Site> SignedIn(string name, DateTime? dob = null, int userType = 0)

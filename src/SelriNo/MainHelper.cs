@@ -228,7 +228,7 @@ namespace SelriNo
             try
             {
                 string st = "";
-                string _SQL = "select top 1 * from Occation_OccationDetail with (nolock) where active=1 and FDate='";
+                string _SQL = "select top 1 * from Occation_OccationDetail with (nolock) where active=1 and Deleted=0 and FDate='";
                 _SQL = _SQL + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "'";
                 System.Data.DataTable dt = VeltaVex.AlertMessage.FillDataTable(_SQL);
                 if (dt.Rows.Count > 0)
