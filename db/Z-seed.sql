@@ -191,12 +191,32 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
     (508, 0, '', 'Digital Card Refund', 'Pro_Report_DigitalCardDetail'),
     (509, 500, 'Bill Register', 'Bills booked in the period', 'Pro_MIS_BillRegister'),
     (509, 501, 'Receipt Register', 'Receipts and refunds taken in the period', 'Pro_MIS_ReceiptRegister');
-insert into Menu_MenuProcedurePermission (ButtonID, RoleID, UserID) values (500, 1, 0), (501, 1, 0);
+insert into Menu_MenuProcedurePermission (ButtonID, RoleID, UserID, Active) values (500, 1, 0, true), (501, 1, 0, true);
 -- Head lists of the payment and voucher combos
 insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (500, 'PAYMODE', 'Payment Mode'), (501, 'VOUCHERTYPE', 'Voucher Type');
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (5000, 500, 'CASH', 'Cash'), (5001, 500, 'CARD', 'Card'), (5002, 500, 'CHEQUE', 'Cheque'), (5003, 500, 'EWALLET', 'E-Wallet'),
     (5010, 501, 'ADV', 'Advance'), (5011, 501, 'SET', 'Settlement');
+-- Issue 8: administration pages; head lists of the department (HA) and group type (GT) combos
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (200, 'Administration',          '#',                                               'cog', 'Administration',          0,   90),
+    (201, 'Centre Permission',       'Navigation/SoftwareInfo/AssignCentrePermission.aspx', '', 'Centre Permission',       200, 1),
+    (202, 'Client Detail',           'Navigation/SoftwareInfo/ClientDetail.aspx',       '',    'Client Detail',           200, 2),
+    (203, 'Coupon Detail',           'Navigation/SoftwareInfo/CouponDetail.aspx',       '',    'Coupon Detail',           200, 3),
+    (204, 'Doctor Group Permission', 'Navigation/SoftwareInfo/DoctorGroupPermission.aspx', '', 'Doctor Group Permission', 200, 4),
+    (205, 'MIS Permission',          'Navigation/SoftwareInfo/MISPermission.aspx',      '',    'MIS Permission',          200, 5),
+    (206, 'Occasion Detail',         'Navigation/SoftwareInfo/OccasionDetail.aspx',     '',    'Occasion Detail',         200, 6),
+    (207, 'SMS Setting',             'Navigation/SoftwareInfo/SMSSetting.aspx',         '',    'SMS Setting',             200, 7),
+    (208, 'Software Setting',        'Navigation/SoftwareInfo/SoftwareSetting.aspx',    '',    'Software Setting',        200, 8),
+    (209, 'Department Master',       'Navigation/GeneralMaster/Department.aspx',        '',    'Department Master',       200, 9),
+    (210, 'Group Master',            'Navigation/GeneralMaster/Group.aspx',             '',    'Group Master',            200, 10),
+    (211, 'Staff Chat',              'Navigation/Chat/ChatDetail.aspx',                 '',    'Staff Chat',              200, 11),
+    (212, 'Notification Detail',     'Navigation/Chat/NotificationDetail.aspx',         '',    'Notification Detail',     200, 12),
+    (213, 'Compliment Type',         'Navigation/Compliment/ComplimentTypeDetail.aspx', '',    'Compliment Type',         200, 13);
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (200, 'HA', 'Account Head'), (201, 'GT', 'Group Type');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (2000, 200, 'PATH', 'Pathology'), (2001, 200, 'RADIO', 'Radiology'),
+    (2002, 201, 'PATH', 'Pathology'), (2003, 201, 'RADIO', 'Radiology');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 
