@@ -456,6 +456,12 @@ create function pro_bill_voucherdetail(
     p_loginid integer DEFAULT NULL, p_action varchar DEFAULT NULL)
 language plpgsql as $$
 begin
+    if p_action = 'UB' then
+        update Bill_VoucherDetail set PayableAmount = coalesce(p_payableamount, 0), PaidAmount = coalesce(p_paidamount, 0),
+            Narration = coalesce(p_narration, ''), MBY = p_loginid, MAT = now()
+        where RefID = p_refid and Type = coalesce(p_type, '') and not Deleted returning VoucherID into p_voucherid;
+        if found then return; end if;
+    end if;
     if coalesce(p_action, 'I') = 'U' and coalesce(p_voucherid, 0) > 0 then
         update Bill_VoucherDetail set
             CentreID = coalesce(p_centreid, 0), RefCentreID = coalesce(p_refcentreid, 0),

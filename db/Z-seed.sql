@@ -197,6 +197,15 @@ insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (500, 'PAYMODE
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (5000, 500, 'CASH', 'Cash'), (5001, 500, 'CARD', 'Card'), (5002, 500, 'CHEQUE', 'Cheque'), (5003, 500, 'EWALLET', 'E-Wallet'),
     (5010, 501, 'ADV', 'Advance'), (5011, 501, 'SET', 'Settlement');
+-- Issue 13: booking changes and pathology result entry; result statuses (head list RS)
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (800, 'Pathology Working', '#', 'activity', 'Pathology Working', 0, 80),
+    (801, 'Booking Modify', 'Navigation/PathologyWorking/PatientBookingModify.aspx', '', 'Booking Modify', 800, 1);
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (801, 0, '', 'Bill', 'Pro_Report_BillDetail');
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (800, 'RS', 'Result Status');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (8000, 800, 'I', 'Incomplete'), (8001, 800, 'C', 'Complete'), (8002, 800, 'V', 'Validated'), (8003, 800, 'P', 'Printed');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

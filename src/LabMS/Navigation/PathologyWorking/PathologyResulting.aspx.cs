@@ -14,16 +14,14 @@ using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Common;
-using AppCode.Security;
 using VeltaVex;
 using System.Web.UI.HtmlControls;
-using CrystalDecisions.CrystalReports.Engine;
 using System.Drawing.Printing;
 using System.Management;
 
 namespace LabMS.Navigation.PathologyWorking
 {
-    public class PathologyResulting : System.Web.UI.Page
+    public partial class PathologyResulting : System.Web.UI.Page
     {
         protected HtmlForm form1;
         protected HtmlGenericControl EditHeadTitle;

@@ -9,6 +9,7 @@ using VeltaVex;
 using System.Web.UI.WebControls;
 using System.Web;
 using Database;
+using DatabaseHelper = Database.DatabaseHelper;
 using Database.Common;
 using System.Web.Services;
 using System.Globalization;
