@@ -769,7 +769,7 @@ namespace LabMS.Navigation.PathologyWorking
 
                 res.MessageID = 2;
                
-                var BID = AlertMessage.Get_details("select top 1 BillID from Bill_BillDetail  with (nolock) order by BillID desc ");
+                var BID = bobj.BillID;
                
                 
              
