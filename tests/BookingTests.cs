@@ -1,0 +1,100 @@
+using System.Text;
+using System.Text.Json;
+
+namespace SelriNo.Tests;
+
+/// <summary>G1 to G9: a booking opened into the session cart, changed, saved with its receipt, cancelled, printed.</summary>
+public class BookingTests
+{
+    private const string Page = "Navigation/PathologyWorking/PatientBookingModify.aspx";
+
+    /// <summary>A centre with a rate list, a doctor, a patient, three tests (100, 200, 300) and a bill by SQL
+    /// holding the first two, paid 300.</summary>
+    private sealed class Booking
+    {
+        public int Centre, Doctor, Patient, Bill;
+        public int[] Tests = new int[3];
+
+        public static Booking Make(string name)
+        {
+            var b = new Booking();
+            b.Centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName, IsRateList) values (@n, @n, true) returning CentreID", ("n", name));
+            b.Doctor = (int)Db.Scalar("insert into Doctor_DoctorDetail (DoctorCode, DoctorName, CentreID) values (@n, @n, @c) returning DoctorID", ("n", name), ("c", b.Centre));
+            b.Patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, GenderID) values (@n, @n, 'Male') returning PatientID", ("n", name));
+            Db.Scalar("insert into Patient_PatientRecord (PID, CentreID, AgeYear) values (@p, @c, 40)", ("p", b.Patient), ("c", b.Centre));
+            for (int i = 0; i < 3; i++)
+            {
+                b.Tests[i] = (int)Db.Scalar("insert into LabMaster_Test (TestCode, TestName) values (@c, @c) returning TestID", ("c", $"{name}-T{i}"));
+                Db.Scalar("insert into Rate_MasterRateList (Type, TypeID, ItemID, NormalRate) values (0, @c, @t, @r)", ("c", b.Centre), ("t", b.Tests[i]), ("r", 100m * (i + 1)));
+            }
+            b.Bill = (int)Db.Scalar("insert into Bill_BillDetail (RefID, BillNo, BillAmount, NetAmount, CentreID, RefDoctorID) values (@p, @n, 300, 300, @c, @d) returning BillID",
+                ("p", b.Patient), ("n", name), ("c", b.Centre), ("d", b.Doctor));
+            for (int i = 0; i < 2; i++)
+                Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID, ItemRate, ItemTotalAmount, ItemNetAmount) values (@b, @o, @t, @r, @r, @r)",
+                    ("b", b.Bill), ("o", i + 1), ("t", b.Tests[i]), ("r", 100m * (i + 1)));
+            Db.Scalar("insert into Bill_ReceiptDetail (BillID, PayableAmount, PaidAmount, ReceiptNo) values (@b, 300, 300, @n)", ("b", b.Bill), ("n", name));
+            return b;
+        }
+
+        /// <summary>Opens the bill into the cart, adds the third test, takes the second out, saves with the
+        /// receipt paying the new total.</summary>
+        public async Task<JsonElement> ChangeAndSave(Site site, string coupon = "")
+        {
+            var open = await site.CallAsync(Page, "GetBookingDetail", new { BillID = Bill });
+            var cart = await site.CallAsync(Page, "SaveInvestigation", new { ID = Tests[2].ToString(), Quantity = "1", PID = Patient.ToString(), CID = Centre.ToString(), DID = Doctor.ToString(), PCID = "0", TPAID = "0", Urgent = false });
+            Assert.Equal(3, cart.GetArrayLength());
+            cart = await site.CallAsync(Page, "DeleteRow", new { RowIndex = cart.EnumerateArray().ToList().FindIndex(l => l.GetProperty("ItemID").GetInt32() == Tests[1]) });
+            var bill = Edit(open.GetProperty("objbooking"), ("BillAmount", "400"), ("NetAmount", "400"));
+            var receipt = Edit(open.GetProperty("objReceipt"), ("PayableAmount", 400), ("PaidAmount", 400));
+            return await site.CallAsync(Page, "SaveBooking", new { pobj = new { DoctorID = Doctor, CentreID = Centre }, objr = (object)null, bobj = bill, robj = receipt, CouponCode = coupon });
+        }
+
+        private static Dictionary<string, object> Edit(JsonElement e, params (string, object)[] set)
+        {
+            var d = JsonSerializer.Deserialize<Dictionary<string, object>>(e.GetRawText());
+            d.Remove("__type");
+            foreach (var (k, v) in set) d[k] = v;
+            return d;
+        }
+    }
+
+    [Fact]
+    public async Task ChangedBookingIsSavedWithItsReceiptAndPrints()
+    {
+        var b = Booking.Make("book.save");
+        Db.CreateUser("book.save");
+        using var site = await Site.SignedInAsync("book.save");
+        await site.OpenAsync("Booking Modify");
+        var saved = await b.ChangeAndSave(site);
+        Assert.Equal((2, b.Bill.ToString()), (saved.GetProperty("MessageID").GetInt32(), saved.GetProperty("MessageName").GetString()));
+
+        Assert.Equal("400.00 book.save-T0,book.save-T2 400.00 0.00", Db.Scalar(
+            "select v.NetAmount || ' ' || b.TestList || ' ' || (select sum(ItemNetAmount) from Bill_OrderDetail where BillID = b.BillID and not Deleted) || ' ' || v.ReceiptBalance " +
+            "from Bill_BillDetail b join View_BillBalanceDetail v on v.BillID = b.BillID where b.BillID = @b", ("b", b.Bill)));
+        var url = (await site.CallAsync(Page, "PrintPathologyBill", new { ID = b.Bill })).GetString();
+        var pdf = await site.GetAsync(url.TrimStart('/'));
+        Assert.Equal("application/pdf", pdf.Content.Headers.ContentType?.MediaType);
+        Assert.Contains("book.save", Encoding.Latin1.GetString(await pdf.Content.ReadAsByteArrayAsync()));
+    }
+
+    [Fact]
+    public async Task CouponIsRefusedOnceUsedAndBookingWithResultsIsNotCancelled()
+    {
+        var b = Booking.Make("book.coupon");
+        Db.Scalar("insert into Coupon_CouponDetail (CouponCode, AuthorityID, DiscountPer) values ('BOOKC1', 7, 10)");
+        Db.CreateUser("book.coupon");
+        using var site = await Site.SignedInAsync("book.coupon");
+        await site.OpenAsync("Booking Modify");
+        Assert.Equal("7*10.00", (await site.CallAsync(Page, "CheckCouponCode", new { Code = "BOOKC1" })).GetString());
+        await b.ChangeAndSave(site, "BOOKC1");
+        Assert.Equal("", (await site.CallAsync(Page, "CheckCouponCode", new { Code = "BOOKC1" })).GetString());
+        Assert.Equal(b.Bill, (int)Db.Scalar("select RefID from Coupon_CouponDetail where CouponCode = 'BOOKC1'"));
+
+        Db.Scalar("insert into Labourtary_PathologyReporting (BillID, OrderID, TestResult) values (@b, 0, '1')", ("b", b.Bill));
+        var refused = await site.CallAsync(Page, "DeleteBooking", new { ID = b.Bill });
+        Assert.StartsWith("Result Fill Selected Booking", refused.GetProperty("MessageName").GetString());
+        Db.Scalar("delete from Labourtary_PathologyReporting where BillID = @b", ("b", b.Bill));
+        Assert.Equal("Work Done", (await site.CallAsync(Page, "DeleteBooking", new { ID = b.Bill })).GetProperty("MessageName").GetString());
+        Assert.Equal(true, Db.Scalar("select Deleted from Bill_BillDetail where BillID = @b", ("b", b.Bill)));
+    }
+}
