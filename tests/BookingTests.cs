@@ -97,4 +97,24 @@ public class BookingTests
         Assert.Equal("Work Done", (await site.CallAsync(Page, "DeleteBooking", new { ID = b.Bill })).GetProperty("MessageName").GetString());
         Assert.Equal(true, Db.Scalar("select Deleted from Bill_BillDetail where BillID = @b", ("b", b.Bill)));
     }
+
+    [Fact]
+    public async Task BookingListLookupsAndQuickDoctor()
+    {
+        var b = Booking.Make("book.list");
+        Db.Scalar("insert into Company_ClientDetail (ClientName, CentreID) values ('book.list client', @c)", ("c", b.Centre));
+        var user = Db.CreateUser("book.list", b.Centre);
+        Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", b.Centre));
+        using var site = await Site.SignedInAsync("book.list");
+        await site.OpenAsync("Booking Modify");
+        var day = DateTime.Today.ToString("dd/MM/yyyy");
+        var list = await site.CallAsync(Page, "GetBookingPatientDetail", new { FromDate = day, ToDate = DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), PatientFilter = "book.list" });
+        Assert.Equal(b.Bill, list.EnumerateArray().Single().GetProperty("BillID").GetInt32());
+        var found = await site.CallAsync(Page, "SearchInvestigation", new { InvestigationDetail = "book.list-T1", PID = "0", Gender = "" });
+        Assert.Equal($"book.list-T1 | book.list-T1*{b.Tests[1]}", found.EnumerateArray().Single().GetString());
+        Assert.Equal("book.list client", (await site.CallAsync(Page, "BindComboBox", new { BindFor = "ddlclient", Code = b.Centre.ToString() }))[1].GetProperty("ClientName").GetString());
+
+        var doctor = await site.CallAsync(Page, "SaveDoctor", new { obj = new { DoctorID = 0, DoctorCode = "BL1", DoctorName = "book.list doctor", CentreID = b.Centre } });
+        Assert.Equal("book.list doctor", Db.Scalar("select DoctorName from Doctor_DoctorDetail where DoctorID = @d", ("d", doctor.GetProperty("MessageID").GetInt32())));
+    }
 }
