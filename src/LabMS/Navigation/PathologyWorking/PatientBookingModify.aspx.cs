@@ -9,6 +9,7 @@ using VeltaVex;
 using System.Web.UI.WebControls;
 using System.Web;
 using Database;
+using DatabaseHelper = Database.DatabaseHelper;
 using Database.Common;
 using System.Web.Services;
 using System.Globalization;
@@ -768,7 +769,7 @@ namespace LabMS.Navigation.PathologyWorking
 
                 res.MessageID = 2;
                
-                var BID = AlertMessage.Get_details("select top 1 BillID from Bill_BillDetail  with (nolock) order by BillID desc ");
+                var BID = bobj.BillID;
                
                 
              
