@@ -9,7 +9,6 @@ create table Labourtary_SampleCollection (
     BillID   integer not null default 0,
     CBY integer not null default 0, CAT timestamp not null default now()
 );
--- ----
 
 -- Saved result items, one row per item of a bill line. ResultStatus: head list code (B not filled, I, C, V, P).
 create table Labourtary_PathologyReporting (
