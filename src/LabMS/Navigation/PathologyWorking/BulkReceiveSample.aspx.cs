@@ -6,11 +6,10 @@ using System.Web;
 using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using LabMS.AppCode.BO;
+using AppCode.BO;
 using System.Globalization;
 using Database.Common;
 using Database.DatabaseHelper;
-using Database.Connection;
 using VeltaVex;
 using Security.BusinessLogic.UserAccess;
 

@@ -71,7 +71,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, String PatientFilter, String groupid, String status)
         {
-            if (!UserAccess.UserSession.CheckSession()) { return null; }
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) { return null; }
 
             PathologyDetailList PathologyDetialList = new PathologyDetailList();
             try
@@ -174,7 +174,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod()]
         public static object BindComboBox(string BindFor, String status)
         {
-            if (!UserAccess.UserSession.CheckSession()) { return null; }
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) { return null; }
 
             try
             {
