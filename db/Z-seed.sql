@@ -226,6 +226,20 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
 insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (800, 'RS', 'Result Status');
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (8000, 800, 'I', 'Incomplete'), (8001, 800, 'C', 'Complete'), (8002, 800, 'V', 'Validated'), (8003, 800, 'P', 'Printed');
+-- Issue 14: pathology working (samples, turn-around times, worksheets, workloads, validation, report print)
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (901, 'Collect Sample',         'Navigation/PathologyWorking/CollectSample.aspx',         '', 'Collect Sample',         800, 2),
+    (902, 'Bulk Receive Sample',    'Navigation/PathologyWorking/BulkReceiveSample.aspx',     '', 'Bulk Receive Sample',    800, 3),
+    (903, 'Pathology TAT',          'Navigation/PathologyWorking/PathologyTATDetail.aspx',    '', 'Pathology TAT',          800, 4),
+    (904, 'Patient Wise Worksheet', 'Navigation/PathologyWorking/PatientWiseWorksheet.aspx',  '', 'Patient Wise Worksheet', 800, 5),
+    (905, 'Workload By Group',      'Navigation/PathologyWorking/WorkloadByGroupWise.aspx',   '', 'Workload By Group',      800, 6),
+    (906, 'Workload By Outsource',  'Navigation/PathologyWorking/WorkloadByOutsource.aspx',   '', 'Workload By Outsource',  800, 7),
+    (907, 'Workload By Patient',    'Navigation/PathologyWorking/WorkloadByPatientWise.aspx', '', 'Workload By Patient',    800, 8);
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (904, 0, '', 'Worksheet', 'Pro_Report_PathologyWorksheet'),
+    (905, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
+    (906, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
+    (907, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

@@ -7,16 +7,12 @@ public class ResultEntryTests
 {
     private const string Page = "Navigation/PathologyWorking/PathologyResulting.aspx";
 
-    /// <summary>Puts the bill in the session as the workload pages' <c>ShowDetail</c> does (Session OrderID null,
-    /// BillID set). Those pages (issue 14) are not in the build: until they are, a one-line page written into the
-    /// built site does the same.</summary>
+    /// <summary>Puts the bill in the session through the patient workload's ShowDetail and opens the page it names.</summary>
     private static async Task ShowDetail(Site site, int bill)
     {
-        var dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "site", "web.config"))) dir = Path.GetDirectoryName(dir);
-        File.WriteAllText(Path.Combine(dir, "site", "ShowDetailStandIn.aspx"),
-            "<%@ Page Language=\"C#\" %><% Session[\"OrderID\"] = null; Session[\"BillID\"] = Request.QueryString[\"BillID\"]; %>");
-        (await site.GetAsync("ShowDetailStandIn.aspx?BillID=" + bill)).EnsureSuccessStatusCode();
+        var url = (await site.CallAsync("Navigation/PathologyWorking/WorkloadByPatientWise.aspx", "ShowDetail", new { BillID = bill })).GetString();
+        Assert.StartsWith("PathologyResulting.aspx?", url);
+        Assert.Contains("call(\"GetStructure\"", await site.GetTextAsync("Navigation/PathologyWorking/" + url));
     }
 
     private static string Rows(JsonElement list) => string.Join(" ", list.EnumerateArray().Select(r =>
@@ -39,7 +35,6 @@ public class ResultEntryTests
         Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = 'AVRM'", ("u", user));
         using var site = await Site.SignedInAsync("res.entry");
         await ShowDetail(site, bill);
-        Assert.Contains("call(\"GetStructure\"", await site.GetTextAsync(Page));
 
         Assert.Equal("res patient", (await site.CallAsync(Page, "GetPatientDetail")).GetProperty("PatientName").GetString());
         Assert.Equal("Haemoglobin= Haematocrit=", Rows(await site.CallAsync(Page, "GetStructure")));

@@ -65,7 +65,7 @@ namespace LabMS.Navigation.PathologyWorking
             HttpContext.Current.Session["BillID"] = null;
 
             HttpContext.Current.Session["BillID"] = BillID;
-            return "PathologyResult.aspx?" + Security.Encryption.Encode("aLEX mORGAN dOE");
+            return "PathologyResulting.aspx?" + Security.Encryption.Encode("aLEX mORGAN dOE");
 
         }
 
@@ -174,7 +174,7 @@ namespace LabMS.Navigation.PathologyWorking
 
                 if (!URFStatus)
                 {
-                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "1")
+                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                     {
 
                         ReportPrintValidate(ID, true);

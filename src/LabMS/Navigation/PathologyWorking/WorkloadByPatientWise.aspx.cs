@@ -133,7 +133,7 @@ namespace LabMS.Navigation.PathologyWorking
                     SReportv = a.Active;
                 if (!SReportv)
                 {
-                    if (HttpContext.Current.Session["WorkloadPrint"] == (object)"true")
+                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                     {
                         if (Status == "V" || Status == "P")
                             ReportPrintValidate(ID, true);
