@@ -2,11 +2,9 @@ using System;
 using System.Data;
 using System.Web.Services;
 using AppCode.BO;
-using AppCode.BLL;
 using Security.BusinessLogic.UserAccess;
 using System.Web;
 using System.Web.UI.HtmlControls;
-using LabMS.AppCode.BO;
 
 namespace LabMS.Navigation.RadiologyWorking
 {

@@ -12,9 +12,7 @@ using AppCode.BO;
 using Database.Common;
 using Security.BusinessLogic.UserAccess;
 using System.Net.Mail;
-using Security.BusinessLogic.TransmittingData;
 using Security;
-using AppCode.StatusClass;
 using Newtonsoft.Json;
 using System.Data;
 
@@ -186,7 +184,7 @@ namespace LabMS.Navigation.RadiologyWorking
                 _parameterList.Add(new SQLParameter("@BillID", 0));
                 _parameterList.Add(new SQLParameter("@Action", Code));
                 _parameterList.Add(new SQLParameter("@LoginID", GlobalProperties.UserLogin.UserID));
-                var ret = ExecuteQuery.ExecuteNonQuery(_query, _parameterList, 0);
+                ExecuteQuery.ExecuteNonQuery(_query, _parameterList, 0);
 
 
                 return Convert.ToInt32(_parameterList[0].ParameterValue);
