@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds the site and starts it on http://127.0.0.1:8080/ : PostgreSQL (a fresh database loaded from db/),
-# the SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:1433, fastcgi-mono-server4 and nginx.
+# the SQL Server stand-in (stubs/SqlServer) on 127.0.0.1:1433, the mail server (aiosmtpd, STARTTLS) on 127.0.0.1:587,
+# the SMS gateway stand-in (stubs/SmsGateway) on 127.0.0.1:8091, fastcgi-mono-server4 and nginx.
 # Everything it starts runs from .run/ and is ended by ./stop.sh.
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
@@ -33,7 +34,24 @@ echo $! >"$RUN/standin.pid"
 wait_port 1433 "the SQL Server stand-in"
 for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$ROOT/db/$f" >/dev/null; done
 
+echo "== mail server and SMS gateway"
+# Debian's aiosmtpd keeps each message in the maildir .run/mail/box; its certificate, made here, is trusted by
+# Mono through cert-sync (the user store of the user the site runs as).
+rm -rf "$RUN/mail"; mkdir -p "$RUN/mail"
+openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 \
+  -keyout "$RUN/mail/key.pem" -out "$RUN/mail/cert.pem" 2>/dev/null
+cert-sync --quiet --user "$RUN/mail/cert.pem" >/dev/null
+nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:587 --tlscert "$RUN/mail/cert.pem" --tlskey "$RUN/mail/key.pem" \
+  -c aiosmtpd.handlers.Mailbox "$RUN/mail/box" >"$RUN/mail.log" 2>&1 &
+echo $! >"$RUN/mail.pid"
+rm -f "$RUN/sms.jsonl"
+nohup /usr/bin/python3 "$ROOT/stubs/SmsGateway/gateway.py" "$RUN/sms.jsonl" 8091 >"$RUN/sms.log" 2>&1 &
+echo $! >"$RUN/sms.pid"
+wait_port 587 "the mail server"
+wait_port 8091 "the SMS gateway stand-in"
+
 echo "== site"
+mkdir -p "$ROOT/site/OutputReport/pdf"
 cd "$ROOT/site"
 MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$ROOT/site" --socket=tcp:127.0.0.1:9000 \
   --printlog --loglevels=Standard >"$RUN/fastcgi.log" 2>&1 &

@@ -3,7 +3,7 @@
 ROOT=$(cd "$(dirname "$0")" && pwd)
 RUN="$ROOT/.run"
 [ -f "$RUN/nginx.pid" ] && nginx -c "$RUN/nginx.conf" -p "$RUN" -s stop 2>/dev/null
-for p in fastcgi standin; do
+for p in fastcgi standin mail sms; do
   [ -f "$RUN/$p.pid" ] && kill "$(cat "$RUN/$p.pid")" 2>/dev/null
   rm -f "$RUN/$p.pid"
 done

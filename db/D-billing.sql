@@ -159,6 +159,8 @@ create table Bill_OrderDetail (
     ItemNetAmount      numeric(18,2) not null default 0,
     Remark             varchar(500) not null default '',
     LISActive          boolean not null default false,
+    LISVerified        boolean not null default false,
+    VerifiedBy         integer not null default 0,
     CentreRate         numeric(18,2) not null default 0,
     DoctorRate         numeric(18,2) not null default 0,
     Active             boolean not null default true,

@@ -226,6 +226,26 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
 insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (800, 'RS', 'Result Status');
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (8000, 800, 'I', 'Incomplete'), (8001, 800, 'C', 'Complete'), (8002, 800, 'V', 'Validated'), (8003, 800, 'P', 'Printed');
+-- Issue 16: radiology working and reporting; radiology report statuses (head list RRS); the mail server and
+-- SMS gateway stand-in started by ./start.sh as the default e-mail and SMS setups
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (1100, 'Radiology Working', '#', 'monitor', 'Radiology Working', 0, 85),
+    (1101, 'Modality Arrive', 'Navigation/RadiologyWorking/RadiologyModilityArrive.aspx', '', 'Modality Arrive', 1100, 1),
+    (1102, 'Radiology Workload', 'Navigation/RadiologyWorking/RadiologyWorkload.aspx', '', 'Radiology Workload', 1100, 2),
+    (1103, 'Radiology Reporting', 'Navigation/RadiologyWorking/RadiologyReporting.aspx', '', 'Radiology Reporting', 1100, 3),
+    (1110, 'Reporting', '#', 'send', 'Reporting', 0, 86),
+    (1111, 'Pathology Reporting', 'Navigation/Reporting/PathologyReporting.aspx', '', 'Pathology Reporting', 1110, 1),
+    (1112, 'Report Dispatch', 'Navigation/Reporting/ReportDispath.aspx', '', 'Report Dispatch', 1110, 2),
+    (1113, 'Email Reporting', 'Navigation/Reporting/EmailReporting.aspx', '', 'Email Reporting', 1110, 3),
+    (1114, 'SMS Reporting', 'Navigation/Reporting/SMSReporting.aspx', '', 'SMS Reporting', 1110, 4);
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (1111, 0, '', 'Pathology Report', 'Pro_Report_PathologyReporting');
+insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (1100, 'RRS', 'Radiology Report Status');
+insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
+    (11000, 1100, 'C', 'Complete'), (11001, 1100, 'D', 'Draft');
+insert into Email_EmailSetting (CentreID, EmailID, Password, SMTP, Port, IsDefault) values (1, 'lab@127.0.0.1', '', '127.0.0.1', 587, true);
+insert into SMS_SMSSetting (CentreID, SenderID, APIUserName, APIPassword, URL, URLParameter, SuccessCode, IsDefault) values
+    (1, 'LAB', 'lab', 'lab', 'http://127.0.0.1:8091/send?', 'user=@USERNAME&pass=@PASSWORD&sender=@SENDERID&to=@TO&text=@MESSAGE', 'ACCEPTED', true);
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 
