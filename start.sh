@@ -35,14 +35,18 @@ wait_port 1433 "the SQL Server stand-in"
 for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$ROOT/db/$f" >/dev/null; done
 
 echo "== mail server and SMS gateway"
-# Debian's aiosmtpd keeps each message in the maildir .run/mail/box; its certificate, made here, is trusted by
-# Mono through cert-sync (the user store of the user the site runs as).
+# Debian's aiosmtpd with the handler stubs/MailServer/labmailbox.py keeps each message in the maildir .run/mail/box.
+# Its certificate, made here, goes into Mono's certificate store with cert-sync (as Debian's ca-certificates-mono
+# does); Mono's TLS client offers only signature algorithms that OpenSSL 3 refuses at its default security level,
+# so the server's OpenSSL runs at level 0.
 rm -rf "$RUN/mail"; mkdir -p "$RUN/mail"
 openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 \
   -keyout "$RUN/mail/key.pem" -out "$RUN/mail/cert.pem" 2>/dev/null
-cert-sync --quiet --user "$RUN/mail/cert.pem" >/dev/null
-nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:587 --tlscert "$RUN/mail/cert.pem" --tlskey "$RUN/mail/key.pem" \
-  -c aiosmtpd.handlers.Mailbox "$RUN/mail/box" >"$RUN/mail.log" 2>&1 &
+cert-sync --quiet "$RUN/mail/cert.pem" >/dev/null
+printf '%s\n' 'openssl_conf = conf' '[conf]' 'ssl_conf = ssl' '[ssl]' 'system_default = tls' '[tls]' 'CipherString = DEFAULT@SECLEVEL=0' \
+  >"$RUN/mail/openssl.cnf"
+OPENSSL_CONF="$RUN/mail/openssl.cnf" PYTHONPATH="$ROOT/stubs/MailServer" nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:587 \
+  --tlscert "$RUN/mail/cert.pem" --tlskey "$RUN/mail/key.pem" -c labmailbox.LabMailbox "$RUN/mail/box" >"$RUN/mail.log" 2>&1 &
 echo $! >"$RUN/mail.pid"
 rm -f "$RUN/sms.jsonl"
 nohup /usr/bin/python3 "$ROOT/stubs/SmsGateway/gateway.py" "$RUN/sms.jsonl" 8091 >"$RUN/sms.log" 2>&1 &
