@@ -131,8 +131,7 @@ public class RadiologyReportingTests
 
         await site.OpenAsync("Email Reporting");
         Assert.Contains(esid, (await site.CallAsync(Email, "GetEmailDetail")).EnumerateArray().Select(e => e.GetProperty("ESID").GetInt32()));
-        for (var i = 0; i < 10 && !(bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)); i++)
-            await site.CallAsync(Email, "SendMaildetail");
+        while (!(bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)) && (await site.CallAsync(Email, "SendMaildetail")).GetString() != "") { }
         Assert.True((bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)));
         var mail = Directory.GetFiles(Path.Combine(RunDir, "mail", "box", "new")).Select(File.ReadAllText).Single(m => m.Contains("report.mail@patients.example"));
         Assert.Contains("Subject: Pathology Report", mail);
@@ -156,8 +155,8 @@ public class RadiologyReportingTests
             var ssid = (int)Db.Scalar("select SSID from SMS_SendMessageDetail where Mobile = @m", ("m", mobile));
             Assert.Equal($"Dear {name} patient, payment received for bill {name}-1.", (string)Db.Scalar("select Message from SMS_SendMessageDetail where SSID = @s", ("s", ssid)));
             await site.OpenAsync("SMS Reporting");
-            for (var i = 0; i < 10 && (int)Db.Scalar("select SuccessCount + FailCount from SMS_SendMessageDetail where SSID = @s", ("s", ssid)) == 0; i++)
-                await site.CallAsync(Sms, "SendSMSdetail");
+            while ((int)Db.Scalar("select SuccessCount + FailCount from SMS_SendMessageDetail where SSID = @s", ("s", ssid)) == 0
+                   && (await site.CallAsync(Sms, "SendSMSdetail")).GetString() != "") { }
             return (site, ssid, mobile);
         }
         using var http = new HttpClient();
