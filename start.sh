@@ -36,13 +36,15 @@ for f in $(cd "$ROOT/db" && LC_ALL=C ls *.sql); do "${PSQL[@]}" -d selrino -f "$
 
 echo "== mail server and SMS gateway"
 # Debian's aiosmtpd with the handler stubs/MailServer/labmailbox.py keeps each message in the maildir .run/mail/box.
-# Its certificate, made here, goes into Mono's certificate store with cert-sync (as Debian's ca-certificates-mono
-# does); Mono's TLS client offers only signature algorithms that OpenSSL 3 refuses at its default security level,
-# so the server's OpenSSL runs at level 0.
+# Its certificate, made here, is trusted by the site's Mono through its user store of trusted roots (the PEM file
+# <subject hash>.0 in ~/.config/.mono/new-certs/Trust, the form cert-sync writes), under a HOME of its own in .run/.
+# Mono's TLS client offers only signature algorithms that OpenSSL 3 refuses at its default security level, so the
+# server's OpenSSL runs at level 0.
 rm -rf "$RUN/mail"; mkdir -p "$RUN/mail"
 openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=127.0.0.1 -addext subjectAltName=IP:127.0.0.1 \
   -keyout "$RUN/mail/key.pem" -out "$RUN/mail/cert.pem" 2>/dev/null
-cert-sync --quiet "$RUN/mail/cert.pem" >/dev/null
+TRUST="$RUN/home/.config/.mono/new-certs/Trust"; rm -rf "$RUN/home"; mkdir -p "$TRUST"
+for h in hash subject_hash_old; do cp "$RUN/mail/cert.pem" "$TRUST/$(openssl x509 -noout -$h -in "$RUN/mail/cert.pem").0"; done
 printf '%s\n' 'openssl_conf = conf' '[conf]' 'ssl_conf = ssl' '[ssl]' 'system_default = tls' '[tls]' 'CipherString = DEFAULT@SECLEVEL=0' \
   >"$RUN/mail/openssl.cnf"
 OPENSSL_CONF="$RUN/mail/openssl.cnf" PYTHONPATH="$ROOT/stubs/MailServer" nohup /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:587 \
@@ -57,7 +59,7 @@ wait_port 8091 "the SMS gateway stand-in"
 echo "== site"
 mkdir -p "$ROOT/site/OutputReport/pdf"
 cd "$ROOT/site"
-MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$ROOT/site" --socket=tcp:127.0.0.1:9000 \
+HOME="$RUN/home" MONO_IOMAP=all nohup fastcgi-mono-server4 --applications=/:"$ROOT/site" --socket=tcp:127.0.0.1:9000 \
   --printlog --loglevels=Standard >"$RUN/fastcgi.log" 2>&1 &
 echo $! >"$RUN/fastcgi.pid"
 wait_port 9000 "fastcgi-mono-server4"
