@@ -120,6 +120,9 @@ public class RadiologyReportingTests
         Db.Scalar("insert into Labourtary_PathologyReporting (BillID, TestResult, ResultStatus) values (@b, '1.0', 'C')", ("b", pending.Bill));
         Assert.Equal(0, (await pending.Site.CallAsync(Pathology, "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "", CentreID = 0 })).GetArrayLength());
 
+        await site.OpenAsync("Report Dispatch");
+        Assert.Equal(bill, (await site.CallAsync("Navigation/Reporting/ReportDispath.aspx", "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "report.mail", CentreID = 0 }))[0].GetProperty("BillID").GetInt32());
+        Assert.Equal(["choose", "report.mail"], (await site.CallAsync("Navigation/Reporting/ReportDispath.aspx", "BindComboBox", new { BindFor = "ddlcentre", Code = "" })).EnumerateArray().Select(c => c.GetProperty("CentreName").GetString()));
         await site.OpenAsync("Pathology Reporting");
         var bills = await site.CallAsync(Pathology, "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "", CentreID = 0 });
         Assert.Equal(bill, bills[0].GetProperty("BillID").GetInt32());
