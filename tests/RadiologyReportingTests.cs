@@ -29,6 +29,15 @@ public class RadiologyReportingTests
         return (await Site.SignedInAsync(name), bill);
     }
 
+    /// <summary>A test line of the bill with its received sample and a result in the given status.</summary>
+    private static void Result(int bill, string value, string status)
+    {
+        var test = (int)Db.Scalar("insert into LabMaster_Test (TestCode, TestName) values (@c, @c) returning TestID", ("c", "RR-" + bill));
+        var order = (int)Db.Scalar("insert into Bill_OrderDetail (BillID, ItemID) values (@b, @t) returning OrderID", ("b", bill), ("t", test));
+        Db.Scalar("insert into Labourtary_SampleCollection (OrderID, BillID, Received) values (@o, @b, true)", ("o", order), ("b", bill));
+        Db.Scalar("insert into Labourtary_PathologyReporting (BillID, OrderID, TestResult, ResultStatus) values (@b, @o, @v, @s)", ("b", bill), ("o", order), ("v", value), ("s", status));
+    }
+
     private static string Mobile(int bill) => (string)Db.Scalar("select p.Mobile from Patient_PatientDetail p join Bill_BillDetail b on b.RefID = p.PatientID where b.BillID = @b", ("b", bill));
 
     private static string RunDir
@@ -115,9 +124,9 @@ public class RadiologyReportingTests
     {
         var (site, bill) = await DeskAsync("report.mail", "EMAIL");
         Db.Scalar("update Email_EmailSetting set SMTP = @h, Port = 587 where IsDefault and Active and not Deleted", ("h", "127.0.0.1"));
-        Db.Scalar("insert into Labourtary_PathologyReporting (BillID, TestResult, ResultStatus) values (@b, '5.4', 'V')", ("b", bill));
+        Result(bill, "5.4", "V");
         var pending = await DeskAsync("report.pending");
-        Db.Scalar("insert into Labourtary_PathologyReporting (BillID, TestResult, ResultStatus) values (@b, '1.0', 'C')", ("b", pending.Bill));
+        Result(pending.Bill, "1.0", "C");
         Assert.Equal(0, (await pending.Site.CallAsync(Pathology, "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "", CentreID = 0 })).GetArrayLength());
 
         await site.OpenAsync("Report Dispatch");
