@@ -37,6 +37,8 @@ create table Patient_PatientDetail (
     PatientPhoto       varchar(200) not null default '',
     Active             boolean not null default true,
     Deleted            boolean not null default false,
+    Username           varchar(100) not null default '',
+    Password           varchar(100) not null default '',
     CBY integer not null default 0, CAT timestamp not null default now(), MBY integer, MAT timestamp
 );
 

@@ -85,7 +85,7 @@ create view View_PathologyWorkloadBill as
 select v.BillID, v.UHID, v.PatientName, v.Mobile, v.EmailID,
        (coalesce(rec.AgeYear, 0) || ' Y')::varchar(50) as Age, coalesce(bg.HeadDetailName, '')::varchar(100) as BloodGroup,
        v.TestList, v.BillType, v.BillNo, b.BillOpenDate, v.CentreName, coalesce(d.DoctorName, '')::varchar(200) as DoctorName,
-       v.ReceiptBalance > 0 as Balance, b.Remark, v.CentreID, v.BookingDate, v.patientbookingfilter
+       v.ReceiptBalance > 0 as Balance, b.Remark, v.CentreID, v.BookingDate, v.patientbookingfilter, b.RefID as PatientID
 from View_BillBalanceDetail v
 join Bill_BillDetail b on b.BillID = v.BillID and not b.Deleted
 left join Patient_PatientDetail p on p.PatientID = b.RefID
@@ -105,13 +105,13 @@ select w.BillID, w.GroupID, false as isProfile, h.UHID, h.PatientName, h.Mobile,
        min(w.CollectionDate) as CollectDate, min(w.CollectionTime) as CollectTime,
        min(w.ResultDate) as ResultDate, max(w.ResultCompleteDate) as ResultCompleteDate,
        max(w.ResultValidateDate) as ResultValidateDate, max(w.ResultPrintDate) as ResultPrintDate,
-       max(w.TATTime)::varchar(50) as TATTime, h.CentreID, h.BookingDate, h.patientbookingfilter
+       max(w.TATTime)::varchar(50) as TATTime, h.CentreID, h.BookingDate, h.patientbookingfilter, h.PatientID
 from View_PathologyWorkloadOrder w
 join View_PathologyWorkloadBill h on h.BillID = w.BillID
 left join Master_GroupDetail g on g.GroupID = w.GroupID
 group by w.BillID, w.GroupID, g.GroupName, h.UHID, h.PatientName, h.Mobile, h.EmailID, h.Age, h.BloodGroup, h.BillType,
          h.BillNo, h.BillOpenDate, h.CentreName, h.DoctorName, h.Balance, h.Remark, h.CentreID, h.BookingDate,
-         h.patientbookingfilter;
+         h.patientbookingfilter, h.PatientID;
 
 -- Workload by bill (WorkloadByPatientWise, PatientWiseWorksheet).
 create view View_LabourtaryWorkloadDetailByBill as
@@ -120,11 +120,11 @@ select w.BillID, h.UHID, h.PatientName, h.Mobile, h.EmailID, h.Age, h.BloodGroup
        coalesce(min(w.Lowest), 0) >= 3 as VerifiedStatus,
        udf_ResultStatusCode(min(w.Lowest), min(w.Results)) as ReportValidation,
        min(w.ReceivedDate) as ReceiveDate, min(w.ReceivedTime) as ReceiveTime, max(w.TATTime)::varchar(50) as TATTime,
-       h.CentreID, h.BookingDate, h.patientbookingfilter
+       h.CentreID, h.BookingDate, h.patientbookingfilter, h.PatientID
 from View_PathologyWorkloadOrder w
 join View_PathologyWorkloadBill h on h.BillID = w.BillID
 group by w.BillID, h.UHID, h.PatientName, h.Mobile, h.EmailID, h.Age, h.BloodGroup, h.TestList, h.BillType, h.BillNo,
-         h.BillOpenDate, h.CentreName, h.DoctorName, h.CentreID, h.BookingDate, h.patientbookingfilter;
+         h.BillOpenDate, h.CentreName, h.DoctorName, h.CentreID, h.BookingDate, h.patientbookingfilter, h.PatientID;
 
 -- Bills with outsourced tests and their attached report (WorkloadByOutsource).
 create view View_LabourtaryWorkloadOutsource as

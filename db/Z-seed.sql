@@ -260,6 +260,9 @@ insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDet
 insert into Email_EmailSetting (CentreID, EmailID, Password, SMTP, Port, IsDefault) values (1, 'lab@127.0.0.1', '', '127.0.0.1', 587, true);
 insert into SMS_SMSSetting (CentreID, SenderID, APIUserName, APIPassword, URL, URLParameter, SuccessCode, IsDefault) values
     (1, 'LAB', 'lab', 'lab', 'http://127.0.0.1:8091/send?', 'user=@USERNAME&pass=@PASSWORD&sender=@SENDERID&to=@TO&text=@MESSAGE', 'ACCEPTED', true);
+-- Issue 18: app endpoints and patient portal; the app's lab report (ApiFiles/PatientResultReport reads NavigationID 59)
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (59, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 

@@ -75,7 +75,7 @@ namespace SelriNo
                 {
                     for(int k=0;k<dt.Rows.Count;k++)
                     {
-                        SelriNo.AppCode.BO.PatientDetail obj = new SelriNo.AppCode.BO.PatientDetail();
+                        AppCode.BO.PatientDetail obj = new AppCode.BO.PatientDetail();
                          HttpContext.Current.Session["patienthome"] = null;
                         obj.PatientID = Convert.ToInt32(dt.Rows[k]["PatientID"]);
                         obj.UHID = dt.Rows[k]["UHID"].ToString();

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Data;
 using AppCode.BO;
-using AppCode.BAL;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using System.Security.Cryptography;

@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Web;
-using System.Web.Helpers;
 using System.Web.Security;
 using System.Web.SessionState;
 using System.Web.UI;

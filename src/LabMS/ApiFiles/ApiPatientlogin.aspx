@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ApiPatientlogin.aspx.cs" Inherits="LabMS.ApiFiles.ApiPatientlogin" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="ReceiveSampleDetail.aspx.cs" Inherits="LabMS.ApiFiles.ReceiveSampleDetail" %>
