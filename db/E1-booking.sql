@@ -278,7 +278,8 @@ create type Labourtary_ResultRow as (
     TestID integer, ItemID integer, ProfileName varchar, TestName varchar, ItemName varchar, ISN varchar,
     Result varchar, ResultHtml text, Formula varchar, Unit varchar, NormalRange varchar, FormatResult varchar,
     AlarmRange varchar, Flag varchar, INTCode varchar, IsHelp boolean, IsDescriptive boolean, IsFullLength boolean,
-    ResultStatus varchar, Recheck varchar, Remark varchar);
+    ResultStatus varchar, Recheck varchar, Remark varchar, OrderID integer, ItemOrder integer, DefaultResult varchar,
+    DefaultResultRtf text, IsOk boolean, IsFill boolean, IsPrint boolean, ValidateDocID integer);
 
 create function udf_TestResultRows(p_billid integer, p_orderid integer, p_testid integer, p_sampleid integer,
     p_groupid integer)
@@ -291,7 +292,9 @@ returns setof Labourtary_ResultRow language sql as $$
            coalesce(r.NormalRange, udf_ItemNormalRange(i.ItemID, b.RefID))::varchar, i.FormatResult::varchar,
            i.AlarmRange::varchar, coalesce(r.Flag, '')::varchar, i.INTCode::varchar, i.IsHelp,
            coalesce(r.IsDescriptive, i.IsDescriptive), coalesce(r.IsFullLength, i.IsFullLength),
-           coalesce(r.ResultStatus, 'B')::varchar, coalesce(r.Recheck, '')::varchar, coalesce(r.Remark, '')::varchar
+           coalesce(r.ResultStatus, 'B')::varchar, coalesce(r.Recheck, '')::varchar, coalesce(r.Remark, '')::varchar,
+           o.OrderID, i.OrderNo, coalesce(r.TestResult, i.Result)::varchar, coalesce(nullif(r.TestResulthtml, ''), i.Resulthtml),
+           coalesce(r.IsOk, false), coalesce(r.IsFill, false), true, coalesce(r.ValidateBy, 0)
     from Bill_OrderDetail o
     join Bill_BillDetail b on b.BillID = o.BillID
     join LabMaster_Test t on t.TestID = o.ItemID
@@ -357,7 +360,7 @@ begin
     end if;
 end $$;
 
--- Pro_Labourtary_ResultDetail: one result item.
+-- Pro_Labourtary_ResultDetail: one result item; a caller that gives no status (the app's result entry) saves it complete.
 create function pro_labourtary_resultdetail(
     p_testresultid integer DEFAULT NULL, p_remark varchar DEFAULT NULL, p_billid integer DEFAULT NULL,
     p_orderid integer DEFAULT NULL, p_resultdate timestamp DEFAULT NULL, p_resulttime timestamp DEFAULT NULL,
@@ -377,6 +380,6 @@ begin
         coalesce(p_testresult, ''), coalesce(p_testresulthtml, ''), coalesce(p_flag, ''),
         coalesce(p_isdescriptive, false), coalesce(p_isfulllength, false), coalesce(p_normalrange, ''),
         coalesce(p_machinedata, ''), coalesce(p_isok, false), coalesce(p_isfill, false),
-        coalesce(nullif(p_rstatus, ''), 'B'), coalesce(p_rdoctorid, 0), coalesce(p_recheck, ''),
+        case when p_rstatus is null then 'C' else coalesce(nullif(p_rstatus, ''), 'B') end, coalesce(p_rdoctorid, 0), coalesce(p_recheck, ''),
         coalesce(p_remark, ''), coalesce(p_loginid, 0));
 end $$;
