@@ -7,3 +7,10 @@ namespace Common
         public const int WithRole = 0;
     }
 }
+namespace Common
+{
+    public static class UserTypeInfo
+    {
+        public const int Admin = 0;
+    }
+}

@@ -334,7 +334,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                             objPL.Add(new Database.Common.SQLParameter("@Action", "U"));
                     else objPL.Add(new Database.Common.SQLParameter("@Action", "I"));
                     objPL.Add(new Database.Common.SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
-                    Database.DatabaseHelper.ExecuteQuery.ExecuteNonQuery(SPName, objPL, CommandType.StoredProcedure);
+                    Database.DatabaseHelper.ExecuteQuery.ExecuteNonQuery(SPName, objPL, 0);
                     VeltaVex.AlertMessage.Insert("update Bill_OrderDetail set CondDoctorID='" + SafeSql(Convert.ToString(obObj.DID1)) + "',  Cond1DoctorID='" + SafeSql(Convert.ToString(obObj.DID2)) + "',  Cond2DoctorID='" + SafeSql(Convert.ToString(obObj.DID3)) + "',  Cond3DoctorID='" + SafeSql(Convert.ToString(obObj.DID4)) + "' where OrderID='" + OALL[i].OrderID + "'", out MsgOut);
                 }
                 return 1;

@@ -62,7 +62,7 @@ namespace LabMS.Navigation.LabourtaryWorking
 
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["BillID"] = BillID;
-            return "PathologyResult.aspx?" + Encryption.Encode("aLEX jOHN sMITH");
+            return "../PathologyWorking/PathologyResulting.aspx?" + Encryption.Encode("aLEX jOHN sMITH");
         }
         [WebMethod]
         public static PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, string PatientFilter, string groupid)

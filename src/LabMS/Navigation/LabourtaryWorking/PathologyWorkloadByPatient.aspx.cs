@@ -1,4 +1,3 @@
-using LabMS.Common;
 using Newtonsoft.Json;
 using System;
 using System.Data;
@@ -75,7 +74,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["BillID"] = BillID;
 
-            return "PathologyResult.aspx?" + Security.Encryption.Encode("aLEX jOHN sMITH");
+            return "../PathologyWorking/PathologyResulting.aspx?" + Security.Encryption.Encode("aLEX jOHN sMITH");
         }
         [WebMethod]
         public static AppCode.BO.PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, string PatientFilter)

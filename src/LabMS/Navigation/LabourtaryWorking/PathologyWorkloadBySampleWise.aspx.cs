@@ -64,7 +64,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["SampleID"] = SampleID;
             HttpContext.Current.Session["BillID"] = BillID;
-            return "PathologyResult.aspx?" + Security.Encryption.Encode("5550000000 labuser@mail.example");
+            return "../PathologyWorking/PathologyResulting.aspx?" + Security.Encryption.Encode("5550000000 labuser@mail.example");
         }
         [System.Web.Services.WebMethod]
         public static AppCode.BO.PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, string PatientFilter)

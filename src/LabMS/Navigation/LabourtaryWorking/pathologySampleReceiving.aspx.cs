@@ -1,4 +1,4 @@
-using LabMS.AppCode.BO;
+using AppCode.BO;
 using System;
 using System.Data;
 using System.Linq;

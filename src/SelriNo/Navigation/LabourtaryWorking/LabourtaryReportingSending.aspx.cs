@@ -21,7 +21,6 @@ using AppCode.BO;
 using Security;
 using VeltaVex;
 using CrystalDecisions.Shared;
-using Security.BusinessLogic.Common;
 using Security.BusinessLogic.Reports;
 using CommReporting = Security.BusinessLogic.Reports.Reports;
 using CrystalDecisions.Web;

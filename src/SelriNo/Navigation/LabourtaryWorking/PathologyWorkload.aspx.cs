@@ -68,7 +68,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["OrderID"] = OrderID;
             HttpContext.Current.Session["ItemID"] = ItemID;
-            return "PathologyResult.aspx?" + Security.Encryption.Encode("aLEX jORDAN pRICE");
+            return "../PathologyWorking/PathologyResulting.aspx?" + Security.Encryption.Encode("aLEX jORDAN pRICE");
         }
         [WebMethod]
         public static PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, string PatientFilter)
@@ -153,14 +153,14 @@ namespace SelriNo.Navigation.LabourtaryWorking
                         HttpContext.Current.Session["DataInformation"] = null;
                         HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
                         HttpContext.Current.Session["ID"] = ID;
-                        return System.Web.HttpContext.Current.Handler.ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
+                        return ((Control)System.Web.HttpContext.Current.Handler).ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
                      Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" +
                      Security.Encryption.Encode(ID.ToString()) + "&@H=" +
                      Security.Encryption.Encode("1") + "&@F=" +
                       Security.Encryption.Encode("1") + "&ProcedureName=" +
                     Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                     }
-                    return System.Web.HttpContext.Current.Handler.ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
+                    return ((Control)System.Web.HttpContext.Current.Handler).ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
                     Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" +
                     Security.Encryption.Encode(ID.ToString()) + "&@H=" +
                     Security.Encryption.Encode("0") + "&@F=" +
@@ -175,7 +175,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                     HttpContext.Current.Session["DataInformation"] = null;
                     HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure  with (nolock) where NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
                     HttpContext.Current.Session["ID"] = ID;
-                    return System.Web.HttpContext.Current.Handler.ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
+                    return ((Control)System.Web.HttpContext.Current.Handler).ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
                      Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" +
                      Security.Encryption.Encode(ID.ToString()) + "&@H=" +
                      Security.Encryption.Encode("1") + "&@F=" +

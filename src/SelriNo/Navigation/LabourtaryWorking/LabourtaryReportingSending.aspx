@@ -1,0 +1,11 @@
+<%@ Page Language="C#" MasterPageFile="~/Masterpage/MainMaster.master" AutoEventWireup="true" CodeBehind="LabourtaryReportingSending.aspx.cs" Inherits="SelriNo.Navigation.LabourtaryWorking.ReportingSending" %>
+<asp:Content ID="Content1" ContentPlaceHolderID="head" runat="server" />
+<asp:Content ID="Content2" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
+    <h4 id="EditHeadTitle" runat="server">Report Sending</h4>
+    <asp:HiddenField ID="hdfadd" runat="server" />
+    <asp:HiddenField ID="hdfbillid" runat="server" />
+    <asp:HiddenField ID="hdfid" runat="server" />
+    <asp:HiddenField ID="hdfupdate" runat="server" />
+    <asp:HiddenField ID="hdfprint" runat="server" />
+    <asp:HiddenField ID="hdfdelete" runat="server" />
+</asp:Content>
