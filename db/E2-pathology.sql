@@ -191,14 +191,15 @@ begin
     end if;
 end $$;
 
--- Results of a bill ('B', of one test group when @Typeid is given), an order ('O') or a sample ('S').
+-- Results of a bill ('B', of one test group when @Typeid is given), an order ('O') or a sample ('S': of bill @ID,
+-- sample type @Typeid).
 create function udf_ResultScope(p_id integer, p_typeid integer, p_type varchar)
 returns setof integer language sql stable as $$
     select r.TestResultID from Labourtary_PathologyReporting r
     join Bill_OrderDetail o on o.OrderID = r.OrderID
     where (p_type = 'B' and r.BillID = p_id and (coalesce(p_typeid, 0) = 0 or o.GroupID = p_typeid))
        or (p_type = 'O' and r.OrderID = p_id)
-       or (p_type = 'S' and r.OrderID in (select s.OrderID from Labourtary_SampleCollection s where s.SCID = p_id))
+       or (p_type = 'S' and r.OrderID in (select s.OrderID from Labourtary_SampleCollection s where s.BillID = p_id and s.SampleID = p_typeid))
 $$;
 
 -- Pro_Labourtary_ResultValidateDetail: @Status 1 validates the complete results, 0 takes the validation off.
@@ -214,7 +215,8 @@ begin
       and ResultStatus = case when p_status then 'C' else 'V' end;
 end $$;
 
--- Pro_Labourtary_ResultPrintDetail: @Status 1 marks the validated results printed, 0 takes the mark off.
+-- Pro_Labourtary_ResultPrintDetail: @Status 1 marks the validated results printed, 0 takes the mark off
+-- (@Type 'S': @Action is the sample type).
 create function pro_labourtary_resultprintdetail(p_id integer DEFAULT NULL, p_status boolean DEFAULT NULL,
     p_type varchar DEFAULT NULL, p_loginid integer DEFAULT NULL, p_action varchar DEFAULT NULL)
 returns void language plpgsql as $$
@@ -223,7 +225,7 @@ begin
         ResultStatus = case when p_status then 'P' else 'V' end,
         PrintBy = case when p_status then coalesce(p_loginid, 0) else 0 end,
         PrintAt = case when p_status then now() end, MBY = p_loginid, MAT = now()
-    where TestResultID in (select udf_ResultScope(p_id, null, p_type))
+    where TestResultID in (select udf_ResultScope(p_id, case when p_type = 'S' then p_action::integer end, p_type))
       and ResultStatus = case when p_status then 'V' else 'P' end;
 end $$;
 

@@ -240,6 +240,26 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
     (905, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
     (906, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
     (907, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
+-- Issue 15: lab working (sample receiving copies, workloads, report sending, label print)
+insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
+    (1000, 'Lab Working',                  '#',                                                           'flask', 'Lab Working',                  0, 85),
+    (1001, 'Pathology Sample Collection',  'Navigation/LabourtaryWorking/PathologySampleCollection.aspx',     '', 'Pathology Sample Collection',  1000, 1),
+    (1002, 'Receive Sample',               'Navigation/LabourtaryWorking/ReceiveSample.aspx',                 '', 'Receive Sample',               1000, 2),
+    (1003, 'Pathology Sample Receiving',   'Navigation/LabourtaryWorking/pathologySampleReceiving.aspx',      '', 'Pathology Sample Receiving',   1000, 3),
+    (1004, 'Sample Receiving',             'Navigation/LabourtaryWorking/SampleReceiving.aspx',               '', 'Sample Receiving',             1000, 4),
+    (1005, 'Pathology Workload By Group',  'Navigation/LabourtaryWorking/PathologyWorkloadByGroup.aspx',      '', 'Pathology Workload By Group',  1000, 5),
+    (1006, 'Pathology Workload By Patient','Navigation/LabourtaryWorking/PathologyWorkloadByPatient.aspx',    '', 'Pathology Workload By Patient',1000, 6),
+    (1007, 'Pathology Workload By Sample', 'Navigation/LabourtaryWorking/PathologyWorkloadBySampleWise.aspx', '', 'Pathology Workload By Sample', 1000, 7),
+    (1008, 'Pathology Workload',           'Navigation/LabourtaryWorking/PathologyWorkload.aspx',             '', 'Pathology Workload',           1000, 8),
+    (1009, 'Pathology Worksheet',          'Navigation/LabourtaryWorking/PathologyWorksheet.aspx',            '', 'Pathology Worksheet',          1000, 9),
+    (1010, 'Report Sending',               'Navigation/LabourtaryWorking/LabourtaryReportingSending.aspx',    '', 'Report Sending',               1000, 10),
+    (1011, 'Barcode Print',                'Navigation/BarcodePrint/BarcodePrint.aspx',                       '', 'Barcode Print',                1000, 11);
+insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
+    (1005, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
+    (1006, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
+    (1007, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
+    (1008, 0, '', 'Pathology Report', 'Pro_Report_PathologyOrderReport'),
+    (1010, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
 insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print)
 select n.NavigationID, 1, 0, true, true, true, true, true from Menu_Navigation n order by n.NavigationID;
 
