@@ -13,7 +13,7 @@ public class PathologyTests
     /// <summary>A centre, a reporting doctor, a patient, a test group and sample type, one test with one result
     /// item, a bill holding it, and a user of the centre (rights by user: menu 901-907, settings AVRM and ADV) who
     /// is the doctor.</summary>
-    private sealed class Lab
+    internal sealed class Lab
     {
         public int Centre, Doctor, Patient, Group, Sample, Test, Bill, User;
         public string Name;

@@ -20,6 +20,7 @@ CREATE OR REPLACE FUNCTION tsql.ci_ne(bpchar, bpchar) RETURNS boolean LANGUAGE s
 CREATE OR REPLACE FUNCTION tsql.concat2(text, text) RETURNS text LANGUAGE sql IMMUTABLE AS $$ SELECT $1 OPERATOR(pg_catalog.||) $2 $$;
 CREATE OR REPLACE FUNCTION tsql.bi_eq(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1 OPERATOR(pg_catalog.=) ($2 OPERATOR(pg_catalog.<>) 0) $$;
 CREATE OR REPLACE FUNCTION tsql.bi_ne(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1 OPERATOR(pg_catalog.<>) ($2 OPERATOR(pg_catalog.<>) 0) $$;
+CREATE OR REPLACE FUNCTION tsql.bi_gt(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1::integer OPERATOR(pg_catalog.>) $2 $$;
 CREATE OR REPLACE FUNCTION tsql.ib_eq(integer, boolean) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $2 OPERATOR(pg_catalog.=) ($1 OPERATOR(pg_catalog.<>) 0) $$;
 CREATE OR REPLACE FUNCTION tsql.ib_ne(integer, boolean) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $2 OPERATOR(pg_catalog.<>) ($1 OPERATOR(pg_catalog.<>) 0) $$;
 CREATE OR REPLACE FUNCTION tsql.ti_eq(text, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS $$ SELECT $1::numeric OPERATOR(pg_catalog.=) $2::numeric $$;
@@ -41,6 +42,7 @@ SELECT tsql.mkop('=', 'text', 'text', 'tsql.ci_eq'), tsql.mkop('<>', 'text', 'te
        tsql.mkop('=', 'bpchar', 'bpchar', 'tsql.ci_eq'), tsql.mkop('<>', 'bpchar', 'bpchar', 'tsql.ci_ne'),
        tsql.mkop('+', 'text', 'text', 'tsql.concat2'),
        tsql.mkop('=', 'boolean', 'integer', 'tsql.bi_eq'), tsql.mkop('<>', 'boolean', 'integer', 'tsql.bi_ne'),
+       tsql.mkop('>', 'boolean', 'integer', 'tsql.bi_gt'),
        tsql.mkop('=', 'integer', 'boolean', 'tsql.ib_eq'), tsql.mkop('<>', 'integer', 'boolean', 'tsql.ib_ne'),
        tsql.mkop('=', 'text', 'integer', 'tsql.ti_eq'), tsql.mkop('<>', 'text', 'integer', 'tsql.ti_ne'),
        tsql.mkop('=', 'integer', 'text', 'tsql.it_eq'), tsql.mkop('<>', 'integer', 'text', 'tsql.it_ne'),

@@ -165,7 +165,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 }
                 if (!UrineReportFormat)
                 {
-                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "1")
+                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                     {
                         PathologyWorkloadByPatient.ReportPrintValidate(ID, true);
                         if (ID <= 0)

@@ -149,7 +149,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         HtmlReport = oSetting.Active;
                     if (!HtmlReport)
                     {
-                        if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "1")
+                        if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                         {
                             ReportPrintValidate(ID, true, SampleID);
                             if (ID <= 0)

@@ -145,7 +145,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                     ESign = _SettingInfo.Active;
                 if (ESign == false)
                 {
-                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "1")
+                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                     {
                         ReportPrintValidate(ID,true);
                         if (ID <= 0)
