@@ -46,7 +46,7 @@ begin
         select v.BillNo, v.UHID, v.PatientName, v.Age, v.DoctorName, r.TestName, r.ItemName, r.Result, r.Unit,
                r.NormalRange, r.Flag, r.ResultStatus
         from udf_TestResultRows(null, p_id, null, null, null) r
-        join Bill_OrderDetail o on o.OrderID = r.OrderID
+        join Bill_OrderDetail o on o.OrderID = r.BillOrderID
         join View_PathologyWorkloadBill v on v.BillID = o.BillID
         where r.ResultStatus <> 'B'
         order by r.RowNumber;
