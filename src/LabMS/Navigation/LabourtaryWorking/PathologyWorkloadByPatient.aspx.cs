@@ -1,4 +1,3 @@
-using LabMS.Common;
 using Newtonsoft.Json;
 using System;
 using System.Data;
@@ -75,7 +74,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["BillID"] = BillID;
 
-            return "PathologyResult.aspx?" + Security.Encryption.Encode("aLEX jOHN sMITH");
+            return "../PathologyWorking/PathologyResulting.aspx?" + Security.Encryption.Encode("aLEX jOHN sMITH");
         }
         [WebMethod]
         public static AppCode.BO.PathologyDetailList GetWorkloadDetail(string FromDate, string ToDate, string PatientFilter)
@@ -166,7 +165,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 }
                 if (!UrineReportFormat)
                 {
-                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "1")
+                    if (Convert.ToString(HttpContext.Current.Session["WorkloadPrint"]) == "True")
                     {
                         PathologyWorkloadByPatient.ReportPrintValidate(ID, true);
                         if (ID <= 0)
