@@ -162,6 +162,9 @@ public class LabWorkingTests
         var pdf = Encoding.Latin1.GetString(await (await l.Site.GetAsync("Report/temp/PurchaseOrder.pdf")).Content.ReadAsByteArrayAsync());
         Assert.StartsWith("%PDF", pdf);
         Assert.Contains("101", pdf);
+        var mail = Directory.GetFiles(Path.Combine(RadiologyReportingTests.RunDir, "mail", "box", "new")).Select(File.ReadAllText).First(m => m.Contains("Subject: Reporting Sending"));
+        Assert.Contains("To: reports@lab.example", mail);
+        Assert.Matches("(?i)content-type: application/pdf; name=PurchaseOrder\\.pdf", mail);
     }
 
     [Fact]

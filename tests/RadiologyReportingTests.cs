@@ -40,7 +40,7 @@ public class RadiologyReportingTests
 
     private static string Mobile(int bill) => (string)Db.Scalar("select p.Mobile from Patient_PatientDetail p join Bill_BillDetail b on b.RefID = p.PatientID where b.BillID = @b", ("b", bill));
 
-    private static string RunDir
+    internal static string RunDir
     {
         get
         {
