@@ -330,7 +330,7 @@ select coalesce(r.RecordID, 0) as RecordID, p.PatientID, coalesce(r.CentreID, 0)
        coalesce(r.PatientCategoryID, 0) as PatientCategoryID, p.Remark,
        coalesce(r.EPersonName, '')::varchar(200) as CareName, coalesce(r.EMobileNo, '')::varchar(50) as CareMobile,
        coalesce(r.DoctorID, 0) as DoctorID, coalesce(r.DoctorName, '')::varchar(200) as DoctorName,
-       p.RegistrationDate, p.RegistrationTime, p.PatientPhoto, p.Active
+       coalesce(r.TPASponsorID, 0) as TPASponsorID, p.RegistrationDate, p.RegistrationTime, p.PatientPhoto, p.Active
 from Patient_PatientDetail p
 left join lateral (
     select pr.* from Patient_PatientRecord pr
@@ -384,7 +384,19 @@ begin
     if coalesce(p_action, 'I') = 'U' and coalesce(p_receiptid, 0) > 0 then
         update Bill_ReceiptDetail set
             PayableAmount = coalesce(p_payableamount, 0), PaidAmount = coalesce(p_paidamount, 0),
-            Paymode = coalesce(p_paymode, 0), ReceiptNo = coalesce(p_receiptno, ''), Remark = coalesce(p_remark, ''),
+            Paymode = coalesce(p_paymode, 0), ReceiptType = coalesce(p_receipttype, ReceiptType),
+            ReceiptNo = coalesce(p_receiptno, ''), ReceiptDate = coalesce(p_receiptdate, ReceiptDate),
+            SlipNo = coalesce(p_slipno, SlipNo), IsCash = coalesce(p_iscash, false), IsCard = coalesce(p_iscard, false),
+            IsCheque = coalesce(p_ischeque, false), IsEwallet = coalesce(p_isewallet, false),
+            CashAmount = coalesce(p_cashamount, 0), CardAmount = coalesce(p_cardamount, 0),
+            CardNumber = coalesce(p_cardnumber, ''), CardHolderName = coalesce(p_cardholdername, ''),
+            CardTransactionNo = coalesce(p_cardtransactionno, ''), CardDate = p_carddate,
+            CardBankID = coalesce(p_cardbankid, 0), MachineID = coalesce(p_machineid, 0),
+            ChequeAmount = coalesce(p_chequeamount, 0), ChequeNumber = coalesce(p_chequenumber, ''),
+            ChequeHolderName = coalesce(p_chequeholdername, ''), ChequeBankID = coalesce(p_chequebankid, 0),
+            ChequeDate = p_chequedate, EwalletAmount = coalesce(p_ewalletamount, 0),
+            EwalletTypeID = coalesce(p_ewallettypeid, 0), EwalletTransactionNo = coalesce(p_ewallettransactionno, ''),
+            EwalletDate = p_ewalletdate, Remark = coalesce(p_remark, ''), AuthID = coalesce(p_authid, AuthID),
             MBY = p_loginid, MAT = now()
         where ReceiptID = p_receiptid;
     else

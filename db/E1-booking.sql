@@ -236,8 +236,7 @@ begin
         EwalletTypeID, EwalletTransactionNo, coalesce(EwalletDate, ReceiptDate) as EwalletDate, Remark, AuthID
         from Bill_ReceiptDetail where BillID = p_billid and not Deleted and ReceiptType = 'Receipt' order by ReceiptID limit 1;
     return next c_receipt;
-    open c_patient for select v.*, coalesce((select r.TPASponsorID from Patient_PatientRecord r where r.RecordID = v.RecordID), 0) as TPASponsorID
-        from View_AllPatientDetail v
+    open c_patient for select v.* from View_AllPatientDetail v
         where v.PatientID = (select RefID from Bill_BillDetail where BillID = p_billid);
     return next c_patient;
 end $$;

@@ -45,7 +45,7 @@ public class BookingTests
             Assert.Equal(3, cart.GetArrayLength());
             cart = await site.CallAsync(Page, "DeleteRow", new { RowIndex = cart.EnumerateArray().ToList().FindIndex(l => l.GetProperty("ItemID").GetInt32() == Tests[1]) });
             var bill = Edit(open.GetProperty("objbooking"), ("BillAmount", "400"), ("NetAmount", "400"));
-            var receipt = Edit(open.GetProperty("objReceipt"), ("PayableAmount", 400), ("PaidAmount", 400));
+            var receipt = Edit(open.GetProperty("objReceipt"), ("PayableAmount", 400), ("PaidAmount", 400), ("IsCash", true), ("CashAmount", 400));
             return await site.CallAsync(Page, "SaveBooking", new { pobj = new { DoctorID = Doctor, CentreID = Centre }, objr = (object)null, bobj = bill, robj = receipt, CouponCode = coupon });
         }
 
@@ -71,6 +71,8 @@ public class BookingTests
         Assert.Equal("400.00 book.save-T0,book.save-T2 400.00 0.00", Db.Scalar(
             "select v.NetAmount || ' ' || b.TestList || ' ' || (select sum(ItemNetAmount) from Bill_OrderDetail where BillID = b.BillID and not Deleted) || ' ' || v.ReceiptBalance " +
             "from Bill_BillDetail b join View_BillBalanceDetail v on v.BillID = b.BillID where b.BillID = @b", ("b", b.Bill)));
+        Assert.Equal("1 book.save-T0", Db.Scalar("select o.OrderNo || ' ' || t.TestCode from Bill_OrderDetail o join LabMaster_Test t on t.TestID = o.ItemID where o.BillID = @b and not o.Deleted order by o.OrderID limit 1", ("b", b.Bill)));
+        Assert.Equal("true 400.00", Db.Scalar("select IsCash || ' ' || CashAmount from Bill_ReceiptDetail where BillID = @b", ("b", b.Bill)));
         var url = (await site.CallAsync(Page, "PrintPathologyBill", new { ID = b.Bill })).GetString();
         var pdf = await site.GetAsync(url.TrimStart('/'));
         Assert.Equal("application/pdf", pdf.Content.Headers.ContentType?.MediaType);
@@ -107,6 +109,9 @@ public class BookingTests
         Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", b.Centre));
         using var site = await Site.SignedInAsync("book.list");
         await site.OpenAsync("Booking Modify");
+        Db.Scalar("update Patient_PatientRecord set TPASponsorID = 5 where PID = @p", ("p", b.Patient));
+        var patient = await site.CallAsync(Page, "GetPatientByID", new { ID = b.Patient });
+        Assert.Equal("book.list book.list Male 5", string.Join(" ", new[] { "UHID", "PatientName", "GenderID", "TPASponserID" }.Select(k => patient.GetProperty(k).ToString())));
         var day = DateTime.Today.ToString("dd/MM/yyyy");
         var list = await site.CallAsync(Page, "GetBookingPatientDetail", new { FromDate = day, ToDate = DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), PatientFilter = "book.list" });
         Assert.Equal(b.Bill, list.EnumerateArray().Single().GetProperty("BillID").GetInt32());

@@ -2099,6 +2099,7 @@ namespace LabMS.Navigation.PathologyWorking
                     objorder.OrderID = Convert.ToInt32(ds.Tables[1].Rows[i]["OrderID"]);
                     objorder.BillID = Convert.ToInt32(ds.Tables[1].Rows[i]["BillID"]);
                     objorder.ONo = ds.Tables[1].Rows[i]["OrderNo"].ToString();
+                    objorder.OrderNo = Convert.ToInt32(ds.Tables[1].Rows[i]["OrderNo"]);
                     objorder.IsUrgent = Convert.ToBoolean(ds.Tables[1].Rows[i]["IsUrgent"]);
                     objorder.ItemID = Convert.ToInt32(ds.Tables[1].Rows[i]["ItemID"]);
                     DataTable dtInvest = AlertMessage.FillDataTable("select * from LabMaster_Test with (nolock) where TestID=" + objorder.ItemID.ToString() + "");
