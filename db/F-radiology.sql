@@ -114,14 +114,16 @@ end $$;
 
 -- Pro_SMS_GetSMS @BillID, @FromNavigation, @MessageType, @ToMessage: the text of the template of the job
 -- (TemplateHead = @FromNavigation: 'Receipt', 'Refund', 'Result', ...) for the receiver, with @PatientName,
--- @UHID, @BillNo and @NetAmount of the bill filled in; no row when there is no such template.
+-- @UHID, @BillNo and @NetAmount of the bill filled in; no row when there is no such template. The wallet's
+-- headings (DigitalCard, DigitalCardReturn) are given the patient's id and fill @PatientName and @UHID from it.
 create function pro_sms_getsms(p_billid integer DEFAULT NULL, p_fromnavigation varchar DEFAULT NULL,
     p_messagetype varchar DEFAULT NULL, p_tomessage varchar DEFAULT NULL)
 returns table (Message text) language sql as $$
-    select replace(replace(replace(replace(t.TemplateDetail, '@PatientName', coalesce(b.PatientName, '')),
-               '@UHID', coalesce(b.UHID, '')), '@BillNo', coalesce(b.BillNo, '')), '@NetAmount', coalesce(b.NetAmount::text, ''))
+    select replace(replace(replace(replace(t.TemplateDetail, '@PatientName', coalesce(b.PatientName, p.PatientName, '')),
+               '@UHID', coalesce(b.UHID, p.UHID, '')), '@BillNo', coalesce(b.BillNo, '')), '@NetAmount', coalesce(b.NetAmount::text, ''))
     from Master_MessageTemplate t
-    left join View_BillBalanceDetail b on b.BillID = p_billid
+    left join View_BillBalanceDetail b on b.BillID = p_billid and t.TemplateHead not in ('DigitalCard', 'DigitalCardReturn')
+    left join Patient_PatientDetail p on p.PatientID = p_billid and t.TemplateHead in ('DigitalCard', 'DigitalCardReturn')
     where upper(t.MessageType) = upper(p_messagetype) and t.ToMessage = p_tomessage and t.TemplateHead = p_fromnavigation
       and t.Active and not t.Deleted
     order by t.TemplateID desc limit 1

@@ -16,14 +16,17 @@ public class BillingTests
         public int Centre, Patient;
         public string Name;
 
-        /// <param name="setting">a setting turned on for the user (rights by user: userType 1)</param>
-        public static async Task<Desk> OpenAsync(string name, string setting = null)
+        /// <param name="settings">settings turned on for the user (rights by user: userType 1, every page)</param>
+        public static async Task<Desk> OpenAsync(string name, params string[] settings)
         {
             var desk = new Desk { Name = name };
             desk.Centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName) values (@n, @n) returning CentreID", ("n", name));
-            var user = Db.CreateUser(name, desk.Centre, userType: setting == null ? 0 : 1);
-            if (setting != null)
-                Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = @s", ("u", user), ("s", setting));
+            var user = Db.CreateUser(name, desk.Centre, userType: settings.Length == 0 ? 0 : 1);
+            if (settings.Length > 0)
+            {
+                Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = any(@s)", ("u", user), ("s", settings));
+                Db.Scalar("insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print) select NavigationID, 0, @u, true, true, true, true, true from Menu_Navigation", ("u", user));
+            }
             Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", desk.Centre));
             desk.Patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, Mobile) values (@n, @p, '9000000011') returning PatientID", ("n", name), ("p", name + " patient"));
             Db.Scalar("insert into Patient_PatientRecord (PID, CentreID) values (@p, @c)", ("p", desk.Patient), ("c", desk.Centre));
@@ -191,7 +194,11 @@ public class BillingTests
     [Fact]
     public async Task WalletTopUpAndRefundMoveItsBalance()
     {
-        using var desk = await Desk.OpenAsync("bill.wallet");
+        foreach (var head in new[] { "DigitalCard", "DigitalCardReturn" })
+            foreach (var type in new[] { "SMS", "Email" })
+                Db.Scalar("insert into Master_MessageTemplate (MessageType, ToMessage, TemplateHead, TemplateDetail) values (@t, 'Patient', @h, @h || ' ' || @t || ' @PatientName @UHID')", ("t", type), ("h", head));
+        using var desk = await Desk.OpenAsync("bill.wallet", "SSMSP", "SMAILP");
+        Db.Scalar("update Patient_PatientDetail set EmailID = 'bill.wallet@patients.example' where PatientID = @p", ("p", desk.Patient));
         await desk.Site.OpenAsync("Digital Card");
         var found = await desk.Call("DigitalCard/DigitalCardDetail.aspx", "SearchPatient", new { PatientDetail = "bill.wallet", Type = "1" });
         Assert.Contains("bill.wallet patient", found.ToString());
@@ -218,6 +225,10 @@ public class BillingTests
         pdf = await desk.Pdf(await desk.Call("DigitalCard/DigitalCardRefund.aspx", "PrintDigitalDetail", new { ID = debits[0].GetProperty("DCBID").GetInt32() }));
         Assert.Contains("(Report_DigitalCardRefund.rpt) Tj", pdf);
         Assert.Contains("| 300.00 | paid back | 700.00", pdf);
+        Assert.Equal("9000000011 DigitalCard SMS bill.wallet patient bill.wallet|9000000011 DigitalCardReturn SMS bill.wallet patient bill.wallet",
+            Db.Scalar("select string_agg(Mobile || ' ' || Message, '|' order by SSID) from SMS_SendMessageDetail where Message like 'DigitalCard%'"));
+        Assert.Equal("bill.wallet@patients.example DigitalCard Email bill.wallet patient bill.wallet|bill.wallet@patients.example DigitalCardReturn Email bill.wallet patient bill.wallet",
+            Db.Scalar("select string_agg(EmailID || ' ' || Subject, '|' order by ESID) from Email_SendMailDetail where Subject like 'DigitalCard%'"));
     }
 
     [Fact]

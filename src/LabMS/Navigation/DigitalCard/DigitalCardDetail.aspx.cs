@@ -352,8 +352,8 @@ namespace LabMS.Navigation.DigitalCard
                 }
                 if (SSMSF)
                 {
-                    string MOBILE = AlertMessage.Get_details("select Mobile from Patient_PatientDetail with (nolock) where PatientID=(select RefID from Bill_BillDetail  where BilliD='" + BookingID + "')  and Active=1 and Deleted=0");
-                    string MSG = GlobalMethods.GetSMSTemplate(BookingID, "Result", "SMS", "Patient");
+                    string MOBILE = AlertMessage.Get_details("select Mobile from Patient_PatientDetail with (nolock) where PatientID='" + BookingID + "'  and Active=1 and Deleted=0");
+                    string MSG = GlobalMethods.GetSMSTemplate(BookingID, "DigitalCard", "SMS", "Patient");
 
                     SMSReportingDetail oSMSReportingDetail = new SMSReportingDetail();
                     oSMSReportingDetail.SSID = 0;
@@ -403,7 +403,7 @@ namespace LabMS.Navigation.DigitalCard
                 }
                 if (SMAILF)
                 {
-                    string MAIL = AlertMessage.Get_details("select EmailID from Patient_PatientDetail with (nolock) where PatientID=(select RefID from Bill_BillDetail  where BilliD='" + BookingID + "')  and Active=1 and Deleted=0");
+                    string MAIL = AlertMessage.Get_details("select EmailID from Patient_PatientDetail with (nolock) where PatientID='" + BookingID + "'  and Active=1 and Deleted=0");
                     string MSG = GlobalMethods.GetSMSTemplate(BookingID, "DigitalCard", "Email", "Patient");
                     string ATT = "";
                     EmailSendDetail oEmailSendDetail = new EmailSendDetail();

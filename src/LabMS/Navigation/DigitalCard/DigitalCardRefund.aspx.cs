@@ -346,7 +346,7 @@ namespace LabMS.Navigation.DigitalCard
                 }
                 if (isprint)
                 {
-                    string MobileNo = VeltaVex.AlertMessage.Get_details("select Mobile from Patient_PatientDetail with (nolock) where PatientID=(select RefID from Bill_BillDetail  where BilliD='" + BookingID + "')  and Active=1 and Deleted=0");
+                    string MobileNo = VeltaVex.AlertMessage.Get_details("select Mobile from Patient_PatientDetail with (nolock) where PatientID='" + BookingID + "'  and Active=1 and Deleted=0");
                     string msg = Common.GlobalMethods.GetSMSTemplate(BookingID, "DigitalCardReturn", "SMS", "Patient");
                     SMSReportingDetail objSM = new SMSReportingDetail();
                     objSM.SSID = 0;
@@ -401,7 +401,7 @@ namespace LabMS.Navigation.DigitalCard
                 }
                 if (isprint)
                 {
-                    string MobileNo = VeltaVex.AlertMessage.Get_details("select EmailID from Patient_PatientDetail with (nolock) where PatientID=(select RefID from Bill_BillDetail  where BilliD='" + BookingID + "')  and Active=1 and Deleted=0");
+                    string MobileNo = VeltaVex.AlertMessage.Get_details("select EmailID from Patient_PatientDetail with (nolock) where PatientID='" + BookingID + "'  and Active=1 and Deleted=0");
                     string msg = Common.GlobalMethods.GetSMSTemplate(BookingID, "DigitalCardReturn", "Email", "Patient");
                     RE_Path = "";
                     EmailSendDetail objSM = new EmailSendDetail();
