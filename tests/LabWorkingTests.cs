@@ -120,6 +120,32 @@ public class LabWorkingTests
     }
 
     [Fact]
+    public async Task EachWorkloadOpensItsOwnItemsAfterAnotherInOneSignIn()
+    {
+        var l = await MakeAsync("lw.switch");
+        var group = (int)Db.Scalar("insert into Master_GroupDetail (GroupCode, GroupName) values ('lw.switch U', 'lw.switch U') returning GroupID");
+        var sample = (int)Db.Scalar("insert into LabMaster_SampleDetail (SampleName, Prefix) values ('lw.switch U', 'P') returning SampleID");
+        var test = (int)Db.Scalar("insert into LabMaster_Test (TestCode, TestName, GroupID, SampleID) values ('lw.switch-U', 'lw.switch-U', @g, @s) returning TestID", ("g", group), ("s", sample));
+        Db.Scalar("insert into LabMaster_TestItem (TestID, ItemID, OrderNo, ISN, ItemName, NormalRange) select @t, 990000 + @t, 1, 'UREA', 'Urea', '15-40'", ("t", test));
+        var order = (int)Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID, GroupID) values (@b, 2, @t, @g) returning OrderID", ("b", l.Bill), ("t", test), ("g", group));
+        Db.Scalar("insert into Labourtary_SampleCollection (SampleID, SampleNo, OrderID, BillID, Received) select i.SampleID, 'lw.switch-' || o.OrderID, o.OrderID, o.BillID, true from Bill_OrderDetail o join LabMaster_Test i on i.TestID = o.ItemID where o.BillID = @b", ("b", l.Bill));
+
+        foreach (var (page, showDetail, items) in new (string, object, string)[] {
+            ("PathologyWorkloadByGroup", new { BillID = l.Bill, GroupID = l.Group }, "Glucose"),
+            ("PathologyWorkloadBySampleWise", new { BillID = l.Bill, SampleID = sample.ToString() }, "Urea"),
+            ("PathologyWorkloadByGroup", new { BillID = l.Bill, GroupID = l.Group }, "Glucose"),
+            ("PathologyWorkloadByPatient", new { BillID = l.Bill }, "Glucose Urea"),
+            ("PathologyWorkload", new { OrderID = order, ItemID = test }, "Urea") })
+        {
+            await Call(l, page, "ShowDetail", showDetail);
+            Assert.Equal(items, string.Join(" ", (await l.Call("PathologyResulting", "GetStructure")).EnumerateArray().Select(r => r.GetProperty("ItemName").GetString())));
+            await l.Call("PathologyResulting", "FillResult", new { index = 0, result = "20" });
+            await l.Call("PathologyResulting", "SaveResult", new { IsValid = "0", RStatus = "C", RDoctorID = l.Doctor.ToString(), ResultRemark = "" });
+        }
+        Assert.Equal(2L, Db.Scalar("select count(distinct ItemID) from Labourtary_PathologyReporting where BillID = @b and ResultStatus = 'C'", ("b", l.Bill)));
+    }
+
+    [Fact]
     public async Task SampleWorkloadRefusesABillWithABalanceUnlessBpr()
     {
         var l = await MakeAsync("lw.sample");
@@ -162,7 +188,7 @@ public class LabWorkingTests
         var pdf = Encoding.Latin1.GetString(await (await l.Site.GetAsync("Report/temp/PurchaseOrder.pdf")).Content.ReadAsByteArrayAsync());
         Assert.StartsWith("%PDF", pdf);
         Assert.Contains("101", pdf);
-        var mail = Directory.GetFiles(Path.Combine(RadiologyReportingTests.RunDir, "mail", "box", "new")).Select(File.ReadAllText).First(m => m.Contains("Subject: Reporting Sending"));
+        var mail = Assert.Single(Directory.GetFiles(Path.Combine(RadiologyReportingTests.RunDir, "mail", "box", "new")).Select(File.ReadAllText), m => m.Contains("Subject: Reporting Sending"));
         Assert.Contains("To: reports@lab.example", mail);
         Assert.Matches("(?i)content-type: application/pdf; name=PurchaseOrder\\.pdf", mail);
     }

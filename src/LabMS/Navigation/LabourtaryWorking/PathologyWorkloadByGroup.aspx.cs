@@ -56,6 +56,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         public static string ShowDetail(int BillID, int GroupID)
         {
             HttpContext.Current.Session["OrderID"] = null;
+            HttpContext.Current.Session["SampleID"] = null;
 
             HttpContext.Current.Session["GroupID"] = null;
             HttpContext.Current.Session["GroupID"] = GroupID;

@@ -61,6 +61,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         {
             // Clear session
             HttpContext.Current.Session["OrderID"] = null;
+            HttpContext.Current.Session["GroupID"] = null;
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["SampleID"] = SampleID;
             HttpContext.Current.Session["BillID"] = BillID;

@@ -66,6 +66,7 @@ namespace LabMS.Navigation.PathologyWorking
         public static string ShowDetail(int BillID,int GroupID)
         {
             HttpContext.Current.Session["OrderID"] = null;
+            HttpContext.Current.Session["SampleID"] = null;
             HttpContext.Current.Session["GroupID"] = null;
             HttpContext.Current.Session["GroupID"] = GroupID;
             HttpContext.Current.Session["BillID"] = null;

@@ -56,6 +56,8 @@ namespace LabMS.Navigation.PathologyWorking
         public static string ShowDetail(int BillID)
         {
             HttpContext.Current.Session["OrderID"] = null;
+            HttpContext.Current.Session["GroupID"] = null;
+            HttpContext.Current.Session["SampleID"] = null;
             HttpContext.Current.Session["BillID"] = null;
             HttpContext.Current.Session["BillID"] = BillID;
             return "PathologyResulting.aspx?" + Security.Encryption.Encode("pAT qUINN rIVERS");

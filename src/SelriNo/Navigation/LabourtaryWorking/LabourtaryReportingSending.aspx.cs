@@ -164,10 +164,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                 PathologyDetailList obColl = (PathologyDetailList)HttpContext.Current.Session["ReportingPathology"];
                 AppCode.BO.EmailDetail objMaster = new AppCode.BO.EmailDetail();
                 objMaster = GetEmailDetail(1);
-                for (int y = 0; y <= obColl.Count; y++)
-                {
-                    MsgResult = SendMail(1, "reports@lab.example", i, FormID);
-                }
+                MsgResult = SendMail(1, "reports@lab.example", i, FormID);
 
                 return "";
             }
