@@ -125,6 +125,9 @@ public class RadiologyReportingTests
         var (site, bill) = await DeskAsync("report.mail", "EMAIL");
         Db.Scalar("update Email_EmailSetting set SMTP = @h, Port = 587 where IsDefault and Active and not Deleted", ("h", "127.0.0.1"));
         Result(bill, "5.4", "V");
+        var other = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, EmailID) values ('report.other', 'report.other patient', 'report.other@patients.example') returning PatientID");
+        var second = (int)Db.Scalar("insert into Bill_BillDetail (RefID, BillNo, BillOpenDate, CentreID) select @p, 'report.other-1', BillOpenDate, CentreID from Bill_BillDetail where BillID = @b returning BillID", ("p", other), ("b", bill));
+        Result(second, "6.1", "V");
         var pending = await DeskAsync("report.pending");
         Result(pending.Bill, "1.0", "C");
         Assert.Equal(0, (await pending.Site.CallAsync(Pathology, "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "", CentreID = 0 })).GetArrayLength());
@@ -134,12 +137,14 @@ public class RadiologyReportingTests
         Assert.Equal(["choose", "report.mail"], (await site.CallAsync("Navigation/Reporting/ReportDispath.aspx", "BindComboBox", new { BindFor = "ddlcentre", Code = "" })).EnumerateArray().Select(c => c.GetProperty("CentreName").GetString()));
         await site.OpenAsync("Pathology Reporting");
         var bills = await site.CallAsync(Pathology, "GetPathologyDetail", new { FromDate = Today, ToDate = Today, PatientFilter = "", CentreID = 0 });
-        Assert.Equal(bill, bills[0].GetProperty("BillID").GetInt32());
+        Assert.Equal([bill, second], bills.EnumerateArray().Select(b => b.GetProperty("BillID").GetInt32()).Order());
         Assert.Contains("Report_PathologyReporting", await site.GetTextAsync((await site.CallAsync(Pathology, "PrintPathologyBillByReport", new { ID = bill })).GetString().TrimStart('/')));
-        Assert.True((await site.CallAsync(Pathology, "PathologyReportingStatus", new { Status = true, ID = bill }))[0].GetProperty("ReportingStatus").GetBoolean());
+        foreach (var ticked in new[] { bill, second })
+            Assert.True((await site.CallAsync(Pathology, "PathologyReportingStatus", new { Status = true, ID = ticked })).EnumerateArray().Single(b => b.GetProperty("BillID").GetInt32() == ticked).GetProperty("ReportingStatus").GetBoolean());
         Assert.Equal("", (await site.CallAsync(Pathology, "EmailSent", new { status = true })).GetString());
         var esid = (int)Db.Scalar("select ESID from Email_SendMailDetail where EmailID = 'report.mail@patients.example'");
-        Assert.EndsWith(".pdf", (string)Db.Scalar("select Attatchment from Email_SendMailDetail where ESID = @e", ("e", esid)));
+        foreach (var (to, patient) in new[] { ("report.mail", "report.mail patient"), ("report.other", "report.other patient") })
+            Assert.Contains("| " + patient + " |", File.ReadAllText((string)Db.Scalar("select Attatchment from Email_SendMailDetail where EmailID = @e", ("e", to + "@patients.example")), System.Text.Encoding.Latin1));
 
         await site.OpenAsync("Email Reporting");
         Assert.Contains(esid, (await site.CallAsync(Email, "GetEmailDetail")).EnumerateArray().Select(e => e.GetProperty("ESID").GetInt32()));
@@ -147,8 +152,24 @@ public class RadiologyReportingTests
         Assert.True((bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)));
         var mail = Directory.GetFiles(Path.Combine(RunDir, "mail", "box", "new")).Select(File.ReadAllText).Single(m => m.Contains("report.mail@patients.example"));
         Assert.Contains("Subject: Pathology Report", mail);
-        Assert.Matches("(?i)content-type: application/pdf; name=\\d+\\.pdf", mail);
+        Assert.Matches("(?i)content-type: application/pdf; name=" + bill + "_\\d+\\.pdf", mail);
         Assert.Contains("JVBERi0", mail);
+    }
+
+    [Fact]
+    public async Task QueuedMailWithoutAttachmentIsSent()
+    {
+        Db.Scalar("update Email_EmailSetting set SMTP = @h, Port = 587 where IsDefault and Active and not Deleted", ("h", "127.0.0.1"));
+        var (site, bill) = await DeskAsync("receipt.mail", "SMAILP", "EMAIL");
+        await site.OpenAsync("Receipt");
+        var receipt = new { BillID = bill, PayableAmount = 500, PaidAmount = 500, CashAmount = 500, ReceiptType = "Receipt", ReceiptNo = "receipt.mail", ReceiptDate = Today,
+            Paymode = 5000, IsCash = true, CardDate = Today, ChequeDate = Today, EwalletDate = Today, Remark = "" };
+        await site.CallAsync("Navigation/Billing/LabourtaryReceipt.aspx", "SaveReceipt", new { robj = receipt });
+        var esid = (int)Db.Scalar("select ESID from Email_SendMailDetail where EmailID = 'receipt.mail@patients.example' and Attatchment = ''");
+        await site.OpenAsync("Email Reporting");
+        while (!(bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)) && (await site.CallAsync(Email, "SendMaildetail")).GetString() != "") { }
+        Assert.Equal((true, 0), ((bool)Db.Scalar("select EmailStatus from Email_SendMailDetail where ESID = @e", ("e", esid)), (int)Db.Scalar("select EmailFailCount from Email_SendMailDetail where ESID = @e", ("e", esid))));
+        Assert.Contains(Directory.GetFiles(Path.Combine(RunDir, "mail", "box", "new")).Select(File.ReadAllText), m => m.Contains("To: receipt.mail@patients.example"));
     }
 
     [Fact]

@@ -114,7 +114,7 @@ namespace Security
                     System.Net.NetworkCredential();
                     basicCredential.UserName = dtb.Rows[0]["EmailID"].ToString();
                     basicCredential.Password = dtb.Rows[0]["Password"].ToString();
-                    smtpClient.UseDefaultCredentials = true;
+                    smtpClient.UseDefaultCredentials = false;
                     smtpClient.Credentials = basicCredential;
                     smtpClient.Port = Convert.ToInt32(dtb.Rows[0]["Port"].ToString());
                     smtpClient.EnableSsl = true;

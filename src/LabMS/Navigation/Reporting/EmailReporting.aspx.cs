@@ -75,7 +75,7 @@ namespace LabMS.Navigation.Reporting
                     obj.Subject = dtData.Rows[i]["Subject"].ToString();
                     obj.Detail = dtData.Rows[i]["Detail"].ToString();
                     obj.Attatchment = dtData.Rows[i]["Attatchment"].ToString();
-                    int Value = Security.SoftwareEmail.SendEmailWithAttatchment(obj.EmailID, obj.Subject, obj.Message, obj.Attatchment);
+                    int Value = obj.Attatchment == "" ? Security.SoftwareEmail.SendEmailWithoutAttatchment(obj.EmailID, obj.Subject, obj.Message) : Security.SoftwareEmail.SendEmailWithAttatchment(obj.EmailID, obj.Subject, obj.Message, obj.Attatchment);
                     string msg = "";
                     if (Value > 0)
                     {

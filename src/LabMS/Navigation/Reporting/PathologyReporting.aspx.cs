@@ -350,7 +350,7 @@ namespace LabMS.Navigation.Reporting
                 }
                 else
                 {
-                    Path = "../../OutputReport/pdf/" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".pdf";
+                    Path = "../../OutputReport/pdf/" + BillID + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".pdf";
                     file = HttpContext.Current.Server.MapPath(Path);
                 }
                 if (File.Exists(file))
