@@ -23,10 +23,7 @@ public class BillingTests
             desk.Centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName) values (@n, @n) returning CentreID", ("n", name));
             var user = Db.CreateUser(name, desk.Centre, userType: settings.Length == 0 ? 0 : 1);
             if (settings.Length > 0)
-            {
-                Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = any(@s)", ("u", user), ("s", settings));
-                Db.Scalar("insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print) select NavigationID, 0, @u, true, true, true, true, true from Menu_Navigation", ("u", user));
-            }
+                Db.GrantPagesAndSettings(user, settings);
             Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", desk.Centre));
             desk.Patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, Mobile) values (@n, @p, '9000000011') returning PatientID", ("n", name), ("p", name + " patient"));
             Db.Scalar("insert into Patient_PatientRecord (PID, CentreID) values (@p, @c)", ("p", desk.Patient), ("c", desk.Centre));

@@ -17,9 +17,7 @@ public class RadiologyReportingTests
         var centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName) values (@n, @n) returning CentreID", ("n", name));
         var user = Db.CreateUser(name, centre, userType: settings.Length == 0 ? 0 : 1);
         if (settings.Length > 0)
-            Db.Scalar("insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print) select NavigationID, 0, @u, true, true, true, true, true from Menu_Navigation", ("u", user));
-        foreach (var s in settings)
-            Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = @s", ("u", user), ("s", s));
+            Db.GrantPagesAndSettings(user, settings);
         Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", centre));
         var patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, Mobile, EmailID) values (@n, @p, @m, @e) returning PatientID",
             ("n", name), ("p", name + " patient"), ("m", "9" + Math.Abs(name.GetHashCode() % 1000000000).ToString("D9")), ("e", name + "@patients.example"));

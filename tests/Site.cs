@@ -100,6 +100,13 @@ public static class Db
         "select 1, @name, @name, @name, Password, @type, 1, @centre, @dob from User_UserDetail where UserID = 1 returning UserID",
         ("name", loginName), ("type", userType), ("centre", centreId), ("dob", dob ?? new DateTime(1990, 1, 1)));
 
+    /// <summary>Rights by user (a user of userType 1): every page, and the given settings on.</summary>
+    public static void GrantPagesAndSettings(int userId, string[] settings)
+    {
+        Scalar("insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print) select NavigationID, 0, @u, true, true, true, true, true from Menu_Navigation", ("u", userId));
+        Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = any(@s)", ("u", userId), ("s", settings));
+    }
+
     public static object Scalar(string sql, params (string Name, object Value)[] parameters)
     {
         using var connection = new NpgsqlConnection(ConnectionString);
