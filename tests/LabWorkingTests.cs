@@ -113,7 +113,9 @@ public class LabWorkingTests
         var row = Row(await Call(t, "PathologyWorkload", "GetWorkloadDetail", new { FromDate = Today, ToDate = Tomorrow, PatientFilter = "lw.test" }), "ItemID", t.Test);
         var order = row.GetProperty("OrderID").GetInt32();
         Assert.Equal((Number(t), "lw.test-T", "B"), (row.GetProperty("SampleNo").GetString(), row.GetProperty("TestCode").GetString(), row.GetProperty("BookingStatus").GetString()));
+        await ResultAsync(t, "PathologyWorkload", new { OrderID = order, ItemID = t.Test }, "63");
         await ResultAsync(t, "PathologyWorkload", new { OrderID = order, ItemID = t.Test }, "64");
+        Assert.Equal("64", Db.Scalar("select string_agg(TestResult, ',') from Labourtary_PathologyReporting where OrderID = @o", ("o", order)));
         Assert.Equal("", (await Call(t, "PathologyWorkload", "ReportValidate", new { OrderID = order, Status = true })).GetString());
         Assert.Contains("64", await t.PdfAsync((await Call(t, "PathologyWorkload", "PrintPathologyBillByReport", new { ID = order })).GetString()));
         Assert.Equal("P", t.Status());

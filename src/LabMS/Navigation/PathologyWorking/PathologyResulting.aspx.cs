@@ -923,7 +923,7 @@ namespace LabMS.Navigation.PathologyWorking
                         if (IsValid != "0")
                         {
                             ParameterList lstParams = new ParameterList();
-                            lstParams.Add(new SQLParameter("@ID", Data[0].OrderID));
+                            lstParams.Add(new SQLParameter("@ID", Data[0].BillOrderID));
                             lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                             lstParams.Add(new SQLParameter("@Action", "V"));
 
@@ -933,7 +933,7 @@ namespace LabMS.Navigation.PathologyWorking
                         }
 
                         ParameterList lstParamss = new ParameterList();
-                        lstParamss.Add(new SQLParameter("@ID", Data[0].OrderID));
+                        lstParamss.Add(new SQLParameter("@ID", Data[0].BillOrderID));
                         lstParamss.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                         lstParamss.Add(new SQLParameter("@Action", "D"));
 
