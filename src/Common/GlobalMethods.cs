@@ -200,13 +200,13 @@ namespace Common
 
         public static string GetServerTime()
         {
-            return System.DateTime.Now.ToString("hh:mm");
+            return System.DateTime.Now.ToString("HH:mm");
 
         }
 
         public static string GetServerDateTime()
         {
-            string DateTime = System.DateTime.Now.Date.ToString("dd/MM/yyyy") + " " + System.DateTime.Now.ToString("hh:mm");
+            string DateTime = System.DateTime.Now.Date.ToString("dd/MM/yyyy") + " " + System.DateTime.Now.ToString("HH:mm");
             return DateTime;
         }
 
