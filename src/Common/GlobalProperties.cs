@@ -86,11 +86,11 @@ namespace Common
         {
             get
             {
-                return _fromDate;
+                return HttpContext.Current.Session["FromDate"] == null ? default(DateTime) : (DateTime)HttpContext.Current.Session["FromDate"];
             }
             set
             {
-                _fromDate = value;
+                HttpContext.Current.Session["FromDate"] = value;
             }
         }
 
@@ -98,11 +98,11 @@ namespace Common
         {
             get
             {
-                return _toDate;
+                return HttpContext.Current.Session["ToDate"] == null ? default(DateTime) : (DateTime)HttpContext.Current.Session["ToDate"];
             }
             set
             {
-                _toDate = value;
+                HttpContext.Current.Session["ToDate"] = value;
             }
         }
 
