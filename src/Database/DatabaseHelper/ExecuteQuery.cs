@@ -29,7 +29,7 @@ namespace Database.DatabaseHelper
             {
                 cmd.Parameters.Add(new SqlParameter(param.ParameterName, param.ParameterValue));
                 cmd.Parameters[cmd.Parameters.Count - 1].Direction = param.ParameterDirection;
-                if (Size != 0)
+                if (Size != 0 && param.ParameterDirection != ParameterDirection.Input)
                     cmd.Parameters[cmd.Parameters.Count - 1].Size = Size;
 
                 Params += param.ParameterName;
@@ -111,13 +111,15 @@ namespace Database.DatabaseHelper
 
             try
             {
-                SqlConnection conn = new SqlConnection(AppConfiguration.ConnectionString());
-                conn.Open();
+                using (SqlConnection conn = new SqlConnection(AppConfiguration.ConnectionString()))
+                {
+                    conn.Open();
                
-                SqlDataAdapter adp = new SqlDataAdapter(SQL, conn);
-                adp.Fill(ds);
-                conn.Close();
-                return ds;
+                    SqlDataAdapter adp = new SqlDataAdapter(SQL, conn);
+                    adp.Fill(ds);
+                    conn.Close();
+                    return ds;
+                }
             }
             catch (Exception e)
             {
