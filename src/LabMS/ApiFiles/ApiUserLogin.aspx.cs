@@ -60,7 +60,7 @@ namespace LabMS.ApiFiles
                             RoleID = Convert.ToInt32(dt.Rows[0]["RoleID"]),
                             UserName = dt.Rows[0]["UserName"].ToString(),
                             LoginName = dt.Rows[0]["LoginName"].ToString(),
-                            Password = dt.Rows[0]["Password"].ToString(),
+                            Password = "",
                             Mobile = dt.Rows[0]["Mobile"].ToString(),
                             EmailID = dt.Rows[0]["EmailID"].ToString(),
                             UserType = Convert.ToInt32(dt.Rows[0]["UserType"]),
