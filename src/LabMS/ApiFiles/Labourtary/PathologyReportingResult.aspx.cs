@@ -279,7 +279,7 @@ namespace LabMS.ApiFiles.Labourtary
                         IsValid = false;
                     }
                     int Index1 = FTXT.IndexOf(')');
-                    int Index2 = FTXT.LastIndexOf('(');
+                    int Index2 = FTXT.LastIndexOf('(', Index1);
 
                     string SubFormula = FTXT.Substring(Index2 + 1, Index1 - Index2 - 1);
 
@@ -1053,7 +1053,7 @@ namespace LabMS.ApiFiles.Labourtary
                     for (int l = 0; l < obobj1.Count; l++)
                     {
                         int temp = obobj1[l].TestID;
-                        if (TestID == temp && dtINT.Rows[k]["TestCode"].ToString() == obobj1[l].INTCode)
+                        if (TestID == temp && obobj1[l].MachineData != null)
                             FillResult(l, obobj1[l].DefaultResult);
                     }
                 }
