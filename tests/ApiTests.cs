@@ -83,6 +83,13 @@ public class ApiTests
         var pdf = await app.GetAsync(report.GetProperty("result").GetProperty("pdflink").GetString());
         Assert.Equal("application/pdf", pdf.Content.Headers.ContentType?.MediaType);
         Assert.Contains("Glucose | 95", Encoding.Latin1.GetString(await pdf.Content.ReadAsByteArrayAsync()));
+
+        var second = Lab.Make("api.report2");
+        await second.CollectAndEnterAsync(app, "120");
+        await Json(app, $"ApiFiles/Labourtary/PatientShowResult.aspx?billid={second.Bill}&type=V&status=true&userid={second.User}");
+        Assert.Equal("Report Generated", (await Json(app, $"ApiFiles/PatientResultReport.aspx?billid={second.Bill}")).GetProperty("message").GetString());
+        pdf = await app.GetAsync(report.GetProperty("result").GetProperty("pdflink").GetString());
+        Assert.Contains("Glucose | 95", Encoding.Latin1.GetString(await pdf.Content.ReadAsByteArrayAsync()));
     }
 
     [Fact]

@@ -28,11 +28,10 @@ namespace LabMS.ApiFiles
             }
             catch (Exception)
             {
-                PatientReport loginDetail = new PatientReport();
-                loginDetail.status = "true";
-                loginDetail.message = "Report Generated";
-                ReportObjectDetail loginDetail1 = new ReportObjectDetail();
-                loginDetail1.pdflink = "http://reports-host.example/OutputReport/pdf/Pathologyreporting.pdf";
+                PatientReportBlank loginDetail = new PatientReportBlank();
+                loginDetail.status = "false";
+                loginDetail.message = "Report Failed";
+                ReportBlankObject loginDetail1 = new ReportBlankObject();
                 loginDetail.result = loginDetail1;
                 string json = JsonConvert.SerializeObject(loginDetail);
                 Response.Clear();
@@ -93,7 +92,7 @@ namespace LabMS.ApiFiles
                 if (objDS.Tables[0].Rows.Count > 0)
                 {
                     string sPath = "";
-                    filePath = "../OutputReport/pdf/Pathologyreporting.pdf";
+                    filePath = "../OutputReport/pdf/Pathologyreporting_" + BillID.ToString() + ".pdf";
                     sPath = System.Web.HttpContext.Current.Server.MapPath(filePath);
                     if (File.Exists(sPath))
                     {
@@ -121,6 +120,7 @@ namespace LabMS.ApiFiles
                     catch (Exception ex)
                     {
                         GlobalMethods.WriteError("Pathology GenerateReportPDF In Export : " + ex.Message);
+                        return "";
                     }
 
                     sPath = HttpContext.Current.Request.Url.AbsoluteUri.Replace(HttpContext.Current.Request.Url.PathAndQuery, "/") + HttpContext.Current.Request.ApplicationPath.Substring(1) + filePath.Substring(3);
