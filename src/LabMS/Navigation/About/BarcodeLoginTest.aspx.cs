@@ -116,7 +116,7 @@ namespace LabMS.Navigation.About
                     objParameter.NoticePeriod = dtbl.Rows[i]["NoticePeriod"].ToString();
                     objParameter.UserName = dtbl.Rows[i]["UserName"].ToString();
                     objParameter.LoginName = dtbl.Rows[i]["LoginName"].ToString();
-                    objParameter.Password = Security.Encryption.Decode(dtbl.Rows[i]["Password"].ToString());
+                    objParameter.Password = string.Empty;
                     objParameter.Mobile = dtbl.Rows[i]["Mobile"].ToString();
                     objParameter.EmailID = dtbl.Rows[i]["EmailID"].ToString();
                     objParameter.UserType = Convert.ToInt32(dtbl.Rows[i]["UserType"]);
