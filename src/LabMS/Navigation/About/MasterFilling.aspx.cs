@@ -94,7 +94,7 @@ namespace LabMS.Navigation.About
                 string contentType = "";
                 if (FileName != "")
                 {
-                     contentType = "." + FileName.Split('.')[1];
+                     contentType = Path.GetExtension(FileName);
                     if (contentType.ToLower().Equals(".xls") || contentType.ToLower().Equals(".xlsx"))
                     {
                         string excelConnectionString = "";
@@ -104,7 +104,7 @@ namespace LabMS.Navigation.About
                             excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties=Excel 12.0;";
 
                         string filePath = PathUnder(HttpContext.Current.Server.MapPath("~/UploadDataFromExcel/"), FileName);
-                        string deletePath = PathUnder(HttpContext.Current.Server.MapPath("~/"), FileName);
+                        string deletePath = PathUnder(HttpContext.Current.Server.MapPath("~/UploadDataFromExcel/"), FileName);
                         string constr = string.Format(excelConnectionString, filePath);
                         OleDbConnection con = new OleDbConnection(constr);
 
@@ -118,7 +118,12 @@ namespace LabMS.Navigation.About
                         con.Close();
 
                         DataTable dt = ds.Tables[0];
-                        SaveQuestion(dt,SetID);
+                        MessageDetail saveResult = SaveQuestion(dt,SetID);
+                        if (saveResult == null || saveResult.MessageName != "Save Done")
+                        {
+                            objResult.MessageName = "Questions were not saved";
+                            return objResult;
+                        }
                        File.Delete(deletePath);
                         return "";
                     }
@@ -132,6 +137,8 @@ namespace LabMS.Navigation.About
             }
             catch(Exception Ex)
             {
+                GlobalMethods.WriteError(Ex.Message);
+                objResult.MessageName = Ex.Message;
                 return objResult;
             }
         }
