@@ -69,7 +69,7 @@ namespace LabMS.Navigation.Billing
                 if (PaymentType != "0")
                     filter1 = " and Receipttype='" + (PaymentType ?? string.Empty).Replace("'", "''") + "'  ";
 
-                sqlstr = "select * from View_AllReceiptrefundDetail  with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and DateReceipt  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and DetailSearch like '%" + (PatientFilter ?? string.Empty).Replace("'", "''") + "%' " + filter1 + "  order by ReceiptID desc";
+                sqlstr = "select * from View_AllReceiptrefundDetail  with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and DateReceipt >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and DateReceipt < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and DetailSearch like '%" + (PatientFilter ?? string.Empty).Replace("'", "''") + "%' " + filter1 + "  order by ReceiptID desc";
 
 
 
