@@ -110,7 +110,7 @@ public class BillingTests
 
         var badDate = Payment(new { BillID = bill, PaidAmount = 100, ReceiptType = "Receipt", ReceiptDate = "2026-12-14" });
         var refused = await desk.Call("Billing/LabourtaryReceipt.aspx", "SaveReceipt", new { robj = badDate });
-        Assert.Equal((1, ""), (refused.GetProperty("MessageID").GetInt32(), refused.GetProperty("MessageName").GetString()));
+        Assert.Equal((0, ""), (refused.GetProperty("MessageID").GetInt32(), refused.GetProperty("MessageName").GetString()));
         Assert.Equal("300.00", (await desk.Call("Billing/LabourtaryReceipt.aspx", "GetPaymentDetail", new { ID = bill })).GetProperty("NetAmount").GetString());
 
         var receiptId = receipts[0].GetProperty("ReceiptID").GetInt32();

@@ -85,7 +85,7 @@ namespace LabMS.Navigation.Billing
             try
             {
 
-                string strSql = "select * from View_BillBalanceDetail with (nolock) where ReceiptBalance>0 and CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by status,billid desc";
+                string strSql = "select * from View_BillBalanceDetail with (nolock) where ReceiptBalance>0 and CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by status,billid desc";
 
                 DataTable dt = AlertMessage.FillDataTable(strSql);
 
@@ -218,6 +218,11 @@ namespace LabMS.Navigation.Billing
                 robj.SlipNo = Convert.ToInt32(AlertMessage.Get_details("select isnull(max(slipno)+1,0) from Bill_ReceiptDetail with (nolock) where BillID='" + robj.BillID.ToString() + "'"));
                 obj.objReceipt = robj;
                 objMessage.MessageName = SaveReceiptDetail(obj);
+                if (objMessage.MessageName == "")
+                {
+                    objMessage.MessageID = 0;
+                    return objMessage;
+                }
 
                 int CentreID = Convert.ToInt32(AlertMessage.Get_details("select CentreID from Bill_BillDetail with (nolock) where BillID='" + obj.objReceipt.BillID.ToString() + "'"));
                 int DoctorID = Convert.ToInt32(AlertMessage.Get_details("select RefDoctorID from Bill_BillDetail with (nolock) where BillID='" + obj.objReceipt.BillID.ToString() + "'"));
@@ -305,6 +310,7 @@ namespace LabMS.Navigation.Billing
             }
             catch (Exception ex)
             {
+                Common.GlobalMethods.WriteError(ex.Message);
                 return "";
             }
         }
