@@ -256,9 +256,10 @@ namespace LabMS.Navigation.Billing
                 ExecuteQuery.ExecuteNonQuery(transcationquerylist);
                 return "Save Done";
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return "";
+                Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
 
         }
