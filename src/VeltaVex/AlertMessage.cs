@@ -570,7 +570,7 @@ namespace VeltaVex
             }
         }
 
-        private static string Get_details(string sql, params SqlParameter[] parameters)
+        public static string Get_details(string sql, params SqlParameter[] parameters)
         {
             string details = string.Empty;
             SqlConnection con = new SqlConnection(AppConfiguration.ConnectionString());

@@ -134,6 +134,11 @@ namespace LabMS.Navigation.Billing
             try
             {
                 if (!UserSession.CheckSession()) return null;
+                if (!UserSession.HasRight("Navigation/Billing/VoucherReturnDetail.aspx", "P_Save"))
+                {
+                    objMessageDetail.MessageID = 0;
+                    return objMessageDetail;
+                }
                 LabOrderBookingDetail objLabOrderBookingDetail = new LabOrderBookingDetail();
                 objLabOrderBookingDetail.objVoucher = robj;
 
@@ -210,7 +215,8 @@ namespace LabMS.Navigation.Billing
             }
             catch (Exception ex)
             {
-                return "";
+                GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

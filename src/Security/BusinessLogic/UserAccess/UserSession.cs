@@ -37,6 +37,13 @@ namespace Security.BusinessLogic.UserAccess
                 return false;
             }
         }
+        public static bool HasRight(string Path, string Right)
+        {
+            bool ByRole = Common.GlobalProperties.UserLogin.UserType == 0;
+            string Query = "select count(*) from View_NavigationPermission with (nolock) where Path=@Path and " + (ByRole ? "RoleID" : "UserID") + "=@ID and " + Right + "=1";
+            string Count = VeltaVex.AlertMessage.Get_details(Query, new SqlParameter("@Path", Path), new SqlParameter("@ID", ByRole ? Common.GlobalProperties.UserLogin.RoleID : Common.GlobalProperties.UserLogin.UserID));
+            return Count != "" && Count != "0";
+        }
         public static bool CheckStudentSession()
         {
             if (HttpContext.Current.Session["StudentInfo"] != null)
