@@ -96,6 +96,8 @@ namespace LabMS.Navigation.Chat
         {
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/Chat/NotificationDetail.aspx", "P_Delete"))
+                return "";
 
             try
             {
@@ -148,6 +150,11 @@ namespace LabMS.Navigation.Chat
             MessageDetail objMessageDetail = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/Chat/NotificationDetail.aspx", obj.NotificationID == 0 ? "P_Save" : "P_Update"))
+            {
+                objMessageDetail.MessageName = "";
+                return objMessageDetail;
+            }
             try
             {
                 ParameterList parameters = new ParameterList();
