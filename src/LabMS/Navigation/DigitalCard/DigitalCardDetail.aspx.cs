@@ -169,6 +169,11 @@ namespace LabMS.Navigation.DigitalCard
                     return null;
 
                 oMessageDetail.MessageName = SaveDigitalCardDetail(dobj);
+                if (string.IsNullOrEmpty(oMessageDetail.MessageName))
+                {
+                    oMessageDetail.MessageID = 0;
+                    return oMessageDetail;
+                }
                 int CentreID = 0;
                 int DoctorID = 0;
                 int Bookingid = dobj.RefID;
@@ -239,6 +244,7 @@ namespace LabMS.Navigation.DigitalCard
             }
             catch (Exception ex)
             {
+                GlobalMethods.WriteError(ex.Message);
                 return "";
             }
         }
@@ -254,7 +260,7 @@ namespace LabMS.Navigation.DigitalCard
             try
             {
                 PatientFilter = (PatientFilter ?? "").Replace("'", "''");
-                string sqlCmd = "select * from View_GridDigitalCard with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and DigitalDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and patientfilter like '%" + PatientFilter + "%'  and PaidType='Credit' order by DCBID desc";
+                string sqlCmd = "select * from View_GridDigitalCard with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and DigitalDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientfilter like '%" + PatientFilter + "%'  and PaidType='Credit' order by DCBID desc";
                 DataTable dt = AlertMessage.FillDataTable(sqlCmd);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
