@@ -65,11 +65,11 @@ namespace LabMS.Navigation.DoctorInformation
                 string query = "";
                 if (CentreID == 0)
                 {
-                    query = "select top 50  * from View_DoctorMultiCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "' and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and  CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' order by BillID desc";
+                    query = "select top 50  * from View_DoctorMultiCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "' and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and  CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
                 }
                 else
                 {
-                    query = "select top 50  * from View_DoctorMultiCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "'  and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and centreID='" + CentreID.ToString() + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' order by BillID desc";
+                    query = "select top 50  * from View_DoctorMultiCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "'  and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and centreID='" + CentreID.ToString() + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
                 }
 
                 DataTable dt = AlertMessage.FillDataTable(query);
@@ -119,7 +119,7 @@ namespace LabMS.Navigation.DoctorInformation
                 if (BindFor == "ddldoctor")
                 {
                     ConsutantDetailList _QualificationDetailList = new ConsutantDetailList();
-                    string query = "select * from Doctor_DoctorDetail with (nolock) where IsReporting=0 and CentreID='" + (Code ?? "").Replace("'", "''") + "' or CentreID=0 and Active='1' and Deleted=0";
+                    string query = "select * from Doctor_DoctorDetail with (nolock) where IsReporting=0 and (CentreID='" + (Code ?? "").Replace("'", "''") + "' or CentreID=0) and Active='1' and Deleted=0";
                     DataTable dt = AlertMessage.FillDataTable(query);
 
                     for (int i = 0; i < dt.Rows.Count; i++)
