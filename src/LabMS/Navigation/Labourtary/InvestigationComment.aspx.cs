@@ -120,6 +120,11 @@ namespace LabMS.Navigation.Labourtary
             AppCode.BO.MessageDetail stat = new AppCode.BO.MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (obj == null || !UserSession.HasRight("Navigation/Labourtary/InvestigationComment.aspx", obj.CommentID == 0 ? "P_Save" : "P_Update"))
+            {
+                stat.MessageName = "";
+                return stat;
+            }
 
             try
             {
@@ -180,6 +185,11 @@ namespace LabMS.Navigation.Labourtary
                 return null;
 
             AppCode.BO.MessageDetail obj = new AppCode.BO.MessageDetail();
+            if (!UserSession.HasRight("Navigation/Labourtary/InvestigationComment.aspx", "P_Delete"))
+            {
+                obj.MessageName = "";
+                return obj;
+            }
             try
             {
                 string SSID = "";
