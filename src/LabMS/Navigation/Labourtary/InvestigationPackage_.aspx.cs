@@ -203,7 +203,7 @@ namespace LabMS.Navigation.Labourtary
                 if (obj.TestID == 0)
                 {
                     objmsg.MessageID = SaveInvestigation(obj, testcodelist, testidlist);
-                    objmsg.MessageName = "Save Done";
+                    objmsg.MessageName = objmsg.MessageID > 0 ? "Save Done" : "";
                 }
                 else
                 {
