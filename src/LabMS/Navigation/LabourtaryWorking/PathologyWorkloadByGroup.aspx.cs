@@ -124,7 +124,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         TimeSpan ts = new TimeSpan(hours, minutes, 0);
                         DateTime newtime = receivetime.Add(ts);
                         TimeSpan remainig = (newtime) - DateTime.Now;
-                        entry.TATTimer = remainig.Hours.ToString() + "H:" + remainig.Minutes.ToString() + "M:" + remainig.Seconds.ToString() + "S";
+                        entry.TATTimer = ((int)remainig.TotalHours).ToString() + "H:" + remainig.Minutes.ToString() + "M:" + remainig.Seconds.ToString() + "S";
 
 
                     }
@@ -252,7 +252,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         adv = Detail.Active;
                     if (!adv)
                     {
-                        Approval = AlertMessage.Get_details("select count(*) from Bill_OrderDetail with (nolock) where BillID='" + BillID.ToString() + "' and CondDoctorID='" + DoctorID + "' or Cond1DoctorID='" + DoctorID + "' or Cond2DoctorID ='" + DoctorID + "' or Cond3DoctorID='" + DoctorID + "'");
+                        Approval = AlertMessage.Get_details("select count(*) from Bill_OrderDetail with (nolock) where BillID='" + BillID.ToString() + "' and (CondDoctorID='" + DoctorID + "' or Cond1DoctorID='" + DoctorID + "' or Cond2DoctorID ='" + DoctorID + "' or Cond3DoctorID='" + DoctorID + "')");
                     }
                     else
                         Approval = "#";
@@ -353,6 +353,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         #endregion
 
                     }
+                    Active = false;
                     var SettingDetailStatus1 = GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SSMSP" && o.Active == true);
                     foreach (var Detail in SettingDetailStatus1)
                     {
@@ -382,6 +383,7 @@ namespace LabMS.Navigation.LabourtaryWorking
 
                     }
 
+                    Active = false;
                     var SettingDetailStatus2 = GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SSMSC" && o.Active == true);
                     foreach (var Detail in SettingDetailStatus2)
                     {
@@ -467,6 +469,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         #endregion
 
                     }
+                    Active = false;
                     var SettingDetailStatus1 = GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SMAILP" && o.Active == true);
                     foreach (var Detail in SettingDetailStatus1)
                     {
@@ -495,6 +498,7 @@ namespace LabMS.Navigation.LabourtaryWorking
 
                     }
 
+                    Active = false;
                     var SettingDetailStatus2 = GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SMAILC" && o.Active == true);
                     foreach (var Detail in SettingDetailStatus2)
                     {
