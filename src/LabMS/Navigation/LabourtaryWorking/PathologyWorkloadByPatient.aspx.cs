@@ -63,6 +63,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -88,7 +89,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             {
                 var safePatientFilter = (PatientFilter ?? string.Empty).Replace("'", "''");
 
-                var sqlCmd = "select top 50  * from  View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from  Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + (DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString() + "' and '" + (DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString() + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
+                var sqlCmd = "select top 50  * from  View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from  Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + (DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + (DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
                 DataTable dtblBillDetail = AlertMessage.FillDataTable(sqlCmd);
                 for (int i = 0; i < dtblBillDetail.Rows.Count; i++)
                 {
