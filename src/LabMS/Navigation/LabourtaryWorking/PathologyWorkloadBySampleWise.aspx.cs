@@ -50,6 +50,8 @@ namespace LabMS.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                HttpContext.Current.Session["WorkloadPrint"] = null;
+                throw;
             }
         }
         private static string SqlText(string value)
@@ -115,7 +117,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                             TimeSpan ts = new TimeSpan(hour_add, min_add, 0);
                             DateTime dt2 = dt1.Add(ts);
                             TimeSpan difference = (dt2 - (DateTime.Now));
-                            BOL.TATTimer = difference.Hours.ToString() + "H:" + difference.Minutes + "M:" + difference.Seconds + "S";
+                            BOL.TATTimer = ((int)difference.TotalHours).ToString() + "H:" + difference.Minutes + "M:" + difference.Seconds + "S";
                         }
                         catch (Exception ex)
                         {
@@ -161,7 +163,10 @@ namespace LabMS.Navigation.LabourtaryWorking
                             return ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("1") + "&@F=" + Security.Encryption.Encode("1") + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                         }
                         else
+                        {
+                            HttpContext.Current.Session["Procedure"] = VeltaVex.AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
                             return ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("0") + "&@F=" + Security.Encryption.Encode("0") + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
+                        }
                     }
                     // Standard Html Report End 
                     ReportPrintValidate(ID, true, SampleID);
@@ -181,6 +186,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [System.Web.Services.WebMethod]
         public static string ReportValidate(int BillID, bool Status, string SampleID)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 // Report Check Box Check Based on Balance
