@@ -81,6 +81,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             {
 
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 #endregion
@@ -104,7 +105,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 PatientFilter = EscapeSqlText(PatientFilter);
                 string strSQL = "select top 50 * from View_sampleCollectionbySample with (nolock) " +
                     "  where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate " +
-                    " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' " +
+                    " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' " +
                     "and PatientFilter like '%" + PatientFilter + "%'  order by billid desc";
                 DataTable tblDetail = AlertMessage.FillDataTable(strSQL);
                 for (int i = 0; i < tblDetail.Rows.Count; i++)
@@ -332,7 +333,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     string cmdText = "Pro_Labourtary_SampleReceiving";
                     param.Add(new SQLParameter("@SCID", ReceiveObj[id].SCID));
                     param.Add(new SQLParameter("@OrderID", ReceiveObj[id].OrderID));
-                   param.Add(new SQLParameter("@SampleBoyID", ReceiveObj[id].SampleBoyID));
+                   param.Add(new SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                     param.Add(new SQLParameter("@SampleID", ReceiveObj[id].SampleID));
                     param.Add(new SQLParameter("@SampleNo", obObj.SampleNo));
                     param.Add(new SQLParameter("@Received", obObj.Received));
