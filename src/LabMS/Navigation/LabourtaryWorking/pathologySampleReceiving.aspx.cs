@@ -80,8 +80,8 @@ namespace LabMS.Navigation.LabourtaryWorking
                 PatientFilter = SqlText(PatientFilter);
                 string QueryString = "select top 50 * from View_sampleCollectionbySample with (nolock)   where CentreID in " +
                     "(select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID +
-                    "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and '"
-                + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and PatientFilter like '%"
+                    "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '"
+                + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%"
                 + PatientFilter + "%'  order by billid desc";
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(QueryString);
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -406,6 +406,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [System.Web.Services.WebMethod]
         public static object Barcode(int Number, string type, string barcode, string SID, string BID)
         {
+            if (!(Security.BusinessLogic.UserAccess.UserSession.CheckSession()))
+                return null;
             MessageDetail objResult = new MessageDetail();
             try
             {
