@@ -237,6 +237,11 @@ namespace LabMS.Navigation.MIS
 
         public static DataSet GetReportdata(Int32 ID, int CentreID, int UserID, int PatientCategoryID, int DoctorID, string FromDate, string ToDate, string ReceiptType)
         {
+            string misQuery = Common.GlobalProperties.UserLogin.UserType == 0
+                ? "select ButtonID from View_MISPermission with (nolock) where RoleID='" + Common.GlobalProperties.UserLogin.RoleID.ToString() + "' and ButtonID='" + ID.ToString() + "'"
+                : "select ButtonID from View_MISPermission with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' and ButtonID='" + ID.ToString() + "'";
+            if (AlertMessage.FillDataTable(misQuery).Rows.Count == 0)
+                throw new UnauthorizedAccessException("Access denied.");
             HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where ButtonID='" + ID.ToString() + "' and NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
             string Procedure = HttpContext.Current.Session["Procedure"].ToString();
 
