@@ -137,7 +137,7 @@ namespace LabMS.Navigation.Onlineexamination
                     Obj.Option3 = dt.Rows[i]["Option3"].ToString();
                     Obj.Option4 = dt.Rows[i]["Option4"].ToString();
                     Obj.Option5 = dt.Rows[i]["Option5"].ToString();
-                    Obj.Answer = dt.Rows[i]["Answer"].ToString();
+                    Obj.Answer = string.Empty;
                     Obj.UserAnswer = dt.Rows[i]["CorrectAnswer"].ToString();
 
                     Objs.Add(Obj);
