@@ -79,10 +79,10 @@ namespace LabMS.Navigation.PathologyWorking
                 string centre = (CentreID ?? string.Empty).Replace("'", "''");
                 if (CentreID == "0")
                     query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where "
-                        + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
+                        + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
                 else
                     query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID='" + centre + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where "
-                    + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
+                    + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
 
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(query);
 
@@ -124,6 +124,8 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                objIList = new LabourtaryDetailList();
+                HttpContext.Current.Session["BulkSampleReceive"] = objIList;
                 return objIList;
             }
         }
@@ -304,7 +306,7 @@ namespace LabMS.Navigation.PathologyWorking
                             colSqlParameters.Add(new SQLParameter("@OrderID", objIList[i].OrderID));
                             colSqlParameters.Add(new SQLParameter("@SampleBoyID", objIList[i].SampleBoyID));
                             colSqlParameters.Add(new SQLParameter("@SampleID", objIList[i].SampleID));
-                            colSqlParameters.Add(new SQLParameter("@SampleNo", obObj.SampleNo));
+                            colSqlParameters.Add(new SQLParameter("@SampleNo", objIList[i].SampleNo));
                             colSqlParameters.Add(new SQLParameter("@Received", obObj.Received));
                             colSqlParameters.Add(new SQLParameter("@Rejected", obObj.Rejected));
                             colSqlParameters.Add(new SQLParameter("@RejectedDetail", obObj.RejectedDetail));
@@ -314,7 +316,7 @@ namespace LabMS.Navigation.PathologyWorking
                             colSqlParameters.Add(new SQLParameter("@ReceivedTime", DateTime.ParseExact(obObj.ReceivedTime, "HH:mm", CultureInfo.InvariantCulture)));
                             colSqlParameters.Add(new SQLParameter("@CollectionDate", DateTime.ParseExact(obObj.CollectionDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
                             colSqlParameters.Add(new SQLParameter("@CollectionTime", DateTime.ParseExact(obObj.CollectionTime, "HH:mm", CultureInfo.InvariantCulture)));
-                            colSqlParameters.Add(new SQLParameter("@BillID", obObj.BillID));
+                            colSqlParameters.Add(new SQLParameter("@BillID", objIList[i].BillID));
                             colSqlParameters.Add(new SQLParameter("@ContainerNo", obObj.ContainerNo));
                             colSqlParameters.Add(new SQLParameter("@ContainerRemark", obObj.ContainerRemark));
                             colSqlParameters.Add(new SQLParameter("@IsLabTransfer", obObj.IsLabTransfer));
@@ -447,6 +449,8 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                objIList = new LabourtaryDetailList();
+                HttpContext.Current.Session["ReceivingSample"] = objIList;
                 return objIList;
             }
         }
