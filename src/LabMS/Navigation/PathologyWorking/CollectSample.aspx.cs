@@ -59,6 +59,7 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                Response.Redirect(this.ResolveClientUrl("~/Default.aspx#AccessDenied"));
             }
 
         }
@@ -356,7 +357,7 @@ namespace LabMS.Navigation.PathologyWorking
                     oblistSQLParameter.Add(new SQLParameter("@IsSampleCollect", obObj.IsSampleCollect));
                   
                    
-                    if (obObj.SCID > 0)
+                    if (Lst[i].SCID > 0)
                     {
                         if (Action == "R")
                             oblistSQLParameter.Add(new SQLParameter("@Action", "R"));
@@ -451,6 +452,8 @@ namespace LabMS.Navigation.PathologyWorking
         }
         [WebMethod]
         public static object Barcode(int Number, string type, string barcode, string SID, string BID) {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             MessageDetail obMessageDetail = new MessageDetail();
 
             try {
