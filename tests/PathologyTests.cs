@@ -112,9 +112,10 @@ public class PathologyTests
         Assert.StartsWith("data:image/png;base64,", (await l.Call("BulkReceiveSample", "Barcode", new { Number = 1, type = "Q", barcode = number, SID = l.Sample.ToString(), BID = l.Bill.ToString() })).GetProperty("MessageName").GetString());
 
         await l.Site.OpenAsync("Pathology TAT");
+        Db.Scalar("update LabMaster_Test set TATTime = '48:00' where TestID = @t", ("t", l.Test));
         var tat = Row(await l.Call("PathologyTATDetail", "GetWorkloadDetail", new { FromDate = Today, ToDate = Tomorrow, PatientFilter = "path.collect", groupid = l.Group.ToString(), status = "A" }), l.Bill);
         Assert.Equal(("path.collect group", "B"), (tat.GetProperty("TestGroup").GetString(), tat.GetProperty("Recheck").GetString()));
-        Assert.Matches(@"^\d+H:\d+M:\d+S$", tat.GetProperty("TATTimer").GetString());
+        Assert.Matches(@"^(2[4-9]|[3-5]\d)H:\d+M:\d+S$", tat.GetProperty("TATTimer").GetString());
         Assert.Equal("Choose", (await l.Call("PathologyTATDetail", "BindComboBox", new { BindFor = "ddlsample", status = "" }))[0].GetProperty("SampleName").GetString());
     }
 

@@ -60,12 +60,19 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
         private static string EscapeSqlText(string value)
         {
             return value == null ? null : value.Replace("'", "''");
+        }
+
+        private static string FormatDateAndTime(object date, object time)
+        {
+            if (date == DBNull.Value || time == DBNull.Value) { return ""; }
+            return Convert.ToDateTime(date).ToString("dd/MM/yyyy") + " " + Convert.ToDateTime(time).ToString("HH:mm:ss");
         }
 
         [WebMethod]
@@ -91,11 +98,11 @@ namespace LabMS.Navigation.PathologyWorking
                 }
                 if (groupid == "0")
                 {
-                    query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + ValidateStatus + "  and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
+                    query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + ValidateStatus + "  and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
                 }
                 else
                 {
-                    query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + safeGroupID + "' " + ValidateStatus + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
+                    query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + safeGroupID + "' " + ValidateStatus + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
                 }
 
                 DataTable dataPatientBillDetail = AlertMessage.FillDataTable(query);
@@ -131,8 +138,8 @@ namespace LabMS.Navigation.PathologyWorking
                     PathologyDetial.Balance = Convert.ToBoolean(dataPatientBillDetail.Rows[i]["Balance"]);
 
                     PathologyDetial.ContainerRemark = dataPatientBillDetail.Rows[i]["ContainerRemark"].ToString();
-                    PathologyDetial.ReceiveDate = Convert.ToDateTime(dataPatientBillDetail.Rows[i]["ReceiveDate"]).ToString("dd/MM/yyyy") + " " + Convert.ToDateTime(dataPatientBillDetail.Rows[i]["ReceiveTime"]).ToString("HH:mm:ss");
-                    PathologyDetial.CollectionDate = Convert.ToDateTime(dataPatientBillDetail.Rows[i]["CollectDate"]).ToString("dd/MM/yyyy") + " " + Convert.ToDateTime(dataPatientBillDetail.Rows[i]["CollectTime"]).ToString("HH:mm:ss");
+                    PathologyDetial.ReceiveDate = FormatDateAndTime(dataPatientBillDetail.Rows[i]["ReceiveDate"], dataPatientBillDetail.Rows[i]["ReceiveTime"]);
+                    PathologyDetial.CollectionDate = FormatDateAndTime(dataPatientBillDetail.Rows[i]["CollectDate"], dataPatientBillDetail.Rows[i]["CollectTime"]);
 
                     PathologyDetial.ResultingDate = dataPatientBillDetail.Rows[i]["ResultDate"].ToString();
                     PathologyDetial.ResultCompleteDate = dataPatientBillDetail.Rows[i]["ResultCompleteDate"].ToString();
@@ -150,7 +157,7 @@ namespace LabMS.Navigation.PathologyWorking
 
                         DateTime resultDate = collDate.Add(span1);
                         TimeSpan rem = resultDate - DateTime.Now;
-                        PathologyDetial.TATTimer = rem.Hours.ToString() + "H:" + rem.Minutes.ToString() + "M:" + rem.Seconds.ToString() + "S";
+                        PathologyDetial.TATTimer = ((int)rem.TotalHours).ToString() + "H:" + rem.Minutes.ToString() + "M:" + rem.Seconds.ToString() + "S";
                     }
                     catch (Exception ex)
                     {
