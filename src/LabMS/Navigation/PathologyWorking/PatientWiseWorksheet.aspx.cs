@@ -44,6 +44,7 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         
@@ -94,7 +95,7 @@ namespace LabMS.Navigation.PathologyWorking
                         TimeSpan timeToAdd = new TimeSpan(hours, minutes, 0);
                         DateTime dueDateTime = receivedDateTime.Add(timeToAdd);
                         TimeSpan TATTime = dueDateTime-DateTime.Now;
-                        pathologyDetail.TATTimer = TATTime.Hours + "H:" + TATTime.Minutes + "M:" + TATTime.Seconds + "S";
+                        pathologyDetail.TATTimer = (int)TATTime.TotalHours + "H:" + TATTime.Minutes + "M:" + TATTime.Seconds + "S";
                     }
                     catch (Exception ex)
                     {
