@@ -59,6 +59,7 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -95,9 +96,9 @@ namespace LabMS.Navigation.PathologyWorking
                     statusq = " and ReportValidation='" + EscapeSql(status) + "' ";
 
                 if (groupid == "0")
-                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + statusq + "  and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
+                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + statusq + "  and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
                 else
-                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + EscapeSql(groupid) + "' " + statusq + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
+                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + EscapeSql(groupid) + "' " + statusq + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
 
                 DataTable PatientList = VeltaVex.AlertMessage.FillDataTable(sql);
                 for (int j = 0; j < PatientList.Rows.Count; j++)
