@@ -83,7 +83,7 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 string safeFilter = (PatientFilter ?? "").Replace("'", "''");
 
-                string querrynew = "select top 50  * from View_LabourtaryWorkloadOutsource with (nolock) where IsOutsource<>0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safeFilter + "%' order by BillID desc";
+                string querrynew = "select top 50  * from View_LabourtaryWorkloadOutsource with (nolock) where IsOutsource<>0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safeFilter + "%' order by BillID desc";
 
 
                 System.Data.DataTable dtresult = VeltaVex.AlertMessage.FillDataTable(querrynew);
@@ -129,7 +129,7 @@ namespace LabMS.Navigation.PathologyWorking
                         TimeSpan Timer = dtRecive - DateTime.Now;
 
 
-                        objPhar.TATTimer = Timer.Hours.ToString() + "H:" + Timer.Minutes.ToString() + "M:" + Timer.Seconds.ToString() + "S";
+                        objPhar.TATTimer = ((int)Timer.TotalHours).ToString() + "H:" + Timer.Minutes.ToString() + "M:" + Timer.Seconds.ToString() + "S";
                     }
                     catch (Exception exd)
                     {
@@ -198,6 +198,7 @@ namespace LabMS.Navigation.PathologyWorking
                     }
                     else
                     {
+                        System.Web.HttpContext.Current.Session["Procedure"] = VeltaVex.AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + System.Web.HttpContext.Current.Session["NavigationID"] + "'");
                         return ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("0") + "&@F=" + Security.Encryption.Encode("0") + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                     }
                 }
@@ -231,6 +232,9 @@ namespace LabMS.Navigation.PathologyWorking
 
         public static string ReportValidate(int BillID, Boolean Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
+
             try
             {
                 bool URFStatus = false;
@@ -260,7 +264,7 @@ namespace LabMS.Navigation.PathologyWorking
                     }
 
                     if (!CheckStatus)
-                        RDDCount = VeltaVex.AlertMessage.Get_details("select count(*) from Bill_OrderDetail with (nolock) where BillID='" + BillID + "' and CondDoctorID='" + DoctorID + "' or Cond1DoctorID='" + DoctorID + "' or Cond2DoctorID ='" + DoctorID + "' or Cond3DoctorID='" + DoctorID + "'");
+                        RDDCount = VeltaVex.AlertMessage.Get_details("select count(*) from Bill_OrderDetail with (nolock) where BillID='" + BillID + "' and (CondDoctorID='" + DoctorID + "' or Cond1DoctorID='" + DoctorID + "' or Cond2DoctorID ='" + DoctorID + "' or Cond3DoctorID='" + DoctorID + "')");
                     else
                         RDDCount = "#";
 
