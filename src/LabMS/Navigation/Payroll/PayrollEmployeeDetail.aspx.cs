@@ -56,6 +56,7 @@ namespace LabMS.Navigation.Payroll
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -165,6 +166,11 @@ namespace LabMS.Navigation.Payroll
 
             try
             {
+                if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeDetail.aspx", obj.EDID == 0 ? "P_Save" : "P_Update"))
+                {
+                    msgd.MessageName = "";
+                    return msgd;
+                }
                 ParameterList ParamList = new ParameterList();
                 string proc = "Pro_Master_Payroll_EmployeeDetail";
                 ParamList.Add(new SQLParameter("@EDID", obj.EDID));
@@ -291,6 +297,8 @@ namespace LabMS.Navigation.Payroll
             MessageDetail _doctor = new MessageDetail();
             try
             {
+                if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeDetail.aspx", "P_Delete"))
+                    return _doctor;
                 string ID_info = "";
                 AlertMessage.Insert("update Payroll_EmployeeDetail set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID + "' where EDID=" + ID, out ID_info);
                 _doctor.MessageID = 1; 
