@@ -152,6 +152,8 @@ namespace LabMS.Navigation.Payroll
             {
                 try
                 {
+                    if (!UserSession.HasRight("Navigation/Payroll/PayrollHead.aspx", obj.WHDID == 0 ? "P_Save" : "P_Update"))
+                        return null;
                     ParameterList param = new ParameterList();
                     string Spname = "Pro_Master_MasterPayrollHeadDetail";                   
                     param.Add(new SQLParameter("@WHDID", obj.WHDID));
@@ -249,6 +251,8 @@ namespace LabMS.Navigation.Payroll
             }
             else
             {
+                if (!UserSession.HasRight("Navigation/Payroll/PayrollHead.aspx", "P_Delete"))
+                    return null;
                 MessageDetail msg = new MessageDetail();
                 try
                 {
