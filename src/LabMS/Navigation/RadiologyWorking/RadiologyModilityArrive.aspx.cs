@@ -46,6 +46,7 @@ namespace LabMS.Navigation.RadiologyWorking
             catch (Exception Err)// if any Excetion occurs
             {
                 Common.GlobalMethods.WriteError(Err.Message);
+                throw;
             }
         }
         [System.Web.Services.WebMethod]
@@ -56,7 +57,7 @@ namespace LabMS.Navigation.RadiologyWorking
             try
             {
                 string safePatientFilter = (PatientFilter ?? "").Replace("'", "''");
-                string SQL = "select top 50 * from View_ModilityArrive with (nolock)  where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%'  order by orderid desc";
+                string SQL = "select top 50 * from View_ModilityArrive with (nolock)  where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%'  order by orderid desc";
                 DataTable dtlData = AlertMessage.FillDataTable(SQL);
                 for (int i = 0; i < dtlData.Rows.Count; i++)
                 {
