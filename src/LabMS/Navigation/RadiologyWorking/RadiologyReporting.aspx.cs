@@ -183,6 +183,8 @@ namespace LabMS.Navigation.RadiologyWorking
         [WebMethod]
         public static object SaveReporting(string OrderID, string ID, string ReportResult, string Code, string Status)
         {
+            if (!UserSession.CheckSession())
+                return null;
             MessageDetail ResultMessage = new MessageDetail();
 
             Database.Common.ParameterList ParaList = new Database.Common.ParameterList();
@@ -220,6 +222,8 @@ namespace LabMS.Navigation.RadiologyWorking
         [WebMethod]
         public static object DeleteResult(int ID , int OrderID)
         {
+            if (!UserSession.CheckSession())
+                return null;
             MessageDetail ResultMessage = new MessageDetail();
             try
             {
