@@ -61,6 +61,7 @@ namespace LabMS.Navigation.RadiologyWorking
             catch (Exception Ex)
             {
                 GlobalMethods.WriteError(Ex.Message);
+                throw;
             }
         }
 
@@ -203,13 +204,13 @@ namespace LabMS.Navigation.RadiologyWorking
         {
 
             StringBuilder sb = new StringBuilder();
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RadiologyWorking/RadiologyWorkload.aspx", "P_Print"))
                 return null;
             try
             {
                 sb.Length = 0;
 
-                string Querycommand = "select * from View_reportRadiologyDetail with (nolock) where OrderID='" + ID.ToString() + "'";
+                string Querycommand = "select * from View_reportRadiologyDetail with (nolock) where OrderID='" + ID.ToString() + "' and OrderID in (select OrderID from View_RadiologyReporting with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1))";
 
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(Querycommand);
                 if (dt.Rows.Count > 0)
@@ -225,12 +226,12 @@ namespace LabMS.Navigation.RadiologyWorking
                             sb.Append("<tr><td align='center' rowspan='4'style='width:10%' ></td>");
 
                             sb.Append("<td align='center' style='font-size:13pt;'>");
-                            sb.Append("<strong>" + dt.Rows[i]["CompanyName"].ToString().ToUpper() + "</strong></td>");
+                            sb.Append("<strong>" + HttpUtility.HtmlEncode(dt.Rows[i]["CompanyName"].ToString().ToUpper()) + "</strong></td>");
                             sb.Append("<td align='center' rowspan='4'style='width:10%' ></td></tr>");
 
-                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>" + dt.Rows[i]["OwnerName"].ToString() + "</strong></td></tr>");
-                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>" + dt.Rows[i]["Address"].ToString() + "</strong></td></tr>");
-                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>Ph No. " + dt.Rows[i]["Mobile"].ToString() + "," + dt.Rows[i]["EmergencyMobile"].ToString() + " <a href='mailto:" + dt.Rows[i]["EmailID"].ToString() + "'> " + dt.Rows[i]["EmailID"].ToString() + " </a> <a href='" + dt.Rows[i]["Website"].ToString() + "'>" + dt.Rows[i]["Website"].ToString() + "</a></strong></td></tr>");
+                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>" + HttpUtility.HtmlEncode(dt.Rows[i]["OwnerName"].ToString()) + "</strong></td></tr>");
+                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>" + HttpUtility.HtmlEncode(dt.Rows[i]["Address"].ToString()) + "</strong></td></tr>");
+                            sb.Append("<tr><td align='center' style='font-size:11pt;'><strong>Ph No. " + HttpUtility.HtmlEncode(dt.Rows[i]["Mobile"].ToString()) + "," + HttpUtility.HtmlEncode(dt.Rows[i]["EmergencyMobile"].ToString()) + " <a href='mailto:" + HttpUtility.HtmlEncode(dt.Rows[i]["EmailID"].ToString()) + "'> " + HttpUtility.HtmlEncode(dt.Rows[i]["EmailID"].ToString()) + " </a> <a href='" + HttpUtility.HtmlEncode(dt.Rows[i]["Website"].ToString()) + "'>" + HttpUtility.HtmlEncode(dt.Rows[i]["Website"].ToString()) + "</a></strong></td></tr>");
                             sb.Append("</table>");
 
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
@@ -251,19 +252,19 @@ namespace LabMS.Navigation.RadiologyWorking
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
                             sb.Append("<tr>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>UHID No.</b></td>");
-                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + dt.Rows[i]["UHID"].ToString() + "</td>");
+                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["UHID"].ToString()) + "</td>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Reporting Date </b></td>");
                             sb.Append("<td align='left'style='width:18%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>: " + DateTime.Now.ToString("dd/MM/yyyy HH:mm") + "&nbsp;</b></td>");
                             sb.Append("</tr>");
                             sb.Append("<tr>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Patient Name</b></td>");
-                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + dt.Rows[i]["PatientName"].ToString() + "</td>");
+                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["PatientName"].ToString()) + "</td>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Date</b></td>");
                             sb.Append("<td align='left'style='width:18%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + Convert.ToDateTime(dt.Rows[i]["BillOpenDate"].ToString()).ToString("dd/MM/yyyy HH:mm") + "</td>");
                             sb.Append("</tr>");
                             sb.Append("<tr>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Kin Name</b></td>");
-                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + dt.Rows[i]["GuardianName"].ToString() + "</td>");
+                            sb.Append("<td align='left'style='width:23%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["GuardianName"].ToString()) + "</td>");
                             sb.Append("<td align='left'style='width:12%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Age/Gender</b></td>");
 
                             string AgeInfo = "";
@@ -275,16 +276,16 @@ namespace LabMS.Navigation.RadiologyWorking
                                 SexInfo = "Female";
                             if (dt.Rows[i]["GenderID"].ToString() == "O")
                                 SexInfo = "Other";
-                            sb.Append("<td align='left'style='width:18%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + dt.Rows[i]["AgeYear"].ToString() + "Y <b> / </b>" + SexInfo + "</td>");
+                            sb.Append("<td align='left'style='width:18%;padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["AgeYear"].ToString()) + "Y <b> / </b>" + SexInfo + "</td>");
                             sb.Append("</tr>");
                             sb.Append("<tr>");
                             sb.Append("<td align='left' style='width:12%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Address</b></td>");
-                            sb.Append("<td align='left' colspan='3'style='width:53%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + dt.Rows[i]["PAddress"].ToString() + "</td>");
+                            sb.Append("<td align='left' colspan='3'style='width:53%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["PAddress"].ToString()) + "</td>");
                             sb.Append("</tr>");
 
                             sb.Append("<tr>");
                             sb.Append("<td align='left' style='width:12%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'></td>");
-                            sb.Append("<td align='left' colspan='3'style='width:53%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>EmailID :<b>" + dt.Rows[i]["PEmailID"].ToString() + " ,&nbsp;</b> Contact No.:&nbsp;<b>" + dt.Rows[i]["PMobile"].ToString() + "</b></td>");
+                            sb.Append("<td align='left' colspan='3'style='width:53%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>:&nbsp;</b>EmailID :<b>" + HttpUtility.HtmlEncode(dt.Rows[i]["PEmailID"].ToString()) + " ,&nbsp;</b> Contact No.:&nbsp;<b>" + HttpUtility.HtmlEncode(dt.Rows[i]["PMobile"].ToString()) + "</b></td>");
                             sb.Append("</tr>");
                             sb.Append("</table>");
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
@@ -294,7 +295,7 @@ namespace LabMS.Navigation.RadiologyWorking
                             sb.Append("</table>");
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
                             sb.Append("<tr>");
-                            sb.Append("<td align='left'style=' padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b> Department : " + dt.Rows[i]["DepartmentName"].ToString() + " |  GroupName :  " + dt.Rows[i]["Groupname"].ToString() + " |  TestName : " + dt.Rows[i]["TestName"].ToString() + "</b></td>");
+                            sb.Append("<td align='left'style=' padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b> Department : " + HttpUtility.HtmlEncode(dt.Rows[i]["DepartmentName"].ToString()) + " |  GroupName :  " + HttpUtility.HtmlEncode(dt.Rows[i]["Groupname"].ToString()) + " |  TestName : " + HttpUtility.HtmlEncode(dt.Rows[i]["TestName"].ToString()) + "</b></td>");
                             sb.Append("</tr>");
                             sb.Append("<tr>");
                             sb.Append("<td align='left'style=' padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: solid;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><br />" + dt.Rows[i]["Result"].ToString() + "</td>");
@@ -308,9 +309,9 @@ namespace LabMS.Navigation.RadiologyWorking
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
                             sb.Append("<tr>");
 
-                            sb.Append("<td align='left'style='width:50%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>USER:</b>" + dt.Rows[i]["UserName"].ToString() + "</td>");
+                            sb.Append("<td align='left'style='width:50%; padding-left: 5px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>USER:</b>" + HttpUtility.HtmlEncode(dt.Rows[i]["UserName"].ToString()) + "</td>");
 
-                            sb.Append("<td align='right'style='width:50%; padding-left: 50px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Signature of the Doctor: " + dt.Rows[i]["DoctorName"].ToString() + "</td>");
+                            sb.Append("<td align='right'style='width:50%; padding-left: 50px; border-color: #000000; border-width: 1px;border-top-style: none;border-bottom-style: none;border-left-style: none; border-right-style: none;font-size:10pt;'><b>Signature of the Doctor: " + HttpUtility.HtmlEncode(dt.Rows[i]["DoctorName"].ToString()) + "</td>");
                             sb.Append("</tr>");
                             sb.Append("</table>");
                             sb.Append("<table class='nav-justified' style='font-family:Times New Roman; width:800px;border-collapse:collapse;'>");
@@ -338,6 +339,8 @@ namespace LabMS.Navigation.RadiologyWorking
         [System.Web.Services.WebMethod]
         public static object validateOrder(int ID, Boolean Validate)
         {
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RadiologyWorking/RadiologyWorkload.aspx", "P_Update"))
+                return null;
             AppCode.BO.MessageDetail objMessageDetail = new AppCode.BO.MessageDetail();
 
             try
@@ -375,6 +378,8 @@ namespace LabMS.Navigation.RadiologyWorking
         [System.Web.Services.WebMethod]
         public static object DeleteResult(int ID, int OrderID)
         {
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RadiologyWorking/RadiologyWorkload.aspx", "P_Delete"))
+                return null;
             AppCode.BO.MessageDetail objMessageDetail = new AppCode.BO.MessageDetail();
 
             try
