@@ -19,6 +19,8 @@ namespace LabMS.Navigation.Reporting
                     navigationAuthority = VeltaVex.AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where NavigationID=" + ID + " and RoleID=" + Common.GlobalProperties.UserLogin.RoleID.ToString());
                 else
                     navigationAuthority = VeltaVex.AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where  NavigationID=" + ID + " and UserID=" + Common.GlobalProperties.UserLogin.UserID.ToString());
+                if (navigationAuthority == null || navigationAuthority.Rows.Count == 0)
+                    Response.Redirect(ResolveClientUrl("~/Default.aspx#AccessDenied"));
             }
             catch (Exception ex)
             {
@@ -59,6 +61,7 @@ namespace LabMS.Navigation.Reporting
         [System.Web.Services.WebMethod]
         public static String SendMaildetail()
         {
+			if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             try
             {
                 string sql = "select top 1 * from Email_SendMailDetail with (nolock) where EmailStatus=0  and EmailFailCount<5 ";
