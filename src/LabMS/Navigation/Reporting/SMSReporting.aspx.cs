@@ -21,6 +21,8 @@ namespace LabMS.Navigation.Reporting
                     PermissionList = AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where NavigationID=" + NavigationId + " and RoleID=" + Common.GlobalProperties.UserLogin.RoleID);
                 else
                     PermissionList = AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where  NavigationID=" + NavigationId + " and UserID=" + Common.GlobalProperties.UserLogin.UserID);
+                if (PermissionList == null || PermissionList.Rows.Count == 0)
+                    Response.Redirect(this.ResolveClientUrl("~/Default.aspx#AccessDenied"));
           
             }
             catch (Exception Err)
@@ -64,6 +66,7 @@ namespace LabMS.Navigation.Reporting
         [System.Web.Services.WebMethod]
         public static string SendSMSdetail()
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return "";
             try
             {
                 string SQL = "select top 1 * from SMS_SendMessageDetail with (nolock) where SMSStatus=0  and FailCount<2 ";
