@@ -77,7 +77,7 @@ namespace LabMS.Navigation.SchoolMaster
             try
             {
                 string ack = "";
-                VeltaVex.AlertMessage.Insert("update OnlineExam_ClassDetail set Deleted=1, MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID + "' where ClassID='" + ID + "' and ClassID not in (select ClassID from OnlineExam_ClassSectionDetail where Deleted=0 and Active=0)", out ack);
+                VeltaVex.AlertMessage.Insert("update OnlineExam_ClassDetail set Deleted=1, MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID + "' where ClassID='" + ID + "' and ClassID not in (select ClassID from OnlineExam_ClassSectionDetail where Deleted=0)", out ack);
                 return ack;
             }
             catch (Exception ex)
