@@ -239,6 +239,7 @@ namespace LabMS.Navigation.SchoolMaster
         public static string DeleteDetailListByID(int ID)
         {
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolClassSectionDetail.aspx", "P_Delete")) return "";
             try
             {
                 string ack = "";
