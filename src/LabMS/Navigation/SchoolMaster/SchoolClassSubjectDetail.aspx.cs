@@ -238,7 +238,7 @@ namespace LabMS.Navigation.SchoolMaster
             try
             {
 
-                string existCode = VeltaVex.AlertMessage.Get_details("select count(*) from OnlineExam_ClassSubjectDetail with (nolock) where SubjectID='" + SubjectID + "' and ClassID='" + ClassID + "' and SectionID='" + SectionID + "' ");
+                string existCode = VeltaVex.AlertMessage.Get_details("select count(*) from OnlineExam_ClassSubjectDetail with (nolock) where SubjectID='" + SubjectID + "' and ClassID='" + ClassID + "' and SectionID='" + SectionID + "' and Deleted=0 ");
 
                 if (existCode == "0") { return ""; }
                 else { return "OK"; }
