@@ -138,6 +138,8 @@ namespace LabMS.Navigation.SchoolMaster
                 return null;
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolPaperSetDetail.aspx", obj.PaperSetID == 0 ? "P_Save" : "P_Update"))
+                    return null;
 
                 var parameter = new Database.Common.ParameterList();
                 var proc = "Pro_SchoolMaster_PaperSetDetail";
@@ -259,6 +261,8 @@ namespace LabMS.Navigation.SchoolMaster
 
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolPaperSetDetail.aspx", "P_Delete"))
+                    return "";
                 string message = "";
                 VeltaVex.AlertMessage.Insert("update OnlineExam_PaperSetDetail set Deleted=1, MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID + "' where PaperSetID='" + ID + "'", out message);
                 return message;
