@@ -121,6 +121,8 @@ namespace LabMS.Navigation.SchoolMaster
         public static object SaveData(string FileName, string tablename,int SetID)
         {
             var message = new MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
 
@@ -153,7 +155,9 @@ namespace LabMS.Navigation.SchoolMaster
                         connection.Close();
                         DataTable items = ds.Tables[0];
 
-                        SaveQuestion(items, SetID);
+                        var result = SaveQuestion(items, SetID);
+                        if (result == null || string.IsNullOrEmpty(result.MessageName))
+                            return result;
                         File.Delete(filePath);
                         return "";
                     }
