@@ -71,6 +71,11 @@ public class SchoolTests
         Assert.Equal("1", (await site.CallAsync(Master + "SchoolClassSectionDetail.aspx", "DeleteDetailListByID", new { ID = b })).GetString());
         Assert.Equal(new[] { "A" }, Names(await site.CallAsync(Master + "SchoolClassSectionDetail.aspx", "GetSectionDetail", new { ID = cls }), "SectionCode"));
         Assert.Equal("", (await site.CallAsync(Master + "SchoolClassSectionDetail.aspx", "CodeExist", new { Code = "B", ID = cls })).GetString());
+
+        await site.CallAsync(Master + "SchoolSubjectDetail.aspx", "DeleteSubjectByID", new { ID = subject });
+        await site.CallAsync(Master + "SchoolClassDetail.aspx", "DeleteClassByID", new { ID = cls });
+        Assert.Contains("SM1-1", Names(await site.CallAsync(Master + "SchoolSubjectDetail.aspx", "GetSubjectDetail"), "SubjectCode"));
+        Assert.Contains("SM1", Names(await site.CallAsync(Master + "SchoolClassDetail.aspx", "GetClassDetail"), "ClassCode"));
     }
 
     [Fact]

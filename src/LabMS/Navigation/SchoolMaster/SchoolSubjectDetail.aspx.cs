@@ -53,7 +53,7 @@ namespace LabMS.Navigation.SchoolMaster
 			try
             {
                 string msg = "";
-                VeltaVex.AlertMessage.Insert("update OnlineExam_SubjectDetail set Deleted=1, MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where SubjectID='" + ID.ToString() + "' and SubjectID not in (select SubjectID from OnlineExam_ClassSubjectDetail where Deleted=0 and Active=0)", out msg);
+                VeltaVex.AlertMessage.Insert("update OnlineExam_SubjectDetail set Deleted=1, MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where SubjectID='" + ID.ToString() + "' and SubjectID not in (select SubjectID from OnlineExam_ClassSubjectDetail where Deleted=0)", out msg);
                 return msg;
             }
             catch (Exception ex)
