@@ -66,6 +66,7 @@ namespace LabMS.Navigation.SchoolRegistration
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -279,6 +280,9 @@ namespace LabMS.Navigation.SchoolRegistration
         [WebMethod]
         public static String[] SearchStudent(string StudentDetail, string Type)
         {
+            if (!UserSession.CheckSession())
+                return new String[0];
+
             List<String> MovieList = new List<String>();
             DataTable dt = new DataTable();
             if (Type == "0")
