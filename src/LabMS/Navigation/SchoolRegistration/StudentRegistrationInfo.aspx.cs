@@ -234,6 +234,8 @@ namespace LabMS.Navigation.SchoolRegistration
         [WebMethod]
         public static string[] SearchStudent(string StudentDetail, string Type)
         {
+            if (!UserSession.CheckSession()) // Verify User is Valid User or Not
+                return null;
             List<string> Item = new List<string>();
             DataTable dt = new DataTable();
             if (Type == "0")
@@ -262,8 +264,10 @@ namespace LabMS.Navigation.SchoolRegistration
                 return null;
             try
             {
-                SaveStudent(obj);
-                message.MessageName = "Save Done";
+                if (SaveStudent(obj) == 0)
+                    message.MessageName = "";
+                else
+                    message.MessageName = "Save Done";
                 return message;
             }
             catch (Exception EX)
@@ -320,7 +324,7 @@ namespace LabMS.Navigation.SchoolRegistration
                 queryStudent.SQLParameters.Add(new SQLParameter("@AgeYear", obj.AgeYear));
                 queryStudent.SQLParameters.Add(new SQLParameter("@AgeMonth", obj.AgeMonth));
                 queryStudent.SQLParameters.Add(new SQLParameter("@AgeDay", obj.AgeDay));
-                queryStudent.SQLParameters.Add(new SQLParameter("@DOB", DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
+                queryStudent.SQLParameters.Add(new SQLParameter("@DOB", string.IsNullOrEmpty(obj.DOB) ? DateTime.Now.Date : DateTime.ParseExact(obj.DOB, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
                 queryStudent.SQLParameters.Add(new SQLParameter("@Active", obj.Active));
                 queryStudent.SQLParameters.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
 
