@@ -145,6 +145,11 @@ namespace LabMS.Navigation.SoftwareInfo
             else
             {
 
+                if (!UserSession.HasRight("Navigation/SoftwareInfo/CouponDetail.aspx", obj.CouponID == 0 ? "P_Save" : "P_Update"))
+                {
+                    message.MessageName = "";
+                    return message;
+                }
                 try
                 {
 
@@ -238,6 +243,8 @@ namespace LabMS.Navigation.SoftwareInfo
             { return null; }
             else
             {
+                if (!UserSession.HasRight("Navigation/SoftwareInfo/CouponDetail.aspx", "P_Delete"))
+                    return "";
                 try
                 {
                     string OUTPUT = "";
