@@ -148,8 +148,13 @@ namespace LabMS.Navigation.SoftwareInfo
             try
             {
                 string OUTPUT = "";
+                bool failed = false;
 
                 CentreInfoDetailList lstTemplateData = (CentreInfoDetailList)System.Web.HttpContext.Current.Session["PermissionGroupList"];
+                bool canSave = UserSession.HasRight("Navigation/SoftwareInfo/DoctorGroupPermission.aspx", "P_Save");
+                bool canUpdate = UserSession.HasRight("Navigation/SoftwareInfo/DoctorGroupPermission.aspx", "P_Update");
+                if ((!canUpdate && lstTemplateData.Any(x => x.ID > 0)) || (!canSave && lstTemplateData.Any(x => x.ID <= 0)))
+                { return null; }
                 for (int i = 0; i < lstTemplateData.Count; i++)
                 {
                     MessageDetail message = new MessageDetail();
@@ -181,10 +186,13 @@ namespace LabMS.Navigation.SoftwareInfo
                         catch (Exception ex)
                         {
                             message.MessageName = "";
+                            failed = true;
                             GlobalMethods.WriteError("Doctor Group Permission Detail " + ex.Message);
                         }
                      }
                 }
+                if (failed)
+                    throw new InvalidOperationException("Doctor Group Permission Detail could not be saved.");
                 return OUTPUT;
             }
             catch (Exception)
