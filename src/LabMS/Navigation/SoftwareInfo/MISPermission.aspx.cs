@@ -127,6 +127,8 @@ namespace LabMS.Navigation.SoftwareInfo
         {
             if (!UserSession.CheckSession())
             { return null; }
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/MISPermission.aspx", "P_Update"))
+            { return null; }
             MessageDetail message = new MessageDetail();
             try
             {
