@@ -162,6 +162,7 @@ namespace LabMS.Navigation.SoftwareInfo
             string str = string.Empty;
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/OccasionDetail.aspx", "P_Delete")) return messageDetail;
                 VeltaVex.AlertMessage.Insert("update Occation_OccationDetail set Deleted=1,MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where CID=" + ID.ToString() + "", out str);
                 messageDetail.MessageID = 1;
                 messageDetail.MessageName = "Work Done";
