@@ -65,7 +65,7 @@ namespace LabMS.Navigation.SoftwareInfo
                     obj.SenderID = dt.Rows[i]["SenderID"].ToString();
                     obj.CentreName = dt.Rows[i]["CentreName"].ToString();
                     obj.APIUserName = dt.Rows[i]["APIUserName"].ToString();
-                    obj.APIPassword = dt.Rows[i]["APIPassword"].ToString();
+                    obj.APIPassword = string.Empty;
                     obj.URL = dt.Rows[i]["URL"].ToString();
                     obj.URLParameter = dt.Rows[i]["URLParameter"].ToString();
                     obj.PSplit = dt.Rows[i]["PSplit"].ToString();
