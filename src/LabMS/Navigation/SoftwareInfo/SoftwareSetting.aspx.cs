@@ -112,6 +112,7 @@ namespace LabMS.Navigation.SoftwareInfo
         public static object UpdatePermissionDetail(int SID, string Tag, string TagValue)
         {
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/SoftwareSetting.aspx", "P_Update")) return null;
             AppCode.BO.MessageDetail md = new AppCode.BO.MessageDetail();
             string str = string.Empty;
             try
