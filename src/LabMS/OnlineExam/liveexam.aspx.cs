@@ -15,7 +15,7 @@ namespace LabMS.OnlineExam
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (!IsPostBack && Session["month"] == null)
             {
                 Session["month"] = DateTime.Now.ToString("MMM");
                 Session["year"] = DateTime.Now.ToString("yyyy");
@@ -46,7 +46,7 @@ namespace LabMS.OnlineExam
                     list.Option3 = dt.Rows[i]["Option3"].ToString();
                     list.Option4 = dt.Rows[i]["Option4"].ToString();
                     list.Option5 = dt.Rows[i]["Option5"].ToString();
-                    list.Answer = dt.Rows[i]["Answer"].ToString();
+                    list.Answer = String.Empty;
                     _detail.Add(list);
                 }
                 return _detail;
@@ -91,7 +91,7 @@ namespace LabMS.OnlineExam
                     list.Option3 = dt.Rows[i]["Option3"].ToString();
                     list.Option4 = dt.Rows[i]["Option4"].ToString();
                     list.Option5 = dt.Rows[i]["Option5"].ToString();
-                    list.Answer = dt.Rows[i]["Answer"].ToString();
+                    list.Answer = String.Empty;
                     _detail.Add(list);
                 }
                 return _detail;
