@@ -72,7 +72,7 @@ namespace LabMS.PatientNavigation
                         TimeSpan testtat = new TimeSpan(hr, min, 0);
                         DateTime tatdatetime = rdatetime.Add(testtat);
                         TimeSpan tatevent = tatdatetime - DateTime.Now;
-                        obj.TATTimer = tatevent.Hours.ToString() + "H:" + tatevent.Minutes.ToString() + "M:" + tatevent.Seconds.ToString() + "S";
+                        obj.TATTimer = ((int)tatevent.TotalHours).ToString() + "H:" + tatevent.Minutes.ToString() + "M:" + tatevent.Seconds.ToString() + "S";
                     }
                     catch(Exception ex)
                     {
