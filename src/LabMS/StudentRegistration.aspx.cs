@@ -161,7 +161,7 @@ namespace LabMS
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@AgeYear", obj.AgeYear));
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@AgeMonth", obj.AgeMonth));
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@AgeDay", obj.AgeDay));
-                query.SQLParameters.Add(new Database.Common.SQLParameter("@DOB", DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
+                query.SQLParameters.Add(new Database.Common.SQLParameter("@DOB", string.IsNullOrEmpty(obj.DOB) ? DateTime.Now.Date : DateTime.ParseExact(obj.DOB, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture)));
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@Active", obj.Active));
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@LoginID", 0));
                 query.SQLParameters.Add(new Database.Common.SQLParameter("@Action", "I"));
