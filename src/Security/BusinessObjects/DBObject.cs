@@ -32,7 +32,7 @@ namespace Security.BusinessObjects
                 if (_toDate == DateTime.MinValue)
                     return _toDate;
                 else
-                    return Convert.ToDateTime(_toDate.Month.ToString() + "/" + _toDate.Day.ToString() + "/" + _toDate.Year.ToString() + " 23:59:59.998");
+                    return new DateTime(_toDate.Year, _toDate.Month, _toDate.Day, 23, 59, 59, 998);
             }
             set { _toDate = value; }
         }
