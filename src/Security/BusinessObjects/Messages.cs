@@ -26,11 +26,11 @@ namespace Security.BusinessObjects
             get
             {
                 // An unset date is returned unchanged; a set date becomes 23:59:59.998 that day,
-                // parsed as month/day/year.
+                // built from its year, month and day.
                 if (_ValidTo == DateTime.MinValue)
                     return _ValidTo;
                 else
-                    return Convert.ToDateTime(_ValidTo.Month.ToString() + "/" + _ValidTo.Day.ToString() + "/" + _ValidTo.Year.ToString() + " 23:59:59.998");
+                    return new DateTime(_ValidTo.Year, _ValidTo.Month, _ValidTo.Day, 23, 59, 59, 998);
             }
             set { _ValidTo = value; }
         }
