@@ -33,6 +33,7 @@ namespace Security
                     using (MemoryStream memStream = new MemoryStream())
                     {
                         CurImg.Save(memStream, ImageFormat.Png);
+                        memStream.Position = 0;
                         byte[] base64array = memStream.ToArray();
                        
                         System.Drawing.Image CurrImage = System.Drawing.Image.FromStream(memStream);
@@ -78,6 +79,7 @@ namespace Security
                     using (MemoryStream memStream = new MemoryStream())
                     {
                         CurImg.Save(memStream, ImageFormat.Png);
+                        memStream.Position = 0;
                         byte[] base64array = memStream.ToArray();
                         System.Drawing.Image CurrImage = System.Drawing.Image.FromStream(memStream);
 
