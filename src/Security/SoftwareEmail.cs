@@ -199,7 +199,7 @@ namespace Security
                     string URL = dtb.Rows[0]["URL"].ToString();
                     string APIParameter = dtb.Rows[0]["URLParameter"].ToString();
                     string Success_Code = dtb.Rows[0]["SuccessCode"].ToString();
-                    string finalurl = APIParameter.Replace("@USERNAME", UserName).Replace("@PASSWORD", Password).Replace("@SENDERID", SenderID).Replace("@TO", MobileNo).Replace("@MESSAGE", Message + Linkdetail);
+                    string finalurl = APIParameter.Replace("@USERNAME", Uri.EscapeDataString(UserName)).Replace("@PASSWORD", Uri.EscapeDataString(Password)).Replace("@SENDERID", Uri.EscapeDataString(SenderID)).Replace("@TO", Uri.EscapeDataString(MobileNo)).Replace("@MESSAGE", Uri.EscapeDataString(Message + Linkdetail));
                    
                         System.Net.HttpWebResponse HttpResult = (HttpWebResponse)WebRequest.Create(URL + finalurl).GetResponse();
                         System.IO.Stream Street = HttpResult.GetResponseStream();
