@@ -158,10 +158,10 @@ namespace SelriNo.Navigation.Chat
                 // timestamp is the server's local time.
                 string qry =  "insert into Chat_OnlineMessageDetail (MessageName,MessageDate) values('"+Message?.Replace("'", "''")+"','"+DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture)+"')";
 
-                AlertMessage.Insert(qry,out outputid);
-                // The new message's ID is read back as the highest MessageID in the table, so the
-                // link row relies on no other message being inserted between these two statements.
-                string Messageid = AlertMessage.Get_details("select top 1 MessageID from Chat_OnlineMessageDetail with (nolock) order by MessageID Desc ");
+                // The new message's ID is read back with SCOPE_IDENTITY() in the same batch as the
+                // insert, so it is the ID of this message.
+                string Messageid;
+                AlertMessage.Insert(qry + "; select cast(SCOPE_IDENTITY() as int)", out outputid, out Messageid);
                 AlertMessage.Insert("insert into Chat_OnlineUserMessageDetail (MessageID,ReceiveID,SenderID) values('"+Messageid+"','"+UserID.ToString()+"','"+GlobalProperties.UserLogin.UserID.ToString()+"')",out outputid);
                 return outputid;
             }
