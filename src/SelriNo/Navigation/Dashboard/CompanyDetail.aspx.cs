@@ -54,6 +54,7 @@ namespace SelriNo.Navigation.Dashboard
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
