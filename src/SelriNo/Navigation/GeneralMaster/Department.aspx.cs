@@ -223,6 +223,8 @@ namespace SelriNo.Navigation.GeneralMaster
                 return null;
 
             BO.MessageDetail objrs = new BO.MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/GeneralMaster/Department.aspx", "P_Delete"))
+                return objrs;
             try
             {
                 string spName = "";
