@@ -243,6 +243,12 @@ namespace SelriNo.Navigation.GeneralMaster
         {
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             BO.MessageDetail objrs = new BO.MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/GeneralMaster/Group.aspx", "P_Delete"))
+            {
+                objrs.MessageID = 0;
+                objrs.MessageName = "Access Denied";
+                return objrs;
+            }
             try
             {
                 string spName = "";
