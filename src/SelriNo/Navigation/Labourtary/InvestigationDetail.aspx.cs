@@ -595,7 +595,7 @@ namespace SelriNo.Navigation.Labourtary
             catch (Exception ex)
             {
                 GlobalMethods.WriteError("Error Code:IDSI ----" + ex.Message);
-                return 0;
+                throw;
             }
         }
 
@@ -769,7 +769,7 @@ namespace SelriNo.Navigation.Labourtary
         public static object GetInvestigationItemDetail(string ColName, string ColValue, int RowIndex)
         {
             if (!UserAccess.UserSession.CheckSession()) return null;
-            InvestigationItemInfoDetailList ItemsList = (InvestigationItemInfoDetailList)HttpContext.Current.Session["TestItemList"];
+            InvestigationItemInfoDetailList ItemsList = (InvestigationItemInfoDetailList)HttpContext.Current.Session["TestItemList"] ?? new InvestigationItemInfoDetailList();
             if (ItemsList.Count == 0)
             {
                 InvestigationItemInfoDetail obj = new InvestigationItemInfoDetail();
@@ -883,10 +883,10 @@ namespace SelriNo.Navigation.Labourtary
             {
                 if (!UserAccess.UserSession.CheckSession()) return null;
                 string id = "";
-                AlertMessage.Insert("delete from LabMaster_TestItem where TestItemID='" + ItemID.ToString() + "'", out id);
                 InvestigationItemInfoDetailList ItemsList = (InvestigationItemInfoDetailList)HttpContext.Current.Session["TestItemList"];
                 if (ItemsList.Count > 1)
                 {
+                    AlertMessage.Insert("delete from LabMaster_TestItem where TestItemID='" + ItemID.ToString() + "'", out id);
                     ItemsList.RemoveAt(RowIndex);
                     HttpContext.Current.Session["TestItemList"] = ItemsList;
                     return "1";
@@ -1001,7 +1001,7 @@ namespace SelriNo.Navigation.Labourtary
             {
                 if (!UserAccess.UserSession.CheckSession()) return null;
                 
-                string Commenthtml = AlertMessage.Get_details("select Resulthtml from LabMaster_Testitem where  ItemID=(select MAX(ItemID) from LabMaster_Testitem with (nolock) where TestID=" + ID.ToString() + ")");
+                string Commenthtml = AlertMessage.Get_details("select Resulthtml from LabMaster_Testitem where TestID=" + ID.ToString() + " and ItemID=(select MAX(ItemID) from LabMaster_Testitem with (nolock) where TestID=" + ID.ToString() + ")");
            
                 return Commenthtml;
             }
@@ -1023,7 +1023,7 @@ namespace SelriNo.Navigation.Labourtary
             {
                 if (!UserAccess.UserSession.CheckSession()) return null;
                 string id = "";
-                AlertMessage.Insert("update LabMaster_TestItem set  Result='{C}',IsDescriptive=1,IsFulllength=1,  ResultHtml='" + EscapeSql(Commenthtml) + "' where ItemID=(select MAX(ItemID) from LabMaster_Testitem where TestID=" + ID.ToString() + " )", out id);
+                AlertMessage.Insert("update LabMaster_TestItem set  Result='{C}',IsDescriptive=1,IsFulllength=1,  ResultHtml='" + EscapeSql(Commenthtml) + "' where TestID=" + ID.ToString() + " and ItemID=(select MAX(ItemID) from LabMaster_Testitem where TestID=" + ID.ToString() + " )", out id);
                 return id;
             }
             catch (Exception ex)
