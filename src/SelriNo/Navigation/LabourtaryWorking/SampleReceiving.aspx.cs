@@ -65,6 +65,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -80,7 +81,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                 string Qry = "select top 50 * from View_SampleReceiving with (nolock) " +
                              " where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1)" +
                              " and BookingDate " +
-                             " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and PatientFilter like '%" + PatientFilter + "%' order by orderid desc";
+                             " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%" + PatientFilter + "%' order by orderid desc";
                 DataTable dt = AlertMessage.FillDataTable(Qry);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
