@@ -40,8 +40,8 @@ namespace SelriNo.Navigation.Machine
             try
             {
                 string sqlqry = "select * from View_Machine_OrderDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" +
-                    GlobalProperties.UserLogin.UserID + "'  and Status=1) and TransferDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) +
-                    "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";      
+                    GlobalProperties.UserLogin.UserID + "'  and Status=1) and TransferDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                    "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";      
                                 
                 DataTable dtdetail = AlertMessage.FillDataTable(sqlqry);
                 for (int i = 0; i < dtdetail.Rows.Count; i++)
