@@ -23,6 +23,8 @@ namespace SelriNo.Navigation.Machine
                 else
                     dt = VeltaVex.AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where " +
                         " NavigationID=" + NavigationID + " and UserID=" + Common.GlobalProperties.UserLogin.UserID);
+                if (dt == null || dt.Rows.Count == 0)
+                    Response.Redirect(this.ResolveClientUrl("~/Default.aspx#AccessDenied"));
             }
             catch (Exception)
             {
@@ -42,7 +44,7 @@ namespace SelriNo.Navigation.Machine
 
                     string SearchCriteria = "select * from View_Machine_MachineInterfacingResult with (nolock) where CentreID in " +
                     "(select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1)" +
-                    " and MachineDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";
+                    " and MachineDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";
 
                     System.Data.DataTable dt = VeltaVex.AlertMessage.FillDataTable(SearchCriteria);
 
