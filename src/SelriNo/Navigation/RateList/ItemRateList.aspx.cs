@@ -52,6 +52,7 @@ namespace SelriNo.Navigation.RateList
             }
             catch (Exception)
             {
+                throw;
             }
         }
         private static string SqlValue(string value)
@@ -253,7 +254,8 @@ namespace SelriNo.Navigation.RateList
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
-                return rlist;
+                HttpContext.Current.Session["RateList"] = null;
+                return null;
             }
         }
         [WebMethod]
@@ -348,8 +350,10 @@ namespace SelriNo.Navigation.RateList
             try
             {
                 string msg = "";
-                AlertMessage.Insert("Delete from Rate_MasterRateList where TypeID=" + SqlValue(TypeID) + " and  Type=" + SqlValue(Type) + " and PatientTypeID=" + SqlValue(PatientTypeID), out msg);
                 RateListDetailList objdetail = (RateListDetailList)HttpContext.Current.Session["RateList"];
+                if (objdetail == null)
+                    throw new InvalidOperationException("Rate list is not loaded.");
+                AlertMessage.Insert("Delete from Rate_MasterRateList where TypeID=" + SqlValue(TypeID) + " and  Type=" + SqlValue(Type) + " and PatientTypeID=" + SqlValue(PatientTypeID), out msg);
                 for (int i = 0; i < objdetail.Count; i++)
                 {
                     AlertMessage.Insert("insert into Rate_MasterRateList(Type,TypeID,PatientTypeID,ItemID,EmergencyRate,NightRate,PrivateRate,NormalRate,Active) values(" + SqlValue(Type) + "," + SqlValue(TypeID) + "," + SqlValue(PatientTypeID) + "," + objdetail[i].TestID.ToString() + "," + objdetail[i].EmergencyRate.ToString() + "," + objdetail[i].NightRate.ToString() + "," + objdetail[i].PrivateRate.ToString() + "," + objdetail[i].NormalRate.ToString() + ",'1')", out msg);
