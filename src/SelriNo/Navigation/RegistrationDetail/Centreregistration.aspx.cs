@@ -308,6 +308,12 @@ namespace SelriNo.Navigation.RegistrationDetail
             MessageDetail objMessageDetail = new MessageDetail();
             try
             {
+                if (!UserSession.HasRight("Navigation/RegistrationDetail/Centreregistration.aspx", "P_Delete"))
+                {
+                    objMessageDetail.MessageID = 0;
+                    objMessageDetail.MessageName = "Access Denied";
+                    return objMessageDetail;
+                }
                 string sts = "";
                 VeltaVex.AlertMessage.Insert("update Company_CentreDetail set Deleted=1,MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where CentreID=" + ID.ToString(), out sts);
                 objMessageDetail.MessageID = 1;
