@@ -296,6 +296,12 @@ namespace SelriNo.Navigation.RegistrationDetail
             try
             {
                 string MachineName = "";
+                if (!UserSession.HasRight("Navigation/RegistrationDetail/ConsultationRegistration.aspx", "P_Delete"))
+                {
+                    item.MessageID = 0;
+                    item.MessageName = "Access Denied";
+                    return item;
+                }
                 string strUpdateCentre = "update Doctor_DoctorDetail set Deleted=1 where DoctorID=" + ID + "";
                 AlertMessage.Insert(strUpdateCentre, out MachineName);
                 item.MessageID = 1;
