@@ -230,7 +230,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             PatientDetail PD = new PatientDetail();
             try
             {
-                string PDQuery = "select * from Patient_PatientDetail with (nolock) where Deleted=0 and PatientID=" + ID;
+                string PDQuery = "select * from Patient_PatientDetail with (nolock) where Deleted=0 and PatientID=" + ID + " and PatientID in (select PatientID from View_GridPatientDetail with (nolock) where CentreID=0 or CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1))";
                 DataTable PDdt = AlertMessage.FillDataTable(PDQuery);
                 for (int i = 0; i < PDdt.Rows.Count; i++)
                 {
@@ -282,10 +282,15 @@ namespace SelriNo.Navigation.RegistrationDetail
             if (!UserSession.CheckSession())
                 return null;
             MessageDetail outputMessage = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/RegistrationDetail/PatientRegistration.aspx", "P_Delete"))
+            {
+                outputMessage.MessageName = "Access Denied";
+                return outputMessage;
+            }
             try
             {
                 string Message = "";
-                string query = "update Patient_PatientDetail set Deleted=1 where PatientID=" + ID;
+                string query = "update Patient_PatientDetail set Deleted=1 where PatientID=" + ID + " and PatientID in (select PatientID from View_GridPatientDetail with (nolock) where CentreID=0 or CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1))";
 
                 AlertMessage.Insert(query, out Message);
                 outputMessage.MessageID = 1;
@@ -317,12 +322,14 @@ namespace SelriNo.Navigation.RegistrationDetail
                 if (obj.PatientID == 0)
                 {
                     obj.Patientdetail = objr;
-                    SavePatient(obj);
+                    if (SavePatient(obj) == 0)
+                        throw new Exception("Patient save failed");
                     outputMessage.MessageName = "Save Done";
                 }
                 else
                 {
-                    UpdatePatient(obj);
+                    if (UpdatePatient(obj) == 0)
+                        throw new Exception("Patient update failed");
                     outputMessage.MessageName = "Modify Done";
                 }
                 return outputMessage;
@@ -453,10 +460,11 @@ namespace SelriNo.Navigation.RegistrationDetail
 
                 TQL.Add(TQ);
                 Database.DatabaseHelper.ExecuteQuery.ExecuteNonQuery(TQL);
-                return Convert.ToInt32(TQL[0].SQLParameters.GetParameterByName("@PID").ParameterValue);
+                return Convert.ToInt32(TQL[0].SQLParameters.GetParameterByName("@PatientID").ParameterValue);
             }
             catch (Exception e)
             {
+                GlobalMethods.WriteError(e.Message);
                 return 0;
             }
 
