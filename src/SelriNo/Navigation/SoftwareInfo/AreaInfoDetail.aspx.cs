@@ -38,6 +38,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             catch (Exception exc)
             {
                 Common.GlobalMethods.WriteError(exc.Message);
+                throw;
             }
         }
         #region methods
@@ -99,6 +100,11 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             AppCode.BO.MessageDetail msg = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/AreaInfoDetail.aspx", obj.AreaID == 0 ? "P_Save" : "P_Update"))
+            {
+                msg.MessageName = "";
+                return msg;
+            }
             try
             {
                     string _SP = "Pro_Master_AreaDetail";
@@ -152,6 +158,7 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             AppCode.BO.MessageDetail mst = new AppCode.BO.MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/AreaInfoDetail.aspx", "P_Delete")) return mst;
             try
             {
                 string _SQL1 = "";
