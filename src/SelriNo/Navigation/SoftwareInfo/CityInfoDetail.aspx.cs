@@ -189,6 +189,12 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             if (!(UserSession.CheckSession())) { return null; }
             MessageDetail obj = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/CityInfoDetail.aspx", "P_Delete"))
+            {
+                obj.MessageID = 0;
+                obj.MessageName = "Access Denied";
+                return obj;
+            }
             try
             {
                 string id = "";
