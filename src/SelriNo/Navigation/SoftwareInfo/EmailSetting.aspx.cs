@@ -90,7 +90,7 @@ namespace SelriNo.Navigation.SoftwareInfo
                     objBE.CentreName = dt.Rows[i]["CentreName"].ToString();
                     objBE.EmailType = dt.Rows[i]["EmailType"].ToString();
                     objBE.EmailID = dt.Rows[i]["EmailID"].ToString();
-                    objBE.Password = dt.Rows[i]["Password"].ToString();
+                    objBE.Password = string.Empty;
                     objBE.SMTP = dt.Rows[i]["SMTP"].ToString();
                     objBE.Port = dt.Rows[i]["Port"].ToString();
                     objBE.IsDefault = Convert.ToBoolean(dt.Rows[i]["IsDefault"]);
@@ -125,7 +125,7 @@ namespace SelriNo.Navigation.SoftwareInfo
                     obj.EmailTypeID = dt.Rows[i]["EmailTypeID"].ToString();
                     obj.EmailType = dt.Rows[i]["EmailType"].ToString();
                     obj.EmailID = dt.Rows[i]["EmailID"].ToString();
-                    obj.Password = dt.Rows[i]["Password"].ToString();
+                    obj.Password = string.Empty;
                     obj.SMTP = dt.Rows[i]["SMTP"].ToString();
                     obj.Port = dt.Rows[i]["Port"].ToString();
                     obj.IsDefault = Convert.ToBoolean(dt.Rows[i]["IsDefault"]);
@@ -150,6 +150,9 @@ namespace SelriNo.Navigation.SoftwareInfo
                 ParameterList parameters = new ParameterList();
 
                 string strSP = "Pro_Email_EmailDetail";
+
+                if (obj.EmailSetupID != 0 && string.IsNullOrEmpty(obj.Password))
+                    obj.Password = AlertMessage.Get_details("select Password from View_GridEmailDetail with (nolock) where EmailSetupID=" + obj.EmailSetupID);
 
                 parameters.Add(new SQLParameter("@EmailSetupID", obj.EmailSetupID));
                 parameters[0].ParameterDirection = ParameterDirection.InputOutput;
