@@ -169,6 +169,8 @@ namespace SelriNo.Navigation.SoftwareInfo
                 return null;
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/RoleDetail.aspx", "P_Delete"))
+                    return null;
                 string result = "";
                 VeltaVex.AlertMessage.Insert("update User_RoleDetail set Deleted=1, MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where RoleID='" + ID.ToString() + "'", out result);
                 return result;
