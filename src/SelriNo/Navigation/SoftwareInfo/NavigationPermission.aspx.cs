@@ -47,6 +47,7 @@ namespace SelriNo.Navigation.SoftwareInfo {
             }
             catch (Exception ex) {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
