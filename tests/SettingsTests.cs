@@ -197,7 +197,7 @@ public class SettingsTests
         var id = await Saved(admin, "UserRegistration.aspx", user);
         Assert.Equal("Clerk One", Find(await admin.CallAsync(P + "UserRegistration.aspx", "GetUserDetail"), "LoginName", "settings.clerk").GetProperty("UserName").GetString());
         var opened = await admin.CallAsync(P + "UserRegistration.aspx", "GetUserByID", new { ID = id });
-        Assert.Equal(("clerk#1", "15/08/1995", "31/12/2099"), (opened.GetProperty("Password").GetString(), opened.GetProperty("DOB").GetString(), opened.GetProperty("DateOfLeaving").GetString()));
+        Assert.Equal(("", "15/08/1995", "31/12/2099"), (opened.GetProperty("Password").GetString(), opened.GetProperty("DOB").GetString(), opened.GetProperty("DateOfLeaving").GetString()));
         Assert.Equal((id, "Update Fingure Detail"), Message(await admin.CallAsync(P + "UserRegistration.aspx", "UpdateFingure", new { userID = id, Fingure = "TEMPLATE-2", FingureUpdate = "2" })));
         Assert.Equal("TEMPLATE-2", Db.Scalar("select Fingure2 from User_UserDetail where UserID = @id", ("id", id)));
 

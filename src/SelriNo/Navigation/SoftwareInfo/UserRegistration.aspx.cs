@@ -53,6 +53,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
         #endregion
@@ -83,7 +84,7 @@ namespace SelriNo.Navigation.SoftwareInfo
                     objBc.Counter = dt.Rows[i]["BillingCounter"].ToString();
                     objBc.StoreName = dt.Rows[i]["StoreName"].ToString();
                     objBc.LoginName = dt.Rows[i]["LoginName"].ToString();
-                    objBc.Password = dt.Rows[i]["Password"].ToString();
+                    objBc.Password = string.Empty;
                     objBc.Mobile = dt.Rows[i]["Mobile"].ToString();
                     objBc.EmailID = dt.Rows[i]["EmailID"].ToString();
                     objBc.UserType = Convert.ToInt32(dt.Rows[i]["UserType"]);
@@ -332,7 +333,7 @@ namespace SelriNo.Navigation.SoftwareInfo
                     obj.NoticePeriod = dt.Rows[i]["NoticePeriod"].ToString();
                     obj.UserName = dt.Rows[i]["UserName"].ToString();
                     obj.LoginName = dt.Rows[i]["LoginName"].ToString();
-                    obj.Password = Security.Encryption.Decode(dt.Rows[i]["Password"].ToString());
+                    obj.Password = string.Empty;
                     obj.Mobile = dt.Rows[i]["Mobile"].ToString();
                     obj.EmailID = dt.Rows[i]["EmailID"].ToString();
                     obj.UserType = Convert.ToInt32(dt.Rows[i]["UserType"]);
@@ -426,7 +427,7 @@ namespace SelriNo.Navigation.SoftwareInfo
                 parameters.Add(new SQLParameter("@NoticePeriod", obj.NoticePeriod));
                 parameters.Add(new SQLParameter("@UserName", obj.UserName));
                 parameters.Add(new SQLParameter("@LoginName", obj.LoginName));
-                parameters.Add(new SQLParameter("@Password", Security.Encryption.Encode(obj.Password)));
+                parameters.Add(new SQLParameter("@Password", obj.UserID != 0 && string.IsNullOrEmpty(obj.Password) ? AlertMessage.Get_details("select Password from View_UserGridDetail with (nolock) where UserID=" + obj.UserID + "") : Security.Encryption.Encode(obj.Password)));
                 parameters.Add(new SQLParameter("@Mobile", obj.Mobile));
                 parameters.Add(new SQLParameter("@EmailID", obj.EmailID));
                 parameters.Add(new SQLParameter("@UserType", obj.UserType));
