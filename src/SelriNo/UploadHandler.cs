@@ -28,7 +28,7 @@ namespace SelriNo
                         {
                             string filename = file.FileName.Substring(0, file.FileName.LastIndexOf('.'));
                             string ext = System.IO.Path.GetExtension(file.FileName);
-                            if (ext != ".mkv" && ext != ".mp4")
+                            if (ext != ".mkv" && ext != ".mp4" && !IsServerExecutable(pageSubmit + ext))
                             {
                                 strFileName = pageSubmit + ext;
                                 string rootPath = System.Web.HttpContext.Current.Server.MapPath("/");
@@ -54,6 +54,20 @@ namespace SelriNo
             catch
             {
             }
+        }
+
+        private static readonly string[] ServerExecutableExtensions =
+        {
+            ".aspx", ".asp", ".ashx", ".asmx", ".ascx", ".asax", ".asa", ".axd", ".cer", ".cdx",
+            ".config", ".cshtml", ".vbhtml", ".master", ".svc", ".soap", ".rem", ".xoml",
+            ".shtml", ".shtm", ".stm", ".idc", ".php", ".jsp", ".pl", ".cgi", ".exe", ".dll",
+            ".bat", ".cmd", ".ps1", ".cs", ".vb", ".resx", ".browser", ".skin", ".sitemap"
+        };
+
+        private static bool IsServerExecutable(string name)
+        {
+            string ext = Path.GetExtension(name.TrimEnd('.', ' ')).ToLowerInvariant();
+            return Array.IndexOf(ServerExecutableExtensions, ext) >= 0;
         }
 
         private static bool IsInsideFolder(string baseFolder, string candidate)
