@@ -66,7 +66,7 @@ namespace VeltaVex
                 return true;
 
             }
-            catch (FormatException)
+            catch (Exception)
             {
 
                 return false;
@@ -1049,6 +1049,10 @@ namespace VeltaVex
             catch (Exception)
             {
                 sltr_y.Rollback();
+            }
+            finally
+            {
+                conn.Close();
             }
         }
         public static DataSet FillDataSetTbl(string sql, string varTbl, DataSet ds)
