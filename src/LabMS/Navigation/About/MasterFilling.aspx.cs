@@ -49,6 +49,7 @@ namespace LabMS.Navigation.About
             catch (Exception objexception)
             {
                 GlobalMethods.WriteError(objexception.Message);
+                throw;
             }
         }
 

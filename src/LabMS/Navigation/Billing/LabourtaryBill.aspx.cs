@@ -55,6 +55,7 @@ namespace LabMS.Navigation.Billing
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #endregion

@@ -52,6 +52,7 @@ namespace LabMS.Navigation.Billing
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -71,6 +71,7 @@ namespace LabMS.Navigation.Billing
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

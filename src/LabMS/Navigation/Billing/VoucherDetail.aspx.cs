@@ -67,6 +67,7 @@ namespace LabMS.Navigation.Billing
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -53,6 +53,7 @@ namespace LabMS.Navigation.Billing
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         [WebMethod]

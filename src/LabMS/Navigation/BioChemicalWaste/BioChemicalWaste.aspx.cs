@@ -52,6 +52,7 @@ namespace LabMS.Navigation.BioChemicalWaste
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #endregion

@@ -61,6 +61,7 @@ namespace LabMS.Navigation.CentreInformation
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

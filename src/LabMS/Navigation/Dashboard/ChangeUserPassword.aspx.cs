@@ -56,6 +56,7 @@ namespace LabMS.Navigation.Dashboard
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -58,6 +58,7 @@ namespace LabMS.Navigation.DigitalCard
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
             finally { }
         }

@@ -55,6 +55,7 @@ namespace LabMS.Navigation.DigitalCard
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -50,6 +50,7 @@ namespace LabMS.Navigation.DoctorInformation
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -50,6 +50,7 @@ namespace LabMS.Navigation.Labourtary
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
 
         }

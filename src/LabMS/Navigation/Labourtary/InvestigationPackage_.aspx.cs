@@ -46,6 +46,7 @@ namespace LabMS.Navigation.Labourtary
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region GetData

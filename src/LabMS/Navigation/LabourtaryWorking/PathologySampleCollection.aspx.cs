@@ -54,6 +54,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
 
         }

@@ -49,7 +49,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 hdfprint.Value = navigationAuthority.Rows[0]["P_Print"].ToString();
                 HttpContext.Current.Session["WorkloadPrint"] = navigationAuthority.Rows[0]["P_Print"].ToString();
             }
-            catch (Exception ex) { GlobalMethods.WriteError(ex.Message); }
+            catch (Exception ex) { GlobalMethods.WriteError(ex.Message); throw; }
         }
 
         [WebMethod]

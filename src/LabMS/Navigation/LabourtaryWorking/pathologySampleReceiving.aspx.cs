@@ -63,6 +63,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         private static string SqlText(string value)

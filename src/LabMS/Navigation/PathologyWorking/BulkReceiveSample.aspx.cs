@@ -59,6 +59,7 @@ namespace LabMS.Navigation.PathologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

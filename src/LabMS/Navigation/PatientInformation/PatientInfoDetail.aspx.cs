@@ -55,6 +55,7 @@ namespace LabMS.Navigation.PatientInformation
             {
 
                 GlobalMethods.WriteError(ax.Message);
+                throw;
             }
         }
         [System.Web.Services.WebMethod]

@@ -43,6 +43,7 @@ namespace LabMS.Navigation.Payroll
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region Process

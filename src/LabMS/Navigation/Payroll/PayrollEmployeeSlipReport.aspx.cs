@@ -44,6 +44,7 @@ namespace LabMS.Navigation.Payroll
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region Payroll Receipt

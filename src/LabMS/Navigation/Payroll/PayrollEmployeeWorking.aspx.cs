@@ -52,6 +52,7 @@ namespace LabMS.Navigation.Payroll
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -50,6 +50,7 @@ namespace LabMS.Navigation.Payroll
             {
 
                 GlobalMethods.WriteError(ax.Message);
+                throw;
             }
         }
 

@@ -56,6 +56,7 @@ namespace LabMS.Navigation.RadiologyWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
 
             }
 

@@ -61,6 +61,7 @@ namespace LabMS.Navigation.Reporting
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         [System.Web.Services.WebMethod]

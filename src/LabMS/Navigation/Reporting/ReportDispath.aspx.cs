@@ -44,6 +44,7 @@ namespace LabMS.Navigation.Reporting
             catch (Exception Err)// if any Excetion occurs
             {
                 Common.GlobalMethods.WriteError(Err.Message);
+                throw;
             }
         }
         [System.Web.Services.WebMethod]

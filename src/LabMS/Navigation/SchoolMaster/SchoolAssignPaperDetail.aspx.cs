@@ -65,6 +65,7 @@ namespace LabMS.Navigation.SchoolMaster
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #endregion

@@ -50,6 +50,7 @@ namespace LabMS.Navigation.SchoolMaster
             {
 
                 Common.GlobalMethods.WriteError(EX.Message);
+                throw;
             }
         }
 

@@ -52,6 +52,7 @@ namespace LabMS.Navigation.SchoolMaster
             {
 
                 Common.GlobalMethods.WriteError(EX.Message);
+                throw;
             }
         }
 

@@ -44,6 +44,7 @@ namespace LabMS.Navigation.SchoolMaster
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         [System.Web.Services.WebMethod]

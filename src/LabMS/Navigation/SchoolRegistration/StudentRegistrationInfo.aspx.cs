@@ -63,6 +63,7 @@ namespace LabMS.Navigation.SchoolRegistration
             catch (Exception EX)
             {
                 Common.GlobalMethods.WriteError(EX.Message);
+                throw;
             }
         }
 

@@ -55,6 +55,7 @@ namespace LabMS.Navigation.SoftwareInfo
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -44,6 +44,7 @@ namespace LabMS.Navigation.SoftwareInfo
             {
 
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -41,6 +41,7 @@ namespace LabMS.Navigation.SoftwareInfo
             {
 
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -42,6 +42,7 @@ namespace LabMS.Navigation.SoftwareInfo
             {
 
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region Web Method

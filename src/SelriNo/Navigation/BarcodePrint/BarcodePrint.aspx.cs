@@ -59,6 +59,7 @@ namespace SelriNo.Navigation.BarcodePrint
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
 
         }

@@ -66,6 +66,7 @@ namespace SelriNo.Navigation.Chat
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
 
         }

@@ -58,6 +58,7 @@ namespace SelriNo.Navigation.GeneralMaster
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

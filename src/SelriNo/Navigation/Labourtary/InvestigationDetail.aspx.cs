@@ -64,6 +64,7 @@ namespace SelriNo.Navigation.Labourtary
             catch (Exception ex)
             {
                 GlobalMethods.WriteError("Error Code:IDSPD ----" + ex.Message);
+                throw;
             }
         }
         #endregion

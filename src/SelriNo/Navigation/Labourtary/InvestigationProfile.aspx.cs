@@ -53,6 +53,7 @@ namespace SelriNo.Navigation.Labourtary
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

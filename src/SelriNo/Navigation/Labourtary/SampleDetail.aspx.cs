@@ -52,6 +52,7 @@ namespace SelriNo.Navigation.Labourtary
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region WebMethod

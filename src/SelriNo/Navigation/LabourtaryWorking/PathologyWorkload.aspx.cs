@@ -55,6 +55,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -49,6 +49,7 @@ namespace SelriNo.Navigation.Machine
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -52,6 +52,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             catch (Exception err)
             {
                 GlobalMethods.WriteError("CR-SPD-Error : " + err.Message);
+                throw;
             }
         }
         [WebMethod]

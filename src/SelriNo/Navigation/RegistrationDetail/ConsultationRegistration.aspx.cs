@@ -60,6 +60,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #region Methods

@@ -52,6 +52,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 

@@ -62,6 +62,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
         #endregion

@@ -53,6 +53,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError("RD-SPD-Error : " + ex.Message);
+                throw;
             }
         }
 
@@ -228,6 +229,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
@@ -405,6 +407,7 @@ namespace SelriNo.Navigation.SoftwareInfo
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError(ex.Message);
+                throw;
             }
         }
 
