@@ -1,5 +1,5 @@
 -- =====================================================================================
--- B-admin: administration pages (issue 8): centre rights, clients, coupons, doctor group
+-- B-admin: administration pages: centre rights, clients, coupons, doctor group
 -- rights, MIS rights, occasions, SMS setups, switches, departments, test groups, chat,
 -- notices. Tables of A-core (centres, centre permissions, occasions, notices, SMS
 -- settings, settings) are used as they stand there.

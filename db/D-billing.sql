@@ -313,7 +313,7 @@ begin
 end $$;
 
 -- =====================================================================================
--- Issue 11: billing pages and report output (Navigation/Billing, DigitalCard, MIS, Output).
+-- Billing pages and report output (Navigation/Billing, DigitalCard, MIS, Output).
 -- Receipts / refunds (Pro_Bill_ReceiptDetail), centre vouchers (Bill_VoucherDetail), the
 -- prepaid patient wallet (DigitalCard_*), the print procedures named by Menu_MenuProcedure
 -- and the MIS reports. Report procedures give their rows, then one row naming the report

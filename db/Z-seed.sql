@@ -84,7 +84,7 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (8,  'Barcode Login Test',   'Navigation/About/BarcodeLoginTest.aspx',    '',            'Barcode Login Test',   6, 2),
     (9,  'Data Upload',          'Navigation/About/DataUpload.aspx',          '',            'Data Upload',          6, 3),
     (10, 'Master Filling',       'Navigation/About/MasterFilling.aspx',       '',            'Master Filling',       6, 4);
--- Issue 7: settings pages (Navigation/SoftwareInfo)
+-- Settings pages (Navigation/SoftwareInfo)
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (100, 'Settings',              '#',                                                 'cog', 'Settings',              0,   90),
     (101, 'State Master',          'Navigation/SoftwareInfo/StateInfoDetail.aspx',      '',    'State Master',          100, 1),
@@ -98,7 +98,7 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (109, 'Menu Navigation',       'Navigation/SoftwareInfo/NavigationDetail.aspx',     '',    'Menu Navigation',       100, 9),
     (110, 'Menu Permission',       'Navigation/SoftwareInfo/NavigationPermission.aspx', '',    'Menu Permission',       100, 10),
     (111, 'User Registration',     'Navigation/SoftwareInfo/UserRegistration.aspx',     '',    'User Registration',     100, 11);
--- Issue 17: school and online examination
+-- School and online examination
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (700, 'School',                 '#',                                                       'users', 'School',                 0,   50),
     (701, 'School Class',           'Navigation/SchoolMaster/SchoolClassDetail.aspx',          '',      'School Class',           700, 1),
@@ -110,7 +110,7 @@ insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, Parent
     (707, 'School Assign Paper',    'Navigation/SchoolMaster/SchoolAssignPaperDetail.aspx',    '',      'School Assign Paper',    700, 7),
     (708, 'Student Registration',   'Navigation/SchoolRegistration/StudentRegistrationInfo.aspx', '',   'Student Registration',   700, 8),
     (709, 'Student Record',         'Navigation/SchoolRegistration/StudentRecordDetail.aspx',  '',      'Student Record',         700, 9);
--- Issue 12: payroll
+-- Payroll
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (600, 'Payroll',                '#',                                                    'money', 'Payroll',                0,   60),
     (601, 'Pay Head',               'Navigation/Payroll/PayrollHead.aspx',                  '',      'Pay Head',               600, 1),
@@ -129,7 +129,7 @@ insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDet
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName)
 select 6009 + n, 603, to_char(m, 'MMYYYY'), to_char(m, 'FMMonth YYYY')
 from generate_series(date_trunc('year', now()), date_trunc('year', now()) + interval '23 months', interval '1 month') with ordinality g(m, n);
--- Issue 9: Lab masters (tests, profiles, packages, samples, comments, rate lists, analysers)
+-- Lab masters (tests, profiles, packages, samples, comments, rate lists, analysers)
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (300, 'Lab Masters',           '#',                                              'file-text', 'Lab Masters',           0,   20),
     (301, 'Investigation',         'Navigation/Labourtary/InvestigationDetail.aspx', '',          'Investigation',         300, 1),
@@ -148,7 +148,7 @@ insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDet
     (3001, 300, 'STF', 'Staff'),
     (3010, 301, 'PATH', 'Pathology'),
     (3011, 301, 'RADIO', 'Radiology');
--- Issue 10: registration, centres and doctors
+-- Registration, centres and doctors
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (400, 'Registration',             '#',                                                    'users', 'Registration',             0,   10),
     (401, 'Centre Registration',      'Navigation/RegistrationDetail/Centreregistration.aspx',        '', 'Centre Registration',      400, 1),
@@ -168,7 +168,7 @@ insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (400, 'CT', 'C
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (4000, 400, 'CON', 'Consultant'), (4001, 400, 'REF', 'Referring Doctor'),
     (4002, 401, 'PAT', 'Pathologist'), (4003, 401, 'RAD', 'Radiologist'), (4004, 401, 'GP', 'General Physician');
--- Issue 11: billing, patient wallet, MIS; the report procedure of each print and MIS report
+-- Billing, patient wallet, MIS; the report procedure of each print and MIS report
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (500, 'Billing',             '#',                                           'file-text', 'Billing',             0, 50),
     (501, 'Laboratory Bill',     'Navigation/Billing/LabourtaryBill.aspx',        '', 'Laboratory Bill',     500, 1),
@@ -197,7 +197,7 @@ insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (500, 'PAYMODE
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (5000, 500, 'CASH', 'Cash'), (5001, 500, 'CARD', 'Card'), (5002, 500, 'CHEQUE', 'Cheque'), (5003, 500, 'EWALLET', 'E-Wallet'),
     (5010, 501, 'ADV', 'Advance'), (5011, 501, 'SET', 'Settlement');
--- Issue 8: administration pages; head lists of the department (HA) and group type (GT) combos
+-- Administration pages; head lists of the department (HA) and group type (GT) combos
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (200, 'Administration',          '#',                                               'cog', 'Administration',          0,   90),
     (201, 'Centre Permission',       'Navigation/SoftwareInfo/AssignCentrePermission.aspx', '', 'Centre Permission',       200, 1),
@@ -217,7 +217,7 @@ insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (200, 'HA', 'A
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (2000, 200, 'PATH', 'Pathology'), (2001, 200, 'RADIO', 'Radiology'),
     (2002, 201, 'PATH', 'Pathology'), (2003, 201, 'RADIO', 'Radiology');
--- Issue 13: booking changes and pathology result entry; result statuses (head list RS)
+-- Booking changes and pathology result entry; result statuses (head list RS)
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (800, 'Pathology Working', '#', 'activity', 'Pathology Working', 0, 80),
     (801, 'Booking Modify', 'Navigation/PathologyWorking/PatientBookingModify.aspx', '', 'Booking Modify', 800, 1);
@@ -226,7 +226,7 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
 insert into Master_HeadDetail (HeadID, HeadCode, HeadName) values (800, 'RS', 'Result Status');
 insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDetailName) values
     (8000, 800, 'I', 'Incomplete'), (8001, 800, 'C', 'Complete'), (8002, 800, 'V', 'Validated'), (8003, 800, 'P', 'Printed');
--- Issue 14: pathology working (samples, turn-around times, worksheets, workloads, validation, report print)
+-- Pathology working (samples, turn-around times, worksheets, workloads, validation, report print)
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (901, 'Collect Sample',         'Navigation/PathologyWorking/CollectSample.aspx',         '', 'Collect Sample',         800, 2),
     (902, 'Bulk Receive Sample',    'Navigation/PathologyWorking/BulkReceiveSample.aspx',     '', 'Bulk Receive Sample',    800, 3),
@@ -240,7 +240,7 @@ insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, 
     (905, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
     (906, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport'),
     (907, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
--- Issue 16: radiology working and reporting; radiology report statuses (head list RRS); the mail server and
+-- Radiology working and reporting; radiology report statuses (head list RRS); the mail server and
 -- SMS gateway stand-in started by ./start.sh as the default e-mail and SMS setups
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (1100, 'Radiology Working', '#', 'monitor', 'Radiology Working', 0, 85),
@@ -260,10 +260,10 @@ insert into Master_HeadListdetail (HeadDetailID, HeadID, HeadDetailCode, HeadDet
 insert into Email_EmailSetting (CentreID, EmailID, Password, SMTP, Port, IsDefault) values (1, 'lab@127.0.0.1', '', '127.0.0.1', 587, true);
 insert into SMS_SMSSetting (CentreID, SenderID, APIUserName, APIPassword, URL, URLParameter, SuccessCode, IsDefault) values
     (1, 'LAB', 'lab', 'lab', 'http://127.0.0.1:8091/send?', 'user=@USERNAME&pass=@PASSWORD&sender=@SENDERID&to=@TO&text=@MESSAGE', 'ACCEPTED', true);
--- Issue 18: app endpoints and patient portal; the app's lab report (ApiFiles/PatientResultReport reads NavigationID 59)
+-- App endpoints and patient portal; the app's lab report (ApiFiles/PatientResultReport reads NavigationID 59)
 insert into Menu_MenuProcedure (NavigationID, ButtonID, ButtonName, ReportName, ProcedureName) values
     (59, 0, '', 'Pathology Report', 'Pro_Report_PathologyReport');
--- Issue 15: lab working (sample receiving copies, workloads, report sending, label print)
+-- Lab working (sample receiving copies, workloads, report sending, label print)
 insert into Menu_Navigation (NavigationID, Navigation, Path, Icon, Title, ParentID, OrderNo) values
     (1000, 'Lab Working',                  '#',                                                           'flask', 'Lab Working',                  0, 85),
     (1001, 'Pathology Sample Collection',  'Navigation/LabourtaryWorking/PathologySampleCollection.aspx',     '', 'Pathology Sample Collection',  1000, 1),

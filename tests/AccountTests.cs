@@ -4,7 +4,7 @@ using ZXing;
 
 namespace SelriNo.Tests;
 
-/// <summary>A10 to A13, A22, A23: company profile, own password, user tracking, QR sign-in.</summary>
+/// <summary>Company profile, own password, user tracking, QR sign-in.</summary>
 [Collection("Company")]
 public class AccountTests
 {

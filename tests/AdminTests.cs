@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>B14 to B25: the administration pages' jobs, through their page methods.</summary>
+/// <summary>The administration pages' jobs, through their page methods.</summary>
 public class AdminTests
 {
     private const string CentreRights = "Navigation/SoftwareInfo/AssignCentrePermission.aspx", Clients = "Navigation/SoftwareInfo/ClientDetail.aspx",
@@ -270,7 +270,7 @@ public class AdminTests
     }
 }
 
-/// <summary>B19: occasions; today's one greets in the header (MainHelper.GetOccation, which MainHelperTests also reads).</summary>
+/// <summary>Occasions; today's one greets in the header (MainHelper.GetOccation, which MainHelperTests also reads).</summary>
 [Collection("Header greeting")]
 public class AdminOccasionTests
 {

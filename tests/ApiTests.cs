@@ -4,7 +4,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>L1 to L20: the app's JSON endpoints (ApiFiles), the app's result entry page and the patient portal.</summary>
+/// <summary>The app's JSON endpoints (ApiFiles), the app's result entry page and the patient portal.</summary>
 public class ApiTests
 {
     private static readonly string Today = DateTime.Today.ToString("dd/MM/yyyy");
@@ -30,7 +30,7 @@ public class ApiTests
             return new Lab(name, patient, sample, bill, order, Db.CreateUser(name));
         }
 
-        /// <summary>The sample collected through the app (L7) and a glucose result saved through the app's result entry (L11-L13).</summary>
+        /// <summary>The sample collected through the app and a glucose result saved through the app's result entry.</summary>
         public async Task CollectAndEnterAsync(Site app, string result)
         {
             var saved = await Json(app, $"ApiFiles/SampleReceiveDetail.aspx?billid={Bill}&sampleid={Sample}&cdate={Today}&ctime=09:00&sampleno={Name}-S&userid={User}");

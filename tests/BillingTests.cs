@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>E1 to E16: bills, receipts, refunds, vouchers, the patient wallet, MIS, and their prints through
+/// <summary>Bills, receipts, refunds, vouchers, the patient wallet, MIS, and their prints through
 /// OutputDisplay.aspx (the Crystal stand-in's PDF).</summary>
 public class BillingTests
 {

@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>G1 to G9: a booking opened into the session cart, changed, saved with its receipt, cancelled, printed.</summary>
+/// <summary>A booking opened into the session cart, changed, saved with its receipt, cancelled, printed.</summary>
 public class BookingTests
 {
     private const string Page = "Navigation/PathologyWorking/PatientBookingModify.aspx";

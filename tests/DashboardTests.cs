@@ -1,6 +1,6 @@
 namespace SelriNo.Tests;
 
-/// <summary>A8, A9: the dashboard's figures and bill list, for each period, on bills of a centre of its own.</summary>
+/// <summary>The dashboard's figures and bill list, for each period, on bills of a centre of its own.</summary>
 public class DashboardTests
 {
     private static readonly DateTime Today = DateTime.Today;

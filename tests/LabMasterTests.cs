@@ -41,7 +41,7 @@ public static class Lab
     public static (int, string) Message(JsonElement m) => (m.GetProperty("MessageID").GetInt32(), m.GetProperty("MessageName").GetString());
 }
 
-/// <summary>C1 to C6: tests with their result items, help texts, ranges, worksheet, insert and comment blocks.</summary>
+/// <summary>Tests with their result items, help texts, ranges, worksheet, insert and comment blocks.</summary>
 public class LabTestTests
 {
     [Fact]
@@ -183,7 +183,7 @@ public class LabTestTests
     }
 }
 
-/// <summary>C7 to C11: profiles and packages with their member tests, sample types, canned comments.</summary>
+/// <summary>Profiles and packages with their member tests, sample types, canned comments.</summary>
 public class LabPanelTests
 {
     private static async Task<(int, int, int)> ThreeTestsAsync(Site site, string prefix)
@@ -263,7 +263,7 @@ public class LabPanelTests
     }
 }
 
-/// <summary>C12 to C16: rate lists per party and patient type, analysers and their order / result logs.</summary>
+/// <summary>Rate lists per party and patient type, analysers and their order / result logs.</summary>
 public class LabRateAndMachineTests
 {
     private const string Rates = "Navigation/RateList/ItemRateList.aspx";

@@ -4,7 +4,7 @@ using PLab = SelriNo.Tests.PathologyTests.Lab;
 
 namespace SelriNo.Tests;
 
-/// <summary>I1 to I14: the sample receiving copies, the workloads by group, bill, sample and test, report sending
+/// <summary>The sample receiving copies, the workloads by group, bill, sample and test, report sending
 /// and label print, on a bill made as the pathology tests make it.</summary>
 public class LabWorkingTests
 {

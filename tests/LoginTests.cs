@@ -2,7 +2,7 @@ using System.Net;
 
 namespace SelriNo.Tests;
 
-/// <summary>A3 to A6: sign-in by password, remember-me and fingerprint, sign-out, the master page's gate.</summary>
+/// <summary>Sign-in by password, remember-me and fingerprint, sign-out, the master page's gate.</summary>
 public class LoginTests
 {
     [Fact]

@@ -2,7 +2,7 @@ using System.Net;
 
 namespace SelriNo.Tests;
 
-/// <summary>A14 to A20: the helper page methods every form uses, and the upload handler.</summary>
+/// <summary>The helper page methods every form uses, and the upload handler.</summary>
 [Collection("Header greeting")]
 public class MainHelperTests
 {

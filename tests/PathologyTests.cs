@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>H1 to H16: samples collected and received, turn-around times, worksheets, workloads, validation and
+/// <summary>Samples collected and received, turn-around times, worksheets, workloads, validation and
 /// report print of a bill made by SQL as the booking tests make it.</summary>
 public class PathologyTests
 {

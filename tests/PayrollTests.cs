@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>F1 to F7: pay heads, salary records, employee pay heads, attendance, slip generation, slip search and print.</summary>
+/// <summary>Pay heads, salary records, employee pay heads, attendance, slip generation, slip search and print.</summary>
 public class PayrollTests
 {
     private const string Head = "Navigation/Payroll/PayrollHead.aspx", Salary = "Navigation/Payroll/PayrollEmployeeDetail.aspx",

@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>J1 to J12: radiology arrival, reporting, validation and print; validated pathology bills queued as
+/// <summary>Radiology arrival, reporting, validation and print; validated pathology bills queued as
 /// e-mail / SMS; the queues sent to the local mail server and the SMS gateway stand-in (./start.sh).</summary>
 public class RadiologyReportingTests
 {

@@ -3,7 +3,7 @@ using System.Text.Json.Nodes;
 
 namespace SelriNo.Tests;
 
-/// <summary>D1 to D16: centres, doctors and their commission, patients, centre accounts, biomedical waste.
+/// <summary>Centres, doctors and their commission, patients, centre accounts, biomedical waste.
 /// Each test signs in as its own user, permitted on a centre of its own.</summary>
 public class RegistrationTests
 {

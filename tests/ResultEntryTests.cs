@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>G10 to G15: result entry of a bill (PathologyResulting.aspx, no main master).</summary>
+/// <summary>Result entry of a bill (PathologyResulting.aspx, no main master).</summary>
 public class ResultEntryTests
 {
     private const string Page = "Navigation/PathologyWorking/PathologyResulting.aspx";

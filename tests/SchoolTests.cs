@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 
 namespace SelriNo.Tests;
 
-/// <summary>K1 to K18: school masters, students, paper assignment and the student's online exam.</summary>
+/// <summary>School masters, students, paper assignment and the student's online exam.</summary>
 public class SchoolTests
 {
     private const string Master = "Navigation/SchoolMaster/";
@@ -34,7 +34,7 @@ public class SchoolTests
         return (cls, a, b, s1, set);
     }
 
-    /// <summary>Registers a student in the given section through K9 and finds its id through K10's autocomplete.</summary>
+    /// <summary>Registers a student in the given section and finds its id through the autocomplete.</summary>
     private static async Task<int> RegisterAsync(Site site, string name, int cls, int section)
     {
         var saved = await site.CallAsync(Registration, "Save", new { obj = new { StudentID = 0, StudentFName = name, StudentLName = "Pupil", Username = name, Password = "pw-" + name, EmailID = name + "@school", ClassID = cls, SectionID = section, Active = true } });

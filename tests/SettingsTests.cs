@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace SelriNo.Tests;
 
-/// <summary>B1 to B13: the settings pages of Navigation/SoftwareInfo, through their page methods.</summary>
+/// <summary>The settings pages of Navigation/SoftwareInfo, through their page methods.</summary>
 public class SettingsTests
 {
     private const string P = "Navigation/SoftwareInfo/";

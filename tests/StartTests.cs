@@ -2,7 +2,7 @@ using System.Net;
 
 namespace SelriNo.Tests;
 
-/// <summary>A1, A2: the landing page; company changes (A10, A11) share its collection.</summary>
+/// <summary>The landing page; company changes share its collection.</summary>
 [Collection("Company")]
 public class StartTests
 {
