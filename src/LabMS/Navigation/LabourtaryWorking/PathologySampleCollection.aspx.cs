@@ -76,9 +76,9 @@ namespace LabMS.Navigation.LabourtaryWorking
                 CentreID = SafeSql(CentreID);
                 string query = string.Empty;
                 if (CentreID == "0")
-                    query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and SampleNo like '%" + PatientFilter + "%'  order by billid desc";
+                    query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and SampleNo like '%" + PatientFilter + "%'  order by billid desc";
                 else
-                    query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID='" + CentreID + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and SampleNo like '%" + PatientFilter + "%'  order by billid desc";
+                    query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID='" + CentreID + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and SampleNo like '%" + PatientFilter + "%'  order by billid desc";
 
                 DataTable dtBookingList = VeltaVex.AlertMessage.FillDataTable(query);
                 for (int i = 0; i < dtBookingList.Rows.Count; i++)
@@ -284,6 +284,8 @@ namespace LabMS.Navigation.LabourtaryWorking
             MessageDetail objMSGD = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/PathologySampleCollection.aspx", obj.SCID == 0 ? "P_Save" : "P_Update"))
+                return objMSGD;
             try
             {
                 objMSGD.MessageID = AddSampleCollection(obj, Action);
@@ -311,7 +313,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     String SPName = "Pro_Labourtary_SampleReceiving";
                     objPL.Add(new Database.Common.SQLParameter("@SCID", OALL[i].SCID));
                     objPL.Add(new Database.Common.SQLParameter("@OrderID", OALL[i].OrderID));
-                    objPL.Add(new Database.Common.SQLParameter("@SampleBoyID", OALL[i].SampleBoyID));
+                    objPL.Add(new Database.Common.SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                     objPL.Add(new Database.Common.SQLParameter("@SampleID", OALL[i].SampleID));
                     objPL.Add(new Database.Common.SQLParameter("@SampleNo", obObj.SampleNo));                    
                     objPL.Add(new Database.Common.SQLParameter("@Received", obObj.Received));
@@ -328,7 +330,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     objPL.Add(new Database.Common.SQLParameter("@ContainerRemark", obObj.ContainerRemark));
                     objPL.Add(new Database.Common.SQLParameter("@IsLabTransfer", obObj.IsLabTransfer));
                     objPL.Add(new Database.Common.SQLParameter("@IsSampleCollect", obObj.IsSampleCollect));
-                    if (obObj.SCID > 0)
+                    if (OALL[i].SCID > 0)
                         if(Action=="R")
                         objPL.Add(new Database.Common.SQLParameter("@Action", "R"));
                         else

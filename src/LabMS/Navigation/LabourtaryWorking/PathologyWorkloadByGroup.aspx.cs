@@ -80,15 +80,15 @@ namespace LabMS.Navigation.LabourtaryWorking
                 if (groupid == "0")
                 {
                     query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate " +
-                                   " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() +
-                                   "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() +
+                                   " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                                   "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                                    "' and patientbookingfilter like '%" + patientFilter + "%' order by BillID desc";
                 }
                 else
                 {
                     query = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where groupid='" + groupFilter + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate " +
-                                   " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() +
-                                   "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() +
+                                   " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                                   "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                                    "' and patientbookingfilter like '%" + patientFilter + "%' order by BillID desc";
                 }
                 DataTable container = AlertMessage.FillDataTable(query);
@@ -233,6 +233,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportValidate(int BillID, int GroupID, bool Status)
         {
+            if (!UserSession.CheckSession())
+                return null;
             try
             {
                 bool setting = false;
@@ -292,6 +294,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
+            if (!UserSession.CheckSession())
+                return null;
             try
             {
                 ParameterList cList = new ParameterList();

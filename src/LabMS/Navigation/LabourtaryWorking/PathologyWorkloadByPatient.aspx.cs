@@ -89,7 +89,7 @@ namespace LabMS.Navigation.LabourtaryWorking
             {
                 var safePatientFilter = (PatientFilter ?? string.Empty).Replace("'", "''");
 
-                var sqlCmd = "select top 50  * from  View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from  Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + (DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + (DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
+                var sqlCmd = "select top 50  * from  View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from  Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + (DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + (DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safePatientFilter + "%' order by BillID desc";
                 DataTable dtblBillDetail = AlertMessage.FillDataTable(sqlCmd);
                 for (int i = 0; i < dtblBillDetail.Rows.Count; i++)
                 {
@@ -129,7 +129,7 @@ namespace LabMS.Navigation.LabourtaryWorking
 
                         TimeSpan FinalTime = final - DateTime.Now;
 
-                        objPathologyDetail.TATTimer = FinalTime.Hours + "H:" + FinalTime.Minutes + "M:" +
+                        objPathologyDetail.TATTimer = (int)FinalTime.TotalHours + "H:" + FinalTime.Minutes + "M:" +
                                                         FinalTime.Seconds + "S";
                     }
                     catch (Exception Ex)
@@ -178,6 +178,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                         HttpContext.Current.Session["ID"] = ID;
                         return ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode((HttpContext.Current.Session["NavigationID"]).ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("1") + "&@F=" + Security.Encryption.Encode("1") + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                     }
+                    HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + (HttpContext.Current.Session["NavigationID"]) + "'");
                     return ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode((HttpContext.Current.Session["NavigationID"]).ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("0") + "&@F=" + Security.Encryption.Encode("0") + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                 }
                 else
@@ -204,6 +205,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportValidate(int BillID, bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 var UrineReportFormat = false;
@@ -271,6 +274,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 Database.Common.ParameterList parm = new Database.Common.ParameterList();

@@ -81,7 +81,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 {
                     string Query = "select top 50 * from View_PatientWorkloadbySampleWise with (nolock) " +
                                " where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + Common.GlobalProperties.UserLogin.UserID + "' " +
-                               " and Status=1) and BillOpenDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' " +
+                               " and Status=1) and BillOpenDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BillOpenDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' " +
                                " and patientbookingfilter like '%" + SqlText(PatientFilter) + "%' ";
                     DataTable DT = VeltaVex.AlertMessage.FillDataTable(Query);
                     for (int i = 0; i < DT.Rows.Count; i++)
@@ -349,6 +349,8 @@ namespace LabMS.Navigation.LabourtaryWorking
         [System.Web.Services.WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status,string SampleID)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 Database.Common.ParameterList parameters1 = new Database.Common.ParameterList();

@@ -105,7 +105,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                 PatientFilter = EscapeSqlText(PatientFilter);
                 string strSQL = "select top 50 * from View_sampleCollectionbySample with (nolock) " +
                     "  where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate " +
-                    " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' " +
+                    " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' " +
                     "and PatientFilter like '%" + PatientFilter + "%'  order by billid desc";
                 DataTable tblDetail = AlertMessage.FillDataTable(strSQL);
                 for (int i = 0; i < tblDetail.Rows.Count; i++)
@@ -310,6 +310,8 @@ namespace LabMS.Navigation.LabourtaryWorking
             MessageDetail mObj = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/LabourtaryWorking/ReceiveSample.aspx", obj.SCID == 0 ? "P_Save" : "P_Update"))
+                return mObj;
             try
             {
                 mObj.MessageID = AddSampleCollection(obj,Action);
@@ -350,7 +352,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     param.Add(new SQLParameter("@ContainerRemark", obObj.ContainerRemark));
                     param.Add(new SQLParameter("@IsLabTransfer", obObj.IsLabTransfer));
                     param.Add(new SQLParameter("@IsSampleCollect", obObj.IsSampleCollect));
-                    if (obObj.SCID> 0)
+                    if (ReceiveObj[id].SCID> 0)
                     {
                         if(Action=="R")
                         param.Add(new SQLParameter("@Action","R"));

@@ -81,8 +81,8 @@ namespace LabMS.Navigation.LabourtaryWorking
                 PatientFilter = SqlText(PatientFilter);
                 string QueryString = "select top 50 * from View_sampleCollectionbySample with (nolock)   where CentreID in " +
                     "(select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID +
-                    "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '"
-                + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%"
+                    "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '"
+                + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%"
                 + PatientFilter + "%'  order by billid desc";
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(QueryString);
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -286,6 +286,8 @@ namespace LabMS.Navigation.LabourtaryWorking
 
             if (!(Security.BusinessLogic.UserAccess.UserSession.CheckSession()))
                 return null;
+            if (!(Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/pathologySampleReceiving.aspx", obj.SCID == 0 ? "P_Save" : "P_Update")))
+                return objMesssage;
             try
             {
                 objMesssage.MessageID = AddSampleCollection(obj, Action);
@@ -310,7 +312,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     string PROCEDURE_NAME = "Pro_Labourtary_SampleReceiving";
                     objParamList.Add(new SQLParameter("@SCID", objObject[i].SCID));
                     objParamList.Add(new SQLParameter("@OrderID", objObject[i].OrderID));
-                    objParamList.Add(new SQLParameter("@SampleBoyID", objObject[i].SampleBoyID));
+                    objParamList.Add(new SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                     objParamList.Add(new SQLParameter("@SampleID", objObject[i].SampleID));
                     objParamList.Add(new SQLParameter("@SampleNo", obObj.SampleNo));
                     objParamList.Add(new SQLParameter("@Received", obObj.Received));
@@ -329,7 +331,7 @@ namespace LabMS.Navigation.LabourtaryWorking
                     objParamList.Add(new SQLParameter("@IsLabTransfer", obObj.IsLabTransfer));
                     objParamList.Add(new SQLParameter("@IsSampleCollect", obObj.IsSampleCollect));
                    
-                    if (obObj.SCID > 0)
+                    if (objObject[i].SCID > 0)
                     {
                         if (Action == "R")
                             objParamList.Add(new SQLParameter("@Action", "R"));

@@ -80,10 +80,10 @@ namespace LabMS.Navigation.PathologyWorking
                 string centre = (CentreID ?? string.Empty).Replace("'", "''");
                 if (CentreID == "0")
                     query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where "
-                        + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
+                        + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
                 else
                     query = "select top 100 * from View_sampleCollectionbySample with (nolock)   where  IsLabTransfer=1 and CentreID='" + centre + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where "
-                    + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
+                    + "UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + filter + "%'  order by billid desc";
 
                 DataTable dt = VeltaVex.AlertMessage.FillDataTable(query);
 
@@ -270,6 +270,8 @@ namespace LabMS.Navigation.PathologyWorking
             MessageDetail obJResult = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/PathologyWorking/BulkReceiveSample.aspx", obj.SCID == 0 ? "P_Save" : "P_Update"))
+                return obJResult;
             try
             {
                 if (Action != "R")
@@ -305,7 +307,7 @@ namespace LabMS.Navigation.PathologyWorking
                             string strInsertQuery = "Pro_Labourtary_SampleReceiving";
                             colSqlParameters.Add(new SQLParameter("@SCID", objIList[i].SCID));
                             colSqlParameters.Add(new SQLParameter("@OrderID", objIList[i].OrderID));
-                            colSqlParameters.Add(new SQLParameter("@SampleBoyID", objIList[i].SampleBoyID));
+                            colSqlParameters.Add(new SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                             colSqlParameters.Add(new SQLParameter("@SampleID", objIList[i].SampleID));
                             colSqlParameters.Add(new SQLParameter("@SampleNo", objIList[i].SampleNo));
                             colSqlParameters.Add(new SQLParameter("@Received", obObj.Received));
@@ -364,7 +366,7 @@ namespace LabMS.Navigation.PathologyWorking
                     string strInsertQuery = "Pro_Labourtary_SampleReceiving";
                     colSqlParameters.Add(new SQLParameter("@SCID", objIList[i].SCID));
                     colSqlParameters.Add(new SQLParameter("@OrderID", objIList[i].OrderID));
-                    colSqlParameters.Add(new SQLParameter("@SampleBoyID", objIList[i].SampleBoyID));
+                    colSqlParameters.Add(new SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                     colSqlParameters.Add(new SQLParameter("@SampleID", objIList[i].SampleID));
                     colSqlParameters.Add(new SQLParameter("@SampleNo", obObj.SampleNo));
                     colSqlParameters.Add(new SQLParameter("@Received", obObj.Received));
@@ -381,7 +383,7 @@ namespace LabMS.Navigation.PathologyWorking
                     colSqlParameters.Add(new SQLParameter("@ContainerRemark", obObj.ContainerRemark));
                     colSqlParameters.Add(new SQLParameter("@IsLabTransfer", obObj.IsLabTransfer));
                     colSqlParameters.Add(new SQLParameter("@IsSampleCollect", obObj.IsSampleCollect));
-                    if (obObj.SCID > 0)
+                    if (objIList[i].SCID > 0)
                     {
                         if (Action == "R")
                             colSqlParameters.Add(new SQLParameter("@Action", "R"));
@@ -459,6 +461,8 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static object Barcode(int Number, string type, string barcode, string SID, string BID)
         {
+            if (!UserSession.CheckSession())
+                return null;
             MessageDetail _GIList = new MessageDetail();
             try
             {

@@ -79,7 +79,7 @@ namespace LabMS.Navigation.PathologyWorking
             LabourtaryDetailList obj = new LabourtaryDetailList();
 
             try {
-                string strQuery = "select top 50 * from View_sampleCollectionbySample with (nolock)   where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and PatientFilter like '%" + SqlValue(PatientFilter) + "%'  order by billid desc";
+                string strQuery = "select top 50 * from View_sampleCollectionbySample with (nolock)   where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%" + SqlValue(PatientFilter) + "%'  order by billid desc";
                 DataTable dt = AlertMessage.FillDataTable(strQuery);
 
                 for(int i=0;i<dt.Rows.Count;i++) {
@@ -303,6 +303,8 @@ namespace LabMS.Navigation.PathologyWorking
             MessageDetail obMessageDetail = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/CollectSample.aspx", obj.SCID == 0 ? "P_Save" : "P_Update"))
+                return obMessageDetail;
             try
             {
                
@@ -338,7 +340,7 @@ namespace LabMS.Navigation.PathologyWorking
                     
                     oblistSQLParameter.Add(new SQLParameter("@SCID", Lst[i].SCID));
                     oblistSQLParameter.Add(new SQLParameter("@OrderID", Lst[i].OrderID));
-                    oblistSQLParameter.Add(new SQLParameter("@SampleBoyID", Lst[i].SampleBoyID));
+                    oblistSQLParameter.Add(new SQLParameter("@SampleBoyID", obObj.SampleBoyID));
                     oblistSQLParameter.Add(new SQLParameter("@SampleID", Lst[i].SampleID));                    
                     oblistSQLParameter.Add(new SQLParameter("@SampleNo", obObj.SampleNo));                    
                     oblistSQLParameter.Add(new SQLParameter("@Received", obObj.Received));

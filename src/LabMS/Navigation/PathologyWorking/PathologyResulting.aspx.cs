@@ -475,7 +475,7 @@ namespace LabMS.Navigation.PathologyWorking
                     if (fstartwith.Split(new char[] { '(' }).Length - 1 == 1)
                         @continue = false;
                     int i = fstartwith.IndexOf(')');
-                    int s = fstartwith.LastIndexOf('(');
+                    int s = fstartwith.LastIndexOf('(', i);
                     string fquetionresult = fstartwith.Substring(s + 1, i - s - 1);
                     string frplcsstring = fstartwith.Substring(s, i - s + 1);
                     if (@continue == true)
@@ -1389,7 +1389,7 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 if (!UserSession.CheckSession())
                     return null;
-                string result = AlertMessage.Get_details("select Resulthtml from LabMaster_Testitem  with (nolock) where  ItemID=(select MAX(ItemID) from LabMaster_Testitem with (nolock) where TestID=" + ID.ToString() + ")");
+                string result = AlertMessage.Get_details("select Resulthtml from LabMaster_Testitem  with (nolock) where TestID=" + ID.ToString() + " and ItemID=(select MAX(ItemID) from LabMaster_Testitem with (nolock) where TestID=" + ID.ToString() + ")");
                 return result;
             }
             catch (Exception)
@@ -1577,7 +1577,7 @@ namespace LabMS.Navigation.PathologyWorking
                     {
                         int TestID1 = objData[k].TestID;
 
-                        if (TestID == TestID1 && dtINT.Rows[i]["TestCode"].ToString() == objData[k].INTCode)
+                        if (TestID == TestID1 && objData[k].MachineData != null)
                             FillResult(k, objData[k].DefaultResult);
                     }
                 }

@@ -76,7 +76,7 @@ namespace LabMS.Navigation.PathologyWorking
             
             if (Type == "0")
             {
-                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + PatientDetail + "%' and RegistrationDate='" + System.DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "'");
+                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + PatientDetail + "%' and RegistrationDate='" + System.DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
             }
 
             else
@@ -757,6 +757,8 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                     return null;
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/PatientBookingModify.aspx", bobj.BillID == 0 ? "P_Save" : "P_Update"))
+                    return res;
 
                 LabOrderBookingDetail obj = new LabOrderBookingDetail();
                 LabOrderDetailList objbookingOrder = (LabOrderDetailList)HttpContext.Current.Session["TestList"] ?? new LabOrderDetailList();
@@ -766,6 +768,11 @@ namespace LabMS.Navigation.PathologyWorking
                 obj.objReceipt = robj;
 
                 res.MessageName = UpdateBookingDetail(obj,pobj.DoctorID);
+                if (res.MessageName == "0")
+                {
+                    res.MessageID = 0;
+                    return res;
+                }
 
 
                 res.MessageID = 2;
@@ -1575,7 +1582,7 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 PatientFilter = EscapeSql(PatientFilter);
 
-                string query = "select top 50 * from View_AllBookingDetail where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + System.DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and '" + System.DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and patientbookingfilter like '%" + PatientFilter + "%' order by billid desc";
+                string query = "select top 50 * from View_AllBookingDetail where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + System.DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + System.DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + PatientFilter + "%' order by billid desc";
                 DataTable dt = AlertMessage.FillDataTable(query);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -1651,6 +1658,8 @@ namespace LabMS.Navigation.PathologyWorking
                 return null;
 
             MessageDetail result = new MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/PatientBookingModify.aspx", "P_Delete"))
+                return result;
 
             try
             {
@@ -1733,6 +1742,11 @@ namespace LabMS.Navigation.PathologyWorking
 
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/PatientBookingModify.aspx", obj.DoctorID == 0 ? "P_Save" : "P_Update"))
+            {
+                res.MessageName = "";
+                return res;
+            }
 
             try
             {
@@ -2026,7 +2040,7 @@ namespace LabMS.Navigation.PathologyWorking
             try
             {
                 string res = "";
-                res = AlertMessage.Get_details("select dbo.udf_GetCentreNo(" + ID.ToString() + ",'" + System.DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "')");
+                res = AlertMessage.Get_details("select dbo.udf_GetCentreNo(" + ID.ToString() + ",'" + System.DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "')");
                 return res;
             }
             catch (Exception ex)

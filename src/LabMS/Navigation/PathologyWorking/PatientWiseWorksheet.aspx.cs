@@ -57,8 +57,8 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 string Query = "select top 50  * from View_LabourtaryWorkloadDetailByBill with (nolock) " +
                 "where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and " +
-                "BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" +
-                DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by BillID desc";
+                "BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" +
+                DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by BillID desc";
 
                 DataTable dtBooking = VeltaVex.AlertMessage.FillDataTable(Query);
 

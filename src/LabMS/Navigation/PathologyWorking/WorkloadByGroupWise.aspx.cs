@@ -96,9 +96,9 @@ namespace LabMS.Navigation.PathologyWorking
                     statusq = " and ReportValidation='" + EscapeSql(status) + "' ";
 
                 if (groupid == "0")
-                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + statusq + "  and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
+                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where isProfile=0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1)  " + statusq + "  and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
                 else
-                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + EscapeSql(groupid) + "' " + statusq + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
+                    sql = "select top 50  * from View_WorkloadAccordingGroup with (nolock) where  isProfile=0 and groupid='" + EscapeSql(groupid) + "' " + statusq + " and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + EscapeSql(PatientFilter) + "%' order by BillID desc";
 
                 DataTable PatientList = VeltaVex.AlertMessage.FillDataTable(sql);
                 for (int j = 0; j < PatientList.Rows.Count; j++)
@@ -135,7 +135,7 @@ namespace LabMS.Navigation.PathologyWorking
                         TimeSpan ts = new TimeSpan(hours, mins, 00);
                         DateTime mydt = dt.Add(ts);
                         TimeSpan ts1 = mydt - DateTime.Now;
-                        data.TATTimer = ts1.Hours.ToString() + "H:" + ts1.Minutes.ToString() + "M:" + ts1.Seconds.ToString() + "S";
+                        data.TATTimer = ((int)ts1.TotalHours).ToString() + "H:" + ts1.Minutes.ToString() + "M:" + ts1.Seconds.ToString() + "S";
                     }
                     catch (Exception ex)
                     {
@@ -249,6 +249,8 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportValidate(int BillID,int GroupID,bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 bool ShowOutputFormat = false;
@@ -323,6 +325,8 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportPrintValidate(Int32 OrderID, bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 Database.Common.ParameterList pList = new Database.Common.ParameterList();

@@ -84,7 +84,7 @@ namespace LabMS.Navigation.PathologyWorking
             {
                 string safeFilter = (PatientFilter ?? "").Replace("'", "''");
 
-                string querrynew = "select top 50  * from View_LabourtaryWorkloadOutsource with (nolock) where IsOutsource<>0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safeFilter + "%' order by BillID desc";
+                string querrynew = "select top 50  * from View_LabourtaryWorkloadOutsource with (nolock) where IsOutsource<>0 and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + safeFilter + "%' order by BillID desc";
 
 
                 System.Data.DataTable dtresult = VeltaVex.AlertMessage.FillDataTable(querrynew);
@@ -316,6 +316,9 @@ namespace LabMS.Navigation.PathologyWorking
 
         public static string ReportPrintValidate(int OrderID, Boolean Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
+
             try
             {
 
@@ -348,6 +351,11 @@ namespace LabMS.Navigation.PathologyWorking
             AppCode.BO.MessageDetail objDetail = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByOutsource.aspx", outsouceID == 0 ? "P_Save" : "P_Update"))
+            {
+                objDetail.MessageName = "";
+                return objDetail;
+            }
 
             string message = "";
             try

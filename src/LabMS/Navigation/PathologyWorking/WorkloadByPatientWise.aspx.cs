@@ -72,7 +72,7 @@ namespace LabMS.Navigation.PathologyWorking
             try
             {
                 string SafePatientFilter = (PatientFilter ?? "").Replace("'", "''");
-                string getdata = "select top 50  * from View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + SafePatientFilter + "%' order by BillID desc";
+                string getdata = "select top 50  * from View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + SafePatientFilter + "%' order by BillID desc";
                 DataTable DT = AlertMessage.FillDataTable(getdata);
                 if (DT.Rows.Count > 0)
                 {
@@ -104,7 +104,7 @@ namespace LabMS.Navigation.PathologyWorking
                             TimeSpan TATInMins = new TimeSpan(Hours, Minutes, 0);
                             DateTime reportrinttime = DtimeTime.Add(TATInMins);
                             TimeSpan reportrintTimer = reportrinttime - DateTime.Now;
-                            TempSubitem.TATTimer = reportrintTimer.Hours + "H:" + reportrintTimer.Minutes + "M:" + reportrintTimer.Seconds + "S";
+                            TempSubitem.TATTimer = (int)reportrintTimer.TotalHours + "H:" + reportrintTimer.Minutes + "M:" + reportrintTimer.Seconds + "S";
                         }
                         catch (Exception ex)
                         {
@@ -160,6 +160,7 @@ namespace LabMS.Navigation.PathologyWorking
                     }
                     else
                     {
+                        HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
                         abc = ((Control)HttpContext.Current.Handler).ResolveUrl("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=" + Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" + Security.Encryption.Encode(ID.ToString()) + "&@H=" + Security.Encryption.Encode("0") + "&@F=" + Security.Encryption.Encode("0") + "&@status=" + Security.Encryption.Encode(Status) + "&ProcedureName=" + Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                     }
                 }
@@ -224,6 +225,7 @@ namespace LabMS.Navigation.PathologyWorking
                     if (MobileNo != "")
                         Security.SoftwareEmail.SaveSMSDetail(SMSDR);
                 }
+                msg2 = false;
                 var SSMSPatient = Common.GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SSMSP" && o.Active);
                 foreach (AppCode.BO.SettingInfo k in SSMSPatient)
                 {
@@ -250,6 +252,7 @@ namespace LabMS.Navigation.PathologyWorking
                     if (MobileNo != "")
                         Security.SoftwareEmail.SaveSMSDetail(SMSDR);
                 }
+                msg2 = false;
                 var SSMSCentre = Common.GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SSMSC" && o.Active);
                 foreach (AppCode.BO.SettingInfo k in SSMSCentre)
                 {
@@ -323,6 +326,7 @@ namespace LabMS.Navigation.PathologyWorking
                     Security.SoftwareEmail.SaveEmailDetail(ED);
 
                 }
+                msg2 = false;
                 var SSMSPatient = Common.GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SMAILP" && o.Active);
                 foreach (AppCode.BO.SettingInfo k in SSMSPatient)
                 {
@@ -348,6 +352,7 @@ namespace LabMS.Navigation.PathologyWorking
                     ED.Active = true;
                     Security.SoftwareEmail.SaveEmailDetail(ED);
                 }
+                msg2 = false;
                 var SSMSCentre = Common.GlobalProperties.SettingDetail.Where(o => o.SettingCode == "SMAILC" && o.Active);
                 foreach (AppCode.BO.SettingInfo k in SSMSCentre)
                 {
@@ -387,6 +392,8 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportValidate(int BillID, bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 bool SReportv = false;
@@ -443,6 +450,8 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             try
             {
                 Database.Common.ParameterList Parameter = new Database.Common.ParameterList();

@@ -120,6 +120,7 @@ namespace LabMS.Navigation.RadiologyWorking
         {
             AppCode.BO.MessageDetail msgObj = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;// if Session Variables are not set then return.	
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/RadiologyWorking/RadiologyModilityArrive.aspx", obj.RRID == 0 ? "P_Save" : "P_Update")) return msgObj;
             try
             {
               

@@ -184,7 +184,7 @@ namespace LabMS.Navigation.RadiologyWorking
         [WebMethod]
         public static object SaveReporting(string OrderID, string ID, string ReportResult, string Code, string Status)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RadiologyWorking/RadiologyReporting.aspx", ID == "0" ? "P_Save" : "P_Update"))
                 return null;
             MessageDetail ResultMessage = new MessageDetail();
 
@@ -223,7 +223,7 @@ namespace LabMS.Navigation.RadiologyWorking
         [WebMethod]
         public static object DeleteResult(int ID , int OrderID)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RadiologyWorking/RadiologyReporting.aspx", "P_Delete"))
                 return null;
             MessageDetail ResultMessage = new MessageDetail();
             try

@@ -80,7 +80,7 @@ namespace LabMS.Navigation.RadiologyWorking
             try
             {
                 string Drr = VeltaVex.AlertMessage.Get_details("select DoctorID from User_UserDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'");
-                string Querycommand = "select top 50 * from View_RadiologyReporting with (nolock) Where  CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'  order by orderid desc";
+                string Querycommand = "select top 50 * from View_RadiologyReporting with (nolock) Where  CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'  order by orderid desc";
 
 
                 DataTable Result = VeltaVex.AlertMessage.FillDataTable(Querycommand);

@@ -81,8 +81,8 @@ namespace LabMS.Navigation.Reporting
                         "select * from View_LabourtaryWorkloadDetailByBill with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" +
                         Common.GlobalProperties.UserLogin.UserID + "'" +
                         "  and Status=1) and BookingDate " +
-                        " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) +
-                        "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) +
+                        " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                        "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                         "' and patientbookingfilter like '%" + safeFilter + "%' and  ReportValidation in ('V','P')  order by BillID desc";
                 }
                 else
@@ -92,8 +92,8 @@ namespace LabMS.Navigation.Reporting
                         "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" +
                         Common.GlobalProperties.UserLogin.UserID + "'" +
                         "  and Status=1) and BookingDate " +
-                        " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) +
-                        "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture) +
+                        " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                        "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                         "' and patientbookingfilter like '%" + safeFilter + "%' and  ReportValidation in ('V','P')  order by BillID desc";
                 }
                 DataTable dtData = AlertMessage.FillDataTable(sql);
@@ -200,6 +200,8 @@ namespace LabMS.Navigation.Reporting
                     if (Detail[i].ReportingStatus)
                     {
                         var path = GenerateReportPDF(Detail[i].BillID);
+                        if (path == "")
+                            continue;
                         EmailSendDetail obj = new EmailSendDetail();
                         obj.ESID = 0;
                         obj.EmailStatus = false;
@@ -234,6 +236,8 @@ namespace LabMS.Navigation.Reporting
                     if (SmsDetail[i].ReportingStatus)
                     {
                         var Path = GenerateReportPDF(SmsDetail[i].BillID,false,true);
+                        if (Path == "")
+                            continue;
                         SMSReportingDetail obj = new SMSReportingDetail();
                         obj.SSID = 0;
                         obj.SMSStatus = false;
@@ -378,6 +382,7 @@ namespace LabMS.Navigation.Reporting
                 catch (Exception ex)
                 {
                     Common.GlobalMethods.WriteError("Pathology GenerateReportPDF In Export : " + ex.Message);
+                    return "";
                 }  
                 String str = "PFA";
                 if (!IsEmail)
@@ -390,7 +395,7 @@ namespace LabMS.Navigation.Reporting
             catch (Exception ex)
             {
                 Common.GlobalMethods.WriteError("Pathology GenerateReportPDF : " + ex.Message);
-                return ex.Message;
+                return "";
             }
         }
 

@@ -159,6 +159,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
         [WebMethod]
         public static string EmailSent(Int32 i, Int32 FormID)
         {
+            if (!UserSession.CheckSession()) return null;
             String MsgResult = "";
             try
             {
@@ -208,6 +209,8 @@ namespace SelriNo.Navigation.LabourtaryWorking
             try
             {
                 string pdfFilePath = GenerateReportPDF(BookingID, FormID, true);
+                if (pdfFilePath == "")
+                    return "";
                 String FromID = ConfigurationManager.AppSettings["EmailUser"].ToString();
                 String Password = ConfigurationManager.AppSettings["EmailPassword"].ToString();
                 
@@ -303,6 +306,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                 catch (Exception ex)
                 {
                     GlobalMethods.WriteError("Purchase Order GenerateReportPDF In Export : " + ex.Message);
+                    return "";
                 }
 
                 String myUrl = "PFA";
@@ -313,7 +317,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
             catch (Exception ex)
             {
                 GlobalMethods.WriteError("Purchase Order GenerateReportPDF : " + ex.Message);
-                return ex.Message;
+                return "";
             }
         }
     }

@@ -82,7 +82,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                 string query = "select top 50 * from View_LabourtaryWorkloadDetail with (nolock) where CentreID in  " +
                    "(select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID + "' " +
                    " and Status=1) and BookingDate " +
-                   " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' " +
+                   " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' " +
                    " and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'  order by orderid desc";
                 DataTable dt = AlertMessage.FillDataTable(query);
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -116,7 +116,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                         DateTime TATTime = ReceiveDate.Add(ts1);
 
                         TimeSpan ts2 = TATTime - DateTime.Now;
-                        PathologyDetail.TATTimer = ts2.Hours.ToString() + "H:" + ts2.Minutes.ToString() + "M:" + ts2.Seconds.ToString() + "S";
+                        PathologyDetail.TATTimer = ((int)ts2.TotalHours).ToString() + "H:" + ts2.Minutes.ToString() + "M:" + ts2.Seconds.ToString() + "S";
                     }
                     catch (Exception ex)
                     {
@@ -161,6 +161,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                       Security.Encryption.Encode("1") + "&ProcedureName=" +
                     Security.Encryption.Encode(HttpContext.Current.Session["Procedure"].ToString()));
                     }
+                    HttpContext.Current.Session["Procedure"] = AlertMessage.Get_details("select ProcedureName from Menu_MenuProcedure with (nolock) where NavigationID='" + HttpContext.Current.Session["NavigationID"] + "'");
                     return ((Control)System.Web.HttpContext.Current.Handler).ResolveUrl(("~/Navigation/Output/OutputDisplay.aspx?@NavigationID=") +
                     Security.Encryption.Encode(HttpContext.Current.Session["NavigationID"].ToString()) + "&@ID=" +
                     Security.Encryption.Encode(ID.ToString()) + "&@H=" +

@@ -81,7 +81,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
                 string Qry = "select top 50 * from View_SampleReceiving with (nolock) " +
                              " where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1)" +
                              " and BookingDate " +
-                             " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%" + PatientFilter + "%' order by orderid desc";
+                             " >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and PatientFilter like '%" + PatientFilter + "%' order by orderid desc";
                 DataTable dt = AlertMessage.FillDataTable(Qry);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
@@ -272,6 +272,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
             string iResult = "";
             MessageDetail msg = new MessageDetail();
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/LabourtaryWorking/SampleReceiving.aspx", obj.SCID == 0 ? "P_Save" : "P_Update")) return msg;
             try
             {
                 msg.MessageID = AddSampleCollection(obj, Action);
