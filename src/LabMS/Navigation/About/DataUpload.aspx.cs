@@ -28,6 +28,7 @@ namespace LabMS.Navigation.About
         public static object SaveData(string FileName,string tablename)
         {
             MessageDetail objResult = new MessageDetail();
+            if (!UserSession.CheckSession()) return null;
             try
             {
 
@@ -36,7 +37,7 @@ namespace LabMS.Navigation.About
                 string contentType = "";
                 if (FileName != "")
                 {
-                    contentType = "." + FileName.Split('.')[1];
+                    contentType = Path.GetExtension(FileName);
                     if (contentType.ToLower().Equals(".xls") || contentType.ToLower().Equals(".xlsx"))
                     {
                         string excelConnectionString = "";
@@ -71,6 +72,8 @@ namespace LabMS.Navigation.About
             }
             catch (Exception objException)
             {
+                GlobalMethods.WriteError(objException.Message);
+                objResult.MessageName = objException.Message;
                 return objResult;
             }
         }

@@ -71,7 +71,7 @@ namespace LabMS.Navigation.Billing
                 LabOrderBookingList List = new LabOrderBookingList();
                 try
                 {
-                    string sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by status,billid desc";
+                    string sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' order by status,billid desc";
                     DataTable dt = AlertMessage.FillDataTable(sSql);
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {

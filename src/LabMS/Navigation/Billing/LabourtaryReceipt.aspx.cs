@@ -214,6 +214,11 @@ namespace LabMS.Navigation.Billing
                     return null;
                 }
                 #endregion
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Billing/LabourtaryReceipt.aspx", "P_Save"))
+                {
+                    objMessage.MessageID = 0;
+                    return objMessage;
+                }
 
                 LabOrderBookingDetail obj = new LabOrderBookingDetail();
                 robj.SlipNo = Convert.ToInt32(AlertMessage.Get_details("select isnull(max(slipno)+1,0) from Bill_ReceiptDetail with (nolock) where BillID='" + robj.BillID.ToString() + "'"));

@@ -94,8 +94,8 @@ namespace LabMS.Navigation.Billing
                 sqlCommand = @"select * from View_BillRefundDetail with (nolock)  where RefundBalance<0 
                 and CentreID in (select CentreID from Company_CentrePermissionDetail 
             where UserID='" + Common.GlobalProperties.UserLogin.UserID.ToString() + @"'
-            and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + @"'
-                and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + @"'
+            and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + @"'
+                and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + @"'
                 and patientbookingfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'  order by billid desc";
 
 
@@ -198,6 +198,11 @@ namespace LabMS.Navigation.Billing
                     {
                         return null;
                     }
+                    if (!UserAccess.UserSession.HasRight("Navigation/Billing/LabourtaryRefund.aspx", "P_Save"))
+                    {
+                        objMessage.MessageID = 0;
+                        return objMessage;
+                    }
 
                     LabOrderBookingDetail objiBookingDetail = new LabOrderBookingDetail();
                     string SlipNo;
@@ -207,6 +212,11 @@ namespace LabMS.Navigation.Billing
                     objiBookingDetail.objReceipt = robj;
 
                     objMessage.MessageName = SaveReceiptDetail(objiBookingDetail);
+                    if (objMessage.MessageName == "")
+                    {
+                        objMessage.MessageID = 0;
+                        return objMessage;
+                    }
 
                     int CentreID;
                     int DoctorID;

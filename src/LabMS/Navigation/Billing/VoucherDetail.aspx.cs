@@ -181,6 +181,11 @@ namespace LabMS.Navigation.Billing
             {
                 if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                     return null;
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Billing/VoucherDetail.aspx", "P_Save"))
+                {
+                    msgobj.MessageID = 0;
+                    return msgobj;
+                }
 
                 LabOrderBookingDetail obj = new LabOrderBookingDetail();
                 obj.objVoucher = robj;

@@ -140,6 +140,11 @@ namespace LabMS.Navigation.BioChemicalWaste
                 return null;
             else
             {
+                if (!UserSession.HasRight("Navigation/BioChemicalWaste/BioChemicalWaste.aspx", obj.WasteID == 0 ? "P_Save" : "P_Update"))
+                {
+                    AlertMsg.MessageName = "";
+                    return AlertMsg;
+                }
                 try
                 {
                     ParameterList oparalist = new ParameterList();
@@ -222,6 +227,8 @@ namespace LabMS.Navigation.BioChemicalWaste
             else
             {
                 MessageDetail obj = new MessageDetail();
+                if (!UserSession.HasRight("Navigation/BioChemicalWaste/BioChemicalWaste.aspx", "P_Delete"))
+                    return obj;
                 try
                 {
                     string strError = "";

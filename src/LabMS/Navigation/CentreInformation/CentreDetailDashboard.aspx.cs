@@ -163,7 +163,7 @@ namespace LabMS.Navigation.CentreInformation
                 {
                     string sSql = "";
                     if (Type == "D")
-                        sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' order by status,billid desc";
+                        sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' order by status,billid desc";
                     else if (Type == "W")
                         sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate  Between   DateAdd(DD,-7,GETDATE() ) and GETDATE() order by status,billid desc";
                     else if (Type == "M")
@@ -171,7 +171,7 @@ namespace LabMS.Navigation.CentreInformation
                     else if (Type == "Y")
                         sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate  Between  DateAdd(DD,-365,GETDATE() ) and GETDATE()  order by status,billid desc";
                     else if (Type == "C")
-                        sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'  order by status,billid desc";
+                        sSql = "select * from View_BillBalanceDetail with (nolock) where CentreID =" + CentreID + " and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'  order by status,billid desc";
 
                     DataTable dt = AlertMessage.FillDataTable(sSql);
 

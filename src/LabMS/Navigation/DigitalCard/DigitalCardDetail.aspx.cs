@@ -73,7 +73,7 @@ namespace LabMS.Navigation.DigitalCard
             DataTable dtable = new DataTable();
             PatientDetail = (PatientDetail ?? "").Replace("'", "''");
             if (Type == "0")
-                dtable = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + PatientDetail + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "'");
+                dtable = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + PatientDetail + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'");
             else
                 dtable = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + PatientDetail + "%'");
 
@@ -168,6 +168,11 @@ namespace LabMS.Navigation.DigitalCard
             {
                 if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                     return null;
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/DigitalCard/DigitalCardDetail.aspx", dobj.DCBID == 0 ? "P_Save" : "P_Update"))
+                {
+                    oMessageDetail.MessageID = 0;
+                    return oMessageDetail;
+                }
 
                 oMessageDetail.MessageName = SaveDigitalCardDetail(dobj);
                 if (string.IsNullOrEmpty(oMessageDetail.MessageName))

@@ -67,7 +67,7 @@ namespace LabMS.Navigation.DigitalCard
             DataTable dtSearch = new DataTable();
             string SafeDetail = (PatientDetail ?? "").Replace("'", "''");
             if (Type == "0")
-                dtSearch = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SafeDetail + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "'");
+                dtSearch = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SafeDetail + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'");
             else
                 dtSearch = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SafeDetail + "%'");
             if (dtSearch.Rows.Count > 0)
@@ -150,7 +150,17 @@ namespace LabMS.Navigation.DigitalCard
             {
                 if (!UserSession.CheckSession())
                     return null;
+                if (!UserSession.HasRight("Navigation/DigitalCard/DigitalCardRefund.aspx", dobj.DCBID == 0 ? "P_Save" : "P_Update"))
+                {
+                    objRM.MessageID = 0;
+                    return objRM;
+                }
                 objRM.MessageName = SaveDigitalCardDetail(dobj);
+                if (string.IsNullOrEmpty(objRM.MessageName))
+                {
+                    objRM.MessageID = 0;
+                    return objRM;
+                }
                 int CentreID = 0, CtDocID = 0;
                 int RefDocID = dobj.RefID;
                 SendSMS(RefDocID, CentreID, CtDocID);
@@ -218,6 +228,7 @@ namespace LabMS.Navigation.DigitalCard
             }
             catch (Exception ex)
             {
+                GlobalMethods.WriteError(ex.Message);
                 return "";
             }
         }
@@ -231,8 +242,8 @@ namespace LabMS.Navigation.DigitalCard
             try
             {
                 string Query = "select * from View_GridDigitalCard with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and DigitalDate " +
-                               " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" +
-                               DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and " +
+                               " Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" +
+                               DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and " +
                                " patientfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'  and  PaidType='Debit' order by DCBID desc";
                 DataTable dtDetail = VeltaVex.AlertMessage.FillDataTable(Query);
                 for (int i = 0; i < dtDetail.Rows.Count; i++)
@@ -309,6 +320,8 @@ namespace LabMS.Navigation.DigitalCard
         [System.Web.Services.WebMethod]
         public static string GetPatientBalance(int ID)
         {
+            if (!UserSession.CheckSession())
+                return null;
             try
             {
                 string str = VeltaVex.AlertMessage.Get_details("select isnull(CurrentAmount,0) from DigitalCard_CardDetail with (nolock) where RefID=" + ID);

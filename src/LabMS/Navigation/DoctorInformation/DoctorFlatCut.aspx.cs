@@ -66,11 +66,11 @@ namespace LabMS.Navigation.DoctorInformation
                 string query = "";
                 if (CentreID == 0)
                 {
-                    query = "select top 50  * from View_DoctorCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "' and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and  CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
+                    query = "select top 50  * from View_DoctorCutDetail with (nolock) where DoctorID='" + DoctorID.ToString() + "' and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and  CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
                 }
                 else
                 {
-                    query = "select top 50  * from View_DoctorCutDetail with (nolock) where DoctorID='"+DoctorID.ToString()+"'  and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and centreID='" + CentreID.ToString() + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
+                    query = "select top 50  * from View_DoctorCutDetail with (nolock) where DoctorID='"+DoctorID.ToString()+"'  and BillID not in (select BillID from Doctor_AccountCutDetail with (nolock)) and centreID='" + CentreID.ToString() + "' and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and BookingDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and BookingDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' order by BillID desc";
                 }
 
                 DataTable dt = AlertMessage.FillDataTable(query);
@@ -176,6 +176,11 @@ namespace LabMS.Navigation.DoctorInformation
             MessageDetail objMessageDetail = new MessageDetail();
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/DoctorInformation/DoctorFlatCut.aspx", "P_Save"))
+                {
+                    objMessageDetail.MessageID = 0;
+                    return objMessageDetail;
+                }
                 PathologyDetailList _ServeDetailList = (PathologyDetailList)System.Web.HttpContext.Current.Session["DoctorCut"];
 
 

@@ -193,6 +193,11 @@ namespace LabMS.Navigation.Labourtary
             MessageDetail objmsg = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Labourtary/InvestigationPackage_.aspx", obj.TestID == 0 ? "P_Save" : "P_Update"))
+            {
+                objmsg.MessageName = "";
+                return objmsg;
+            }
             try
             {
 
@@ -566,6 +571,8 @@ namespace LabMS.Navigation.Labourtary
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
             MessageDetail objmsg = new MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Labourtary/InvestigationPackage_.aspx", "P_Delete"))
+                return objmsg;
             try
             {
                 string msg = "";

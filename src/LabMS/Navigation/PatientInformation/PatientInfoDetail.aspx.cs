@@ -65,7 +65,7 @@ namespace LabMS.Navigation.PatientInformation
             List<string> ts = new List<string>();
             DataTable dt = new DataTable();
             if (Type == "0")
-                dt = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and PatientName like'%" + (PatientDetail ?? "").Replace("'", "''") + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "'");
+                dt = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and PatientName like'%" + (PatientDetail ?? "").Replace("'", "''") + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
             else
                 dt = VeltaVex.AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail where UserID='" + GlobalProperties.UserLogin.UserID + "'  and Status=1) and PatientName like'%" + (PatientDetail ?? "").Replace("'", "''") + "%'");
             if (dt.Rows.Count > 0)

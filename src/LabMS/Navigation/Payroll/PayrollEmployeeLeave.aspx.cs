@@ -266,6 +266,11 @@ namespace LabMS.Navigation.Payroll
         {
             MessageDetail objMsg = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Payroll/PayrollEmployeeLeave.aspx", obj.WDID == 0 ? "P_Save" : "P_Update"))
+            {
+                objMsg.MessageName = "";
+                return objMsg;
+            }
             try
             {
                 ParameterList parameter = new ParameterList();
@@ -374,6 +379,7 @@ namespace LabMS.Navigation.Payroll
         {
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
             MessageDetail objmsg = new MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Payroll/PayrollEmployeeLeave.aspx", "P_Delete")) return objmsg;
             try
             {
                 string strMsg = "";

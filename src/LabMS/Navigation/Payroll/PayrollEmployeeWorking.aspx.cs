@@ -153,6 +153,11 @@ namespace LabMS.Navigation.Payroll
             MessageDetail md = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeWorking.aspx", obj.EDID == 0 ? "P_Save" : "P_Update"))
+            {
+                md.MessageName = "";
+                return md;
+            }
             try
             {
                 ParameterList plist = new ParameterList();
@@ -250,6 +255,8 @@ namespace LabMS.Navigation.Payroll
             if (!UserSession.CheckSession())
                 return null;
             MessageDetail Message = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeWorking.aspx", "P_Delete"))
+                return Message;
             try
             {
                 string Str = "";

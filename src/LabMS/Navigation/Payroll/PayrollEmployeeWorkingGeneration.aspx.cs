@@ -135,6 +135,8 @@ namespace LabMS.Navigation.Payroll
         {
             try
             {
+                if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeWorkingGeneration.aspx", "P_Save"))
+                    return "";
                 PayrollEmployeeList ListEmployee = (PayrollEmployeeList)HttpContext.Current.Session["EmployeeDetail"];
                 for (int i = 0; i < ListEmployee.Count; i++)
                 {
@@ -302,6 +304,11 @@ namespace LabMS.Navigation.Payroll
             MessageDetail md = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/Payroll/PayrollEmployeeWorkingGeneration.aspx", obj.EDID == 0 ? "P_Save" : "P_Update"))
+            {
+                md.MessageName = "";
+                return md;
+            }
             try
             {
                 ParameterList plist = new ParameterList();

@@ -157,6 +157,11 @@ namespace LabMS.Navigation.SchoolMaster
         {
             MessageDetail msg = new MessageDetail();
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolAssignPaperDetail.aspx", obj.SetAssignID == 0 ? "P_Save" : "P_Update"))
+            {
+                msg.MessageName = "";
+                return msg;
+            }
             try
             {
                 //Global Parameter
@@ -274,6 +279,7 @@ namespace LabMS.Navigation.SchoolMaster
         public static string DeleteDetailListByID(int ID)
         {
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolAssignPaperDetail.aspx", "P_Delete")) return "";
             try
             {
                 string ack = "";

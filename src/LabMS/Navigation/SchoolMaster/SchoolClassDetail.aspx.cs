@@ -75,6 +75,7 @@ namespace LabMS.Navigation.SchoolMaster
         public static string DeleteClassByID(int ID)
         {
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolClassDetail.aspx", "P_Delete")) return "";
             try
             {
                 string ack = "";
@@ -153,6 +154,11 @@ namespace LabMS.Navigation.SchoolMaster
         {
             MessageDetail msg = new MessageDetail();
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolClassDetail.aspx", obj.ClassID == 0 ? "P_Save" : "P_Update"))
+            {
+                msg.MessageName = "";
+                return msg;
+            }
             try
             {
                 //Global Parameter

@@ -143,6 +143,11 @@ namespace LabMS.Navigation.SchoolMaster
         {
             MessageDetail msg = new MessageDetail();
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/SchoolMaster/SchoolClassSectionDetail.aspx", obj.ClassSectionID == 0 ? "P_Save" : "P_Update"))
+            {
+                msg.MessageName = "";
+                return msg;
+            }
             try
             {
                 //Global Parameter

@@ -135,6 +135,11 @@ namespace LabMS.Navigation.SchoolMaster
             var list = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolClassSubjectDetail.aspx", obj.ClassSubjectID == 0 ? "P_Save" : "P_Update"))
+            {
+                list.MessageName = "";
+                return list;
+            }
             try
             {
 
@@ -261,6 +266,8 @@ namespace LabMS.Navigation.SchoolMaster
         {
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolClassSubjectDetail.aspx", "P_Delete"))
+                return "";
 
             try
             {

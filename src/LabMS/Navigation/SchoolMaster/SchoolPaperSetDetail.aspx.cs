@@ -239,7 +239,7 @@ namespace LabMS.Navigation.SchoolMaster
             try
             {
 
-                string existCode = VeltaVex.AlertMessage.Get_details("select count(*) from OnlineExam_PaperSetDetail with (nolock) where Code='" + (Code ?? "").Replace("'", "''") + "' and ClassID='" + ClassID + "' and SectionID='" + SectionID + "' and SubjectID='" + SubjectID + "'");
+                string existCode = VeltaVex.AlertMessage.Get_details("select count(*) from OnlineExam_PaperSetDetail with (nolock) where Code='" + (Code ?? "").Replace("'", "''") + "' and ClassID='" + ClassID + "' and SectionID='" + SectionID + "' and SubjectID='" + SubjectID + "' and Deleted=0");
 
                 if (existCode == "0") { return ""; }
                 else { return "OK"; }

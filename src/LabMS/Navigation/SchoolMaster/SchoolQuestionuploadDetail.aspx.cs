@@ -133,7 +133,7 @@ namespace LabMS.Navigation.SchoolMaster
                 if (FileName != "")
                 {
 
-                    extension = "." + FileName.Split('.')[1];
+                    extension = Path.GetExtension(FileName);
                     if (extension.ToLower().Equals(".xls") || extension.ToLower().Equals(".xlsx"))
                     {
                         string Xlsconstring = "";
@@ -170,6 +170,8 @@ namespace LabMS.Navigation.SchoolMaster
             }
             catch (Exception EX)
             {
+                Common.GlobalMethods.WriteError(EX.Message);
+                message.MessageName = EX.Message;
                 return message;
             }
         }

@@ -51,6 +51,7 @@ namespace LabMS.Navigation.SchoolMaster
         public static string DeleteSubjectByID(int ID)
         {
 			if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+			if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolSubjectDetail.aspx", "P_Delete")) return "";
 			try
             {
                 string msg = "";
@@ -118,6 +119,11 @@ namespace LabMS.Navigation.SchoolMaster
         {
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
 			if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+			if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SchoolMaster/SchoolSubjectDetail.aspx", obj.SubjectID == 0 ? "P_Save" : "P_Update"))
+			{
+				Message.MessageName = "";
+				return Message;
+			}
 			try
             {
                 Database.Common.ParameterList parameterlist = new Database.Common.ParameterList();

@@ -228,7 +228,7 @@ namespace LabMS.Navigation.SchoolRegistration
             StudentInfoList StudentInfoList = new StudentInfoList();
             try
             {
-                string query = "select top 50 * from View_OnlineExam_StudentRecord with (nolock) where  RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString() + "' and Studentfilter like '%" + SqlText(StudentFilter) + "%'";
+                string query = "select top 50 * from View_OnlineExam_StudentRecord with (nolock) where  RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and Studentfilter like '%" + SqlText(StudentFilter) + "%'";
 
                 DataTable dataTable = AlertMessage.FillDataTable(query);
 
@@ -287,7 +287,7 @@ namespace LabMS.Navigation.SchoolRegistration
             DataTable dt = new DataTable();
             if (Type == "0")
             {
-                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchStudentDetail  with (nolock) where  StudentName like'%" + SqlText(StudentDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture) + "'");
+                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchStudentDetail  with (nolock) where  StudentName like'%" + SqlText(StudentDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
             }
             else
                 dt = AlertMessage.FillDataTable("select top 10 * from View_SearchStudentDetail with (nolock) where  StudentName like'%" + SqlText(StudentDetail) + "%'");
@@ -382,6 +382,11 @@ namespace LabMS.Navigation.SchoolRegistration
             MessageDetail messageDetail = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/SchoolRegistration/StudentRecordDetail.aspx", "P_Save"))
+            {
+                messageDetail.MessageName = "";
+                return messageDetail;
+            }
 
             try
             {
@@ -430,7 +435,7 @@ namespace LabMS.Navigation.SchoolRegistration
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
-                return 0;
+                throw;
             }
         }
 

@@ -241,7 +241,7 @@ namespace LabMS.Navigation.SchoolRegistration
             DataTable dt = new DataTable();
             if (Type == "0")
             {
-                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchStudentDetail with (nolock) where  StudentName like'%" + EscapeSql(StudentDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "'");
+                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchStudentDetail with (nolock) where  StudentName like'%" + EscapeSql(StudentDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'");
             }
             else
             {
@@ -263,6 +263,11 @@ namespace LabMS.Navigation.SchoolRegistration
             MessageDetail message = new MessageDetail();
             if (!UserSession.CheckSession()) // Verify User is Valid User or Not
                 return null;
+            if (!UserSession.HasRight("Navigation/SchoolRegistration/StudentRegistrationInfo.aspx", obj.StudentID == 0 ? "P_Save" : "P_Update"))
+            {
+                message.MessageName = "";
+                return message;
+            }
             try
             {
                 if (SaveStudent(obj) == 0)
@@ -382,7 +387,7 @@ namespace LabMS.Navigation.SchoolRegistration
             StudentInfoList obj = new StudentInfoList();
             try
             {
-                string str = "select top 50 * from View_SearchStudentDetail with (nolock) where  RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and Studentfilter like '%" + EscapeSql(StudentFilter) + "%'";
+                string str = "select top 50 * from View_SearchStudentDetail with (nolock) where  RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and Studentfilter like '%" + EscapeSql(StudentFilter) + "%'";
 
                 DataTable table = AlertMessage.FillDataTable(str);
                 for (int Dm = 0; Dm < table.Rows.Count; Dm++)

@@ -172,8 +172,13 @@ namespace LabMS.Navigation.SoftwareInfo
             try
             {
                 String Result = "";
+                bool failed = false;
 
                 CentreInfoDetailList _detail = (CentreInfoDetailList)HttpContext.Current.Session["PermissionCentreList"];
+                bool canSave = Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/AssignCentrePermission.aspx", "P_Save");
+                bool canUpdate = Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/AssignCentrePermission.aspx", "P_Update");
+                if ((!canUpdate && _detail.Any(x => x.ID > 0)) || (!canSave && _detail.Any(x => x.ID <= 0)))
+                    return null;
                 for (int i = 0; i < _detail.Count; i++)
                 {
                     MessageDetail _msg = new MessageDetail();
@@ -202,10 +207,13 @@ namespace LabMS.Navigation.SoftwareInfo
                         catch (Exception ex)
                         {
                             _msg.MessageName = "";
+                            failed = true;
                             GlobalMethods.WriteError("Centre Permission Detail " + ex.Message);
                         }
                     }
                 }
+                if (failed)
+                    throw new InvalidOperationException("Centre Permission Detail could not be saved.");
                 return Result;
             }
             catch (Exception ex)

@@ -145,6 +145,11 @@ namespace LabMS.Navigation.SoftwareInfo
             else
             {
 
+                if (!UserSession.HasRight("Navigation/SoftwareInfo/ClientDetail.aspx", obj.ClientID == 0 ? "P_Save" : "P_Update"))
+                {
+                    message.MessageName = "";
+                    return message;
+                }
                 try
                 {
 
@@ -234,6 +239,8 @@ namespace LabMS.Navigation.SoftwareInfo
             { return null; }
             else
             {
+                if (!UserSession.HasRight("Navigation/SoftwareInfo/ClientDetail.aspx", "P_Delete"))
+                    return "";
                 try
                 {
                     string OUTPUT = "";

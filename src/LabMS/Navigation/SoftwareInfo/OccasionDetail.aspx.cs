@@ -120,6 +120,11 @@ namespace LabMS.Navigation.SoftwareInfo
             AppCode.BO.MessageDetail md = new AppCode.BO.MessageDetail();
 
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/OccasionDetail.aspx", obj.CID == 0 ? "P_Save" : "P_Update"))
+            {
+                md.MessageName = "";
+                return md;
+            }
             try
             {
                 Database.Common.ParameterList param = new Database.Common.ParameterList();

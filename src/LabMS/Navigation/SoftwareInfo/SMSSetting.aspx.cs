@@ -130,6 +130,11 @@ namespace LabMS.Navigation.SoftwareInfo
         {
             AppCode.BO.MessageDetail md = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/SMSSetting.aspx", obj.SMSSettingID == 0 ? "P_Save" : "P_Update"))
+            {
+                md.MessageName = "";
+                return md;
+            }
             try
             {
                 Database.Common.ParameterList param = new Database.Common.ParameterList();
@@ -224,6 +229,7 @@ namespace LabMS.Navigation.SoftwareInfo
             string str = string.Empty;
             try
             {
+                if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/SMSSetting.aspx", "P_Delete")) return messageDetail;
                 VeltaVex.AlertMessage.Insert("update SMS_SMSSetting set Deleted=1,MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where SMSSettingID=" + ID.ToString() + "", out str);
                 messageDetail.MessageID = 1;
                 messageDetail.MessageName = "Work Done";
