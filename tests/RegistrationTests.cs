@@ -40,12 +40,12 @@ public class RegistrationTests
         return bill;
     }
 
-    private static async Task<int> RegisterPatient(Site site, int centre, string name, string visitNo = "V1")
+    private static async Task<int> RegisterPatient(Site site, int centre, string name, string visitNo = "V1", string saved = "Save Done")
     {
         var obj = new { PatientID = 0, PatientName = name, Mobile = "9811111111", GenderID = "F", CentreID = centre, RegistrationDate = Today, Active = true };
         var objr = new { RecordID = 0, Type = 1, VisitNo = visitNo, AgeYear = 30, DOB = "01/02/1996", ConsultationDate = Today, InitiateDischargeDate = Today,
             FinalizebedDischargeDate = Today, PhysicalDischargeDate = Today, Active = true };
-        Assert.Equal("Save Done", (await site.CallAsync(Patients, "Save", new { obj, objr })).GetProperty("MessageName").GetString());
+        Assert.Equal(saved, (await site.CallAsync(Patients, "Save", new { obj, objr })).GetProperty("MessageName").GetString());
         return (int)Db.Scalar("select coalesce(max(PatientID), 0) from Patient_PatientDetail where PatientName = @n", ("n", name));
     }
 
@@ -158,7 +158,7 @@ public class RegistrationTests
     {
         var (site, centre) = await SignedInOnCentre("reg.transaction");
         using var _s = site;
-        Assert.Equal(0, await RegisterPatient(site, centre, "Too Long Visit", new string('9', 60)));
+        Assert.Equal(0, await RegisterPatient(site, centre, "Too Long Visit", new string('9', 60), ""));
         Assert.Empty((await site.CallAsync(Patients, "GetPatientDetail")).EnumerateArray());
     }
 

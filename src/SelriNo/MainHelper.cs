@@ -229,14 +229,14 @@ namespace SelriNo
             {
                 string st = "";
                 string _SQL = "select top 1 * from Occation_OccationDetail with (nolock) where active=1 and Deleted=0 and FDate='";
-                _SQL = _SQL + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "'";
+                _SQL = _SQL + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'";
                 System.Data.DataTable dt = VeltaVex.AlertMessage.FillDataTable(_SQL);
                 if (dt.Rows.Count > 0)
                 {
                     st = dt.Rows[0]["Occasion"].ToString();
                     st = st + "*" + dt.Rows[0]["Detail"].ToString();
                 }
-                string _SQL1 = "select count(*) from User_UserDetail with (nolock) where  convert(date,((convert(varchar(6),DOB,103)+right(convert(varchar(11),getdate(),103),4))))='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString() + "' and UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' ";
+                string _SQL1 = "select count(*) from User_UserDetail with (nolock) where  convert(date,((convert(varchar(6),DOB,103)+right(convert(varchar(11),getdate(),103),4))))='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' ";
                 string DOB = VeltaVex.AlertMessage.Get_details(_SQL1);
                 if (DOB == "0")
                     st += "*";

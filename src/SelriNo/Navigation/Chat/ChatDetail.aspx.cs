@@ -157,7 +157,7 @@ namespace SelriNo.Navigation.Chat
                 string outputid = "";
                 // Quotes in the message are doubled before it goes into the SQL literal; the
                 // timestamp is the server's local time.
-                string qry =  "insert into Chat_OnlineMessageDetail (MessageName,MessageDate) values('"+Message?.Replace("'", "''")+"','"+DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture)+"')";
+                string qry =  "insert into Chat_OnlineMessageDetail (MessageName,MessageDate) values('"+Message?.Replace("'", "''")+"','"+DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString("yyyyMMdd HH:mm:ss", CultureInfo.InvariantCulture)+"')";
 
                 // The new message's ID is read back with SCOPE_IDENTITY() in the same batch as the
                 // insert, so it is the ID of this message.

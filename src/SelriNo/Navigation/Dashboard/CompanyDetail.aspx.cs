@@ -117,6 +117,11 @@ namespace SelriNo.Navigation.Dashboard
             BO.MessageDetail objrs = new BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/Dashboard/CompanyDetail.aspx", obj.CompanyID == 0 ? "P_Save" : "P_Update"))
+            {
+                objrs.MessageName = "";
+                return objrs;
+            }
 
             try
             {

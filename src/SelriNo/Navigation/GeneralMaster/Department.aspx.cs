@@ -134,6 +134,11 @@ namespace SelriNo.Navigation.GeneralMaster
             BO.MessageDetail objrs = new BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/GeneralMaster/Department.aspx", obj.DepartmentID == 0 ? "P_Save" : "P_Update"))
+            {
+                objrs.MessageName = "";
+                return objrs;
+            }
 
             try
             {

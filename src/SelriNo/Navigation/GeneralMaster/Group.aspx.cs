@@ -183,6 +183,11 @@ namespace SelriNo.Navigation.GeneralMaster
         {
             BO.MessageDetail objrs = new BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession()) return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/GeneralMaster/Group.aspx", obj.GroupID == 0 ? "P_Save" : "P_Update"))
+            {
+                objrs.MessageName = "";
+                return objrs;
+            }
             try
             {
                 Database.Common.ParameterList paraLst = new Database.Common.ParameterList();

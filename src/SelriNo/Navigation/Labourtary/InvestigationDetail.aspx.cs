@@ -467,6 +467,11 @@ namespace SelriNo.Navigation.Labourtary
         {
             MessageDetail Obj = new MessageDetail();
             if (!UserAccess.UserSession.CheckSession()) return null;
+            if (!UserAccess.UserSession.HasRight("Navigation/Labourtary/InvestigationDetail.aspx", obj.TestID == 0 ? "P_Save" : "P_Update"))
+            {
+                Obj.MessageName = "";
+                return Obj;
+            }
             try
             {               
                 InvestigationItemInfoDetailList ItemsList = (InvestigationItemInfoDetailList)HttpContext.Current.Session["TestItemList"];
@@ -1312,6 +1317,7 @@ namespace SelriNo.Navigation.Labourtary
         {           
             if (!UserAccess.UserSession.CheckSession()) return null;
             MessageDetail Obj = new MessageDetail();
+            if (!UserAccess.UserSession.HasRight("Navigation/Labourtary/InvestigationDetail.aspx", "P_Delete")) return Obj;
             try
             {
                 string id = "";

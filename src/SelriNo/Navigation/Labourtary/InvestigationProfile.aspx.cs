@@ -187,6 +187,11 @@ namespace SelriNo.Navigation.Labourtary
         {
             if (!UserSession.CheckSession()) return null;
             var messageDetail = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/Labourtary/InvestigationProfile.aspx", obj.TestID == 0 ? "P_Save" : "P_Update"))
+            {
+                messageDetail.MessageName = "";
+                return messageDetail;
+            }
             try
             {
                 var _objInvestigationItemInfoDetailList = (InvestigationItemInfoDetailList)HttpContext.Current.Session["ProfileTestList"];
@@ -196,7 +201,7 @@ namespace SelriNo.Navigation.Labourtary
                 if (obj.TestID == 0)
                 {
                     messageDetail.MessageID = SaveInvestigation(obj, TestCodeList, TestIDList);
-                    messageDetail.MessageName = "Save Done";
+                    messageDetail.MessageName = messageDetail.MessageID > 0 ? "Save Done" : "";
                 }
                 else
                 {
@@ -523,6 +528,7 @@ namespace SelriNo.Navigation.Labourtary
         {
             if (!UserSession.CheckSession()) return null;
             var _objMessageDetail = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/Labourtary/InvestigationProfile.aspx", "P_Delete")) return _objMessageDetail;
             try
             {
                 string outResult = "";

@@ -121,6 +121,11 @@ namespace SelriNo.Navigation.Labourtary
             MessageDetail MsgDetail = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/Labourtary/SampleDetail.aspx", obj.SampleID == 0 ? "P_Save" : "P_Update"))
+            {
+                MsgDetail.MessageName = "";
+                return MsgDetail;
+            }
             try
             {
                 ParameterList param = new ParameterList();
@@ -176,6 +181,8 @@ namespace SelriNo.Navigation.Labourtary
             if (UserSession.CheckSession() == false)
                 return null;
             MessageDetail MsgDetail = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/Labourtary/SampleDetail.aspx", "P_Delete"))
+                return MsgDetail;
             try
             {
                 string retVal = "";

@@ -135,6 +135,11 @@ namespace SelriNo.Navigation.Machine
             MessageDetail msg = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/Machine/MachineDetail.aspx", obj.MachineID == 0 ? "P_Save" : "P_Update"))
+            {
+                msg.MessageName = "";
+                return msg;
+            }
             try
             {
                 ParameterList objList = new ParameterList();
@@ -182,6 +187,8 @@ namespace SelriNo.Navigation.Machine
             if (!UserSession.CheckSession())
                 return null;
             MessageDetail msg = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/Machine/MachineDetail.aspx", "P_Delete"))
+                return msg;
             try
             {
                 string saveOutput = "";

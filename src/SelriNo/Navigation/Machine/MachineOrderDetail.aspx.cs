@@ -24,6 +24,8 @@ namespace SelriNo.Navigation.Machine
                     dt = AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where NavigationID=" + navigationID + " and RoleID=" + GlobalProperties.UserLogin.RoleID);
                 else
                     dt = AlertMessage.FillDataTable("select * from View_NavigationPermission with (nolock) where  NavigationID=" + navigationID + " and UserID=" + GlobalProperties.UserLogin.UserID);                
+                if (dt == null || dt.Rows.Count == 0)
+                    Response.Redirect(ResolveClientUrl("~/Default.aspx#AccessDenied"));
             }
             catch (Exception)
             {
@@ -40,8 +42,8 @@ namespace SelriNo.Navigation.Machine
             try
             {
                 string sqlqry = "select * from View_Machine_OrderDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" +
-                    GlobalProperties.UserLogin.UserID + "'  and Status=1) and TransferDate  Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
-                    "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";      
+                    GlobalProperties.UserLogin.UserID + "'  and Status=1) and TransferDate >= '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                    "' and TransferDate < '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and SampleNo like '%" + (PatientFilter ?? "").Replace("'", "''") + "%' and Deleted=0";      
                                 
                 DataTable dtdetail = AlertMessage.FillDataTable(sqlqry);
                 for (int i = 0; i < dtdetail.Rows.Count; i++)

@@ -291,7 +291,8 @@ namespace SelriNo.Navigation.RateList
             catch (Exception ex)
             {
                 GlobalMethods.WriteError(ex.Message);
-                return rlist;
+                HttpContext.Current.Session["RateList"] = null;
+                return null;
             }
         }
         [WebMethod]

@@ -212,6 +212,11 @@ namespace SelriNo.Navigation.RegistrationDetail
         {
             MessageDetail objMessageDetail = new MessageDetail();
             if (!UserSession.CheckSession()) return null;
+            if (!UserSession.HasRight("Navigation/RegistrationDetail/Centreregistration.aspx", obj.CentreID == 0 ? "P_Save" : "P_Update"))
+            {
+                objMessageDetail.MessageName = "";
+                return objMessageDetail;
+            }
             try
             {
                 ParameterList oList = new ParameterList();

@@ -324,6 +324,11 @@ namespace SelriNo.Navigation.RegistrationDetail
             MessageDetail item = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/RegistrationDetail/ConsultationRegistration.aspx", obj.DoctorID == 0 ? "P_Save" : "P_Update"))
+            {
+                item.MessageName = "";
+                return item;
+            }
             try
             {
                 ParameterList MyList = new ParameterList();
@@ -432,6 +437,12 @@ namespace SelriNo.Navigation.RegistrationDetail
             try
             {
                 string MachineName = "";
+                if (!UserSession.HasRight("Navigation/RegistrationDetail/ConsultationRegistration.aspx", "P_Delete"))
+                {
+                    item.MessageID = 0;
+                    item.MessageName = "Access Denied";
+                    return item;
+                }
                 AlertMessage.Insert("update Doctor_DoctorDetail set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID.ToString() + "' where DoctorID=" + ID + "", out MachineName);
                 item.MessageID = 1;
                 item.MessageName = "Work Done";

@@ -546,7 +546,7 @@ namespace SelriNo.Navigation.RegistrationDetail
                 try 
                  {
 
-                string Query = "select * from View_GridPatientDetail with (nolock) where PatientID="+ID.ToString();
+                string Query = "select * from View_GridPatientDetail with (nolock) where PatientID="+ID.ToString() + " and PatientID in (select PatientID from View_GridPatientDetail with (nolock) where CentreID=0 or CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1))";
 
                 DataTable Resource = AlertMessage.FillDataTable(Query);
                 for (int i = 0; i < Resource.Rows.Count; i++)
@@ -652,10 +652,15 @@ namespace SelriNo.Navigation.RegistrationDetail
             else
             {
                 MessageDetail lmsg = new MessageDetail();
+                if (!UserSession.HasRight("Navigation/RegistrationDetail/DirectPatientregistration.aspx", "P_Delete"))
+                {
+                    lmsg.MessageName = "Access Denied";
+                    return lmsg;
+                }
             try
             {
                 string errorMsg = "";
-                    string sqlCommand = "update Patient_PatientDetail set Deleted=1 where PatientID=" + ID.ToString() + "";
+                    string sqlCommand = "update Patient_PatientDetail set Deleted=1 where PatientID=" + ID.ToString() + " and PatientID in (select PatientID from View_GridPatientDetail with (nolock) where CentreID=0 or CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1))";
                     AlertMessage.Insert(sqlCommand, out errorMsg);
                 lmsg.MessageID = 1;
                 lmsg.MessageName = "Delete Done";
@@ -678,12 +683,18 @@ namespace SelriNo.Navigation.RegistrationDetail
             if (!UserSession.CheckSession()) return null;
             else
             {
+            if (!UserSession.HasRight("Navigation/RegistrationDetail/DirectPatientregistration.aspx", obj.PatientID == 0 ? "P_Save" : "P_Update"))
+            {
+                lmsg.MessageName = "";
+                return lmsg;
+            }
             try
             {
                 if (obj.PatientID == 0)
                 {
                     obj.Patientdetail = objr;
-                    SavePatient(obj);
+                    if (SavePatient(obj) == 0)
+                        throw new Exception("Patient save failed");
                 lmsg.MessageName = "Save Done";
                 }
                 else
@@ -713,7 +724,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             if (Type == "0")
             {
                 DateTime Today = DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", CultureInfo.InvariantCulture);
-                Resource = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + Filter + "%' and RegistrationDate='" + Today.ToString() + "'");
+                Resource = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + Filter + "%' and RegistrationDate='" + Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'");
             }
             else Resource = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + Filter + "%'");
 
@@ -740,7 +751,7 @@ namespace SelriNo.Navigation.RegistrationDetail
                 var fdate = DateTime.ParseExact(FromDate, "dd/MM/yyyy", CultureInfo.InvariantCulture);
                 var tdate = DateTime.ParseExact(ToDate, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 
-                string Query = "select top 50 * from View_PatientDatatableFilter with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1) and RegistrationDate Between '" + fdate.ToString() + "' and '" + tdate.ToString() + "' and patientfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'";
+                string Query = "select top 50 * from View_PatientDatatableFilter with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1) and RegistrationDate Between '" + fdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and '" + tdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' and patientfilter like '%" + (PatientFilter ?? "").Replace("'", "''") + "%'";
 
 
                 DataTable Resource = AlertMessage.FillDataTable(Query);
@@ -801,6 +812,11 @@ namespace SelriNo.Navigation.RegistrationDetail
             else
             {
                 MessageDetail lmsg = new MessageDetail();
+                if (!UserSession.HasRight("Navigation/RegistrationDetail/DirectPatientregistration.aspx", "P_Delete"))
+                {
+                    lmsg.MessageName = "Access Denied";
+                    return lmsg;
+                }
             try
             {
                 string errorMsg = "";
@@ -809,10 +825,10 @@ namespace SelriNo.Navigation.RegistrationDetail
                 if (CheckData == "0")
                 {
 
-                    string sqlCommand = "update Patient_PatientDetail set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID.ToString() + "' where PatientID=" + ID.ToString() + "";
+                    string sqlCommand = "update Patient_PatientDetail set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID.ToString() + "' where PatientID=" + ID.ToString() + " and PatientID in (select PatientID from View_GridPatientDetail with (nolock) where CentreID=0 or CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "' and Status=1))";
                     AlertMessage.Insert(sqlCommand, out errorMsg);
 
-                    string sqlrec = "update Patient_PatientRecord set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID.ToString() + "' where PID=" + ID.ToString() + "";
+                    string sqlrec = "update Patient_PatientRecord set Deleted=1,MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID.ToString() + "' where PID=" + ID.ToString() + " and PID in (select PatientID from Patient_PatientDetail with (nolock) where PatientID=" + ID.ToString() + " and Deleted=1)";
                     AlertMessage.Insert(sqlrec, out errorMsg);
 
                     lmsg.MessageID = 1;

@@ -318,6 +318,11 @@ namespace SelriNo.Navigation.RegistrationDetail
             MessageDetail outputMessage = new MessageDetail();
             if (!UserSession.CheckSession())
                 return null;
+            if (!UserSession.HasRight("Navigation/RegistrationDetail/PatientRegistration.aspx", obj.PatientID == 0 ? "P_Save" : "P_Update"))
+            {
+                outputMessage.MessageName = "";
+                return outputMessage;
+            }
             try
             {
                 if (obj.PatientID == 0)
@@ -355,7 +360,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             DataTable dt = new DataTable();
 
             if (Type == "0")
-                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SqlText(PatientDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "'");
+                dt = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SqlText(PatientDetail) + "%' and RegistrationDate='" + DateTime.ParseExact(DateTime.Now.ToString("dd/MM/yyyy"), "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "'");
             else
                 dt = AlertMessage.FillDataTable("select top 10 * from View_SearchPatientDetail with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and PatientName like'%" + SqlText(PatientDetail) + "%'");
             if (dt.Rows.Count > 0)
@@ -481,7 +486,7 @@ namespace SelriNo.Navigation.RegistrationDetail
             PatientDetailList PDL = new PatientDetailList();
             try
             {
-                string PDQuery = "select top 50 * from View_PatientDatatableFilter with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "' and patientfilter like '%" + SqlText(PatientFilter) + "%'";
+                string PDQuery = "select top 50 * from View_PatientDatatableFilter with (nolock) where CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID='" + GlobalProperties.UserLogin.UserID.ToString() + "'  and Status=1) and RegistrationDate Between '" + DateTime.ParseExact(FromDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and '" + DateTime.ParseExact(ToDate, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "' and patientfilter like '%" + SqlText(PatientFilter) + "%'";
                 DataTable PDdt = AlertMessage.FillDataTable(PDQuery);
                 for (int i = 0; i < PDdt.Rows.Count; i++)
                 {

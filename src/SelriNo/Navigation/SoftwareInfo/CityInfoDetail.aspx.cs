@@ -131,6 +131,11 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             MessageDetail o = new MessageDetail();
             if (!(UserSession.CheckSession())) { return null; }
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/CityInfoDetail.aspx", obj.CityID == 0 ? "P_Save" : "P_Update"))
+            {
+                o.MessageName = "";
+                return o;
+            }
             try
             {
                 ParameterList parameters = new ParameterList();

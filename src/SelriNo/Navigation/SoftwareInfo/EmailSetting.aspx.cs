@@ -146,6 +146,11 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             MessageDetail o = new MessageDetail();
             if (!(UserSession.CheckSession())) { return null; }
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/EmailSetting.aspx", obj.EmailSetupID == 0 ? "P_Save" : "P_Update"))
+            {
+                o.MessageName = "";
+                return o;
+            }
             try
             {
                 ParameterList parameters = new ParameterList();
@@ -254,6 +259,7 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             if (!(UserSession.CheckSession())) { return null; }
             MessageDetail obj = new MessageDetail();
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/EmailSetting.aspx", "P_Delete")) { return obj; }
             try
             {
                 string id = "";

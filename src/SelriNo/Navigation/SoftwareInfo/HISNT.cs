@@ -123,6 +123,11 @@ namespace SelriNo.Navigation.SoftwareInfo
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/RoleDetail.aspx", obj.RoleID == 0 ? "P_Save" : "P_Update"))
+            {
+                Message.MessageName = "Software Damage";
+                return Message;
+            }
             try
             {
                 Database.Common.ParameterList paraList = new Database.Common.ParameterList();
@@ -293,6 +298,11 @@ namespace SelriNo.Navigation.SoftwareInfo
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/StateInfoDetail.aspx", obj.StateID == 0 ? "P_Save" : "P_Update"))
+            {
+                Message.MessageName = "";
+                return Message;
+            }
             try
             {
                 Database.Common.ParameterList paraList = new Database.Common.ParameterList();
@@ -337,6 +347,8 @@ namespace SelriNo.Navigation.SoftwareInfo
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/StateInfoDetail.aspx", "P_Delete"))
+                return Message;
             try
             {
                 string result = "";
@@ -507,6 +519,11 @@ namespace SelriNo.Navigation.SoftwareInfo
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/TPASponser.aspx", obj.TPASponsorID == 0 ? "P_Save" : "P_Update"))
+            {
+                Message.MessageName = "";
+                return Message;
+            }
             try
             {
                 Database.Common.ParameterList paraList = new Database.Common.ParameterList();
@@ -623,6 +640,8 @@ namespace SelriNo.Navigation.SoftwareInfo
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
             AppCode.BO.MessageDetail Message = new AppCode.BO.MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/TPASponser.aspx", "P_Delete"))
+                return Message;
             try
             {
                 string result = "";

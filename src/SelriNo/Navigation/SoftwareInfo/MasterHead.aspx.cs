@@ -72,11 +72,12 @@ namespace SelriNo.Navigation.SoftwareInfo
         public static string DeleteHeadByID(int ID)
         {
             if (!(UserSession.CheckSession())) { return null; }
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/MasterHead.aspx", "P_Delete")) { return ""; }
             try
             {
                 string id = "";
 
-                AlertMessage.Insert((@"update Master_HeadDetail set Deleted=1, MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID + "' where HeadID='"+ID+ "' and HeadID not in (select HeadID from Master_HeadListdetail where Deleted=0 and Active=0)"), out id);
+                AlertMessage.Insert((@"update Master_HeadDetail set Deleted=1, MAT=getdate(),MBY='" + GlobalProperties.UserLogin.UserID + "' where HeadID='"+ID+ "' and HeadID not in (select HeadID from Master_HeadListdetail where Deleted=0)"), out id);
                 return id;
             }
             catch (Exception ex)
@@ -150,6 +151,11 @@ namespace SelriNo.Navigation.SoftwareInfo
         {
             MessageDetail o = new MessageDetail();
             if (!(UserSession.CheckSession())) { return null; }
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/MasterHead.aspx", obj.HeadID == 0 ? "P_Save" : "P_Update"))
+            {
+                o.MessageName = "";
+                return o;
+            }
             try
             {
                 ParameterList parameters = new ParameterList();

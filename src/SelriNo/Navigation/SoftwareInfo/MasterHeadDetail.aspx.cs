@@ -122,6 +122,10 @@ namespace SelriNo.Navigation.SoftwareInfo {
             MessageDetail msg = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/MasterHeadDetail.aspx", obj.HeadDetailID == 0 ? "P_Save" : "P_Update")) {
+                msg.MessageName = "";
+                return msg;
+            }
             try {
                 ParameterList paramList = new ParameterList();
                 string sSQLSPName = "Pro_Master_MasterHeadDetail";
@@ -200,6 +204,8 @@ namespace SelriNo.Navigation.SoftwareInfo {
         public static string DeleteDetailListByID(int ID) {
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/MasterHeadDetail.aspx", "P_Delete"))
+                return "";
             try {
                 string error = "";
                 AlertMessage.Insert("update Master_HeadListdetail set Deleted=1, MAT=getdate(),MBY='" + Common.GlobalProperties.UserLogin.UserID.ToString() + "' where HeadDetailID='" + ID.ToString() + "'", out error);

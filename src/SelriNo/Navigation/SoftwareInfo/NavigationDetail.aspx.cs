@@ -156,6 +156,10 @@ namespace SelriNo.Navigation.SoftwareInfo {
             MessageDetail msg = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/NavigationDetail.aspx", obj.NavigationID == 0 ? "P_Save" : "P_Update")) {
+                msg.MessageName = "";
+                return msg;
+            }
             try {
                 ParameterList paramList = new ParameterList();
                 string sSQLSPName = "Pro_Menu_NavigationDetail";

@@ -126,6 +126,10 @@ namespace SelriNo.Navigation.SoftwareInfo {
             MessageDetail msg = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/NavigationPermission.aspx", "P_Update")) {
+                msg.MessageName = "Software Error";
+                return msg;
+            }
             try {
                 string msg1 = string.Empty;
                 if (!System.Text.RegularExpressions.Regex.IsMatch(Tag ?? "", "^[A-Za-z_][A-Za-z0-9_]*$")) {
@@ -152,6 +156,10 @@ namespace SelriNo.Navigation.SoftwareInfo {
             MessageDetail msg = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/NavigationPermission.aspx", "P_Save")) {
+                msg.MessageName = "Software Error";
+                return msg;
+            }
             ParameterList paramList = new ParameterList();
             try {
                 string sSQLSPName = "Pro_Menu_MenuPermission";
@@ -173,6 +181,10 @@ namespace SelriNo.Navigation.SoftwareInfo {
             MessageDetail msg = new MessageDetail();
             if (UserSession.CheckSession() == false)
                 return null;
+            if (!UserSession.HasRight("Navigation/SoftwareInfo/NavigationPermission.aspx", "P_Update")) {
+                msg.MessageName = "Software Error";
+                return msg;
+            }
             ParameterList paramList = new ParameterList();
             try {
                 string sSQLSPName = "Pro_Menu_MenuPermissionByID";

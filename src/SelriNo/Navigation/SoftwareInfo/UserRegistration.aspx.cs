@@ -369,6 +369,11 @@ namespace SelriNo.Navigation.SoftwareInfo
             MessageDetail objMessageDetail = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/UserRegistration.aspx", obj.UserID == 0 ? "P_Save" : "P_Update"))
+            {
+                objMessageDetail.MessageName = "";
+                return objMessageDetail;
+            }
 
             try
             {
@@ -475,6 +480,11 @@ namespace SelriNo.Navigation.SoftwareInfo
             MessageDetail objMessageDetail = new MessageDetail();
             if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
                 return null;
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/UserRegistration.aspx", "P_Update"))
+            {
+                objMessageDetail.MessageName = "";
+                return objMessageDetail;
+            }
 
             try
             {
@@ -561,6 +571,8 @@ namespace SelriNo.Navigation.SoftwareInfo
                 return null;
 
             MessageDetail objMessageDetail = new MessageDetail();
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/SoftwareInfo/UserRegistration.aspx", "P_Delete"))
+                return objMessageDetail;
 
             try
             {
