@@ -151,9 +151,9 @@ namespace LabMS.Navigation.PathologyWorking
                     {
                         string ReceiveDate = Convert.ToDateTime(dataPatientBillDetail.Rows[i]["ReceiveDate"]).ToString("dd/MM/yyyy") + " " + Convert.ToDateTime(dataPatientBillDetail.Rows[i]["ReceiveTime"]).ToString("HH:mm:ss");
                         DateTime collDate = DateTime.ParseExact(ReceiveDate, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-                        int Days = Convert.ToInt32(dataPatientBillDetail.Rows[i]["TATTime"].ToString().Split(':')[0]);
-                        int Hour = Convert.ToInt32(dataPatientBillDetail.Rows[i]["TATTime"].ToString().Split(':')[1]);
-                        TimeSpan span1 = new TimeSpan(Days, Hour, 0);
+                        int Hours = Convert.ToInt32(dataPatientBillDetail.Rows[i]["TATTime"].ToString().Split(':')[0]);
+                        int Minutes = Convert.ToInt32(dataPatientBillDetail.Rows[i]["TATTime"].ToString().Split(':')[1]);
+                        TimeSpan span1 = new TimeSpan(Hours, Minutes, 0);
 
                         DateTime resultDate = collDate.Add(span1);
                         TimeSpan rem = resultDate - DateTime.Now;
