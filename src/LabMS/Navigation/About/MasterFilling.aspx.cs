@@ -105,7 +105,6 @@ namespace LabMS.Navigation.About
                             excelConnectionString = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source={0};Extended Properties=Excel 12.0;";
 
                         string filePath = PathUnder(HttpContext.Current.Server.MapPath("~/UploadDataFromExcel/"), FileName);
-                        string deletePath = PathUnder(HttpContext.Current.Server.MapPath("~/UploadDataFromExcel/"), FileName);
                         string constr = string.Format(excelConnectionString, filePath);
                         OleDbConnection con = new OleDbConnection(constr);
 
@@ -125,7 +124,7 @@ namespace LabMS.Navigation.About
                             objResult.MessageName = "Questions were not saved";
                             return objResult;
                         }
-                       File.Delete(deletePath);
+                       File.Delete(filePath);
                         return "";
                     }
                     else
