@@ -79,9 +79,6 @@ namespace Common
 
         public static DateTime NRTDate { get; set; }
 
-        private static DateTime _fromDate;
-        private static DateTime _toDate;
-
         public static DateTime FromDate
         {
             get
