@@ -167,6 +167,8 @@ public class LabWorkingTests
         {
             Db.Scalar("insert into Menu_Permission (NavigationID, RoleID, UserID, P_Access, P_Save, P_Update, P_Delete, P_Print) select NavigationID, 0, (select UserID from User_UserDetail where LoginName = 'lw.sample.bpr'), true, true, true, true, true from Menu_Navigation where NavigationID between 1000 and 1099");
             Assert.Equal("", (await site.CallAsync(Dir + "PathologyWorkloadBySampleWise.aspx", "ReportValidate", validate)).GetString());
+            Db.Scalar("update Menu_Permission set P_Print = false where NavigationID = 1007 and UserID = (select UserID from User_UserDetail where LoginName = 'lw.sample.bpr')");
+            await site.CallAsync(Dir + "PathologyWorkloadBySampleWise.aspx", "ReportPrintValidate", new { OrderID = l.Bill, Status = true, SampleID = l.Sample.ToString() });
         }
         Assert.Equal("V", l.Status());
         Assert.Contains("55", await l.PdfAsync((await Call(l, "PathologyWorkloadBySampleWise", "PrintPathologyBillByReport", new { ID = l.Bill, SampleID = l.Sample.ToString() })).GetString()));

@@ -149,7 +149,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         {
 
 
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadByGroup.aspx", "P_Print"))
                 return null;
 
             try
@@ -294,7 +294,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadByGroup.aspx", "P_Print"))
                 return null;
             try
             {

@@ -155,7 +155,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string PrintPathologyBillByReport(int ID)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadByPatient.aspx", "P_Print"))
             { return null; }
             try
             {
@@ -274,7 +274,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadByPatient.aspx", "P_Print"))
                 return null;
             try
             {

@@ -138,7 +138,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         [System.Web.Services.WebMethod]
         public static string PrintPathologyBillByReport(int ID, string SampleID)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadBySampleWise.aspx", "P_Print"))
                 return null;
             else
                 try
@@ -349,7 +349,7 @@ namespace LabMS.Navigation.LabourtaryWorking
         [System.Web.Services.WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status,string SampleID)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkloadBySampleWise.aspx", "P_Print"))
                 return null;
             try
             {

@@ -157,7 +157,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string PrintPathologyBillByReport(Int32 ID, string Status,int GroupID)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByGroupWise.aspx", "P_Print"))
                 return null;
             try
             {
@@ -325,7 +325,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportPrintValidate(Int32 OrderID, bool Status)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByGroupWise.aspx", "P_Print"))
                 return null;
             try
             {

@@ -162,7 +162,7 @@ namespace LabMS.Navigation.PathologyWorking
 
         public static string PrintPathologyBillByReport(int ID)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByOutsource.aspx", "P_Print"))
                 return null;
 
             try
@@ -316,7 +316,7 @@ namespace LabMS.Navigation.PathologyWorking
 
         public static string ReportPrintValidate(int OrderID, Boolean Status)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByOutsource.aspx", "P_Print"))
                 return null;
 
             try

@@ -125,7 +125,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string PrintPathologyBillByReport(int ID, string Status)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByPatientWise.aspx", "P_Print"))
                 return null;
             string abc;
             try
@@ -450,7 +450,7 @@ namespace LabMS.Navigation.PathologyWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
-            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession() || !Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/WorkloadByPatientWise.aspx", "P_Print"))
                 return null;
             try
             {

@@ -136,7 +136,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
         [WebMethod]
         public static string PrintPathologyBillByReport(int ID)
         {
-            if (UserSession.CheckSession() == false)
+            if (UserSession.CheckSession() == false || !UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkload.aspx", "P_Print"))
                 return null;
             try
             {
@@ -253,7 +253,7 @@ namespace SelriNo.Navigation.LabourtaryWorking
         [WebMethod]
         public static string ReportPrintValidate(int OrderID, bool Status)
         {
-            if (UserSession.CheckSession() == false)
+            if (UserSession.CheckSession() == false || !UserSession.HasRight("Navigation/LabourtaryWorking/PathologyWorkload.aspx", "P_Print"))
                 return null;
             try
             {
