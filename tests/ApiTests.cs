@@ -30,9 +30,10 @@ public class ApiTests
             return new Lab(name, patient, sample, bill, order, Db.CreateUser(name));
         }
 
-        /// <summary>The sample collected through the app and a glucose result saved through the app's result entry.</summary>
+        /// <summary>The staff user signed in to the app, the sample collected through the app and a glucose result saved through the app's result entry.</summary>
         public async Task CollectAndEnterAsync(Site app, string result)
         {
+            await Json(app, $"ApiFiles/ApiUserLogin.aspx?username={Name}&password=admin");
             var saved = await Json(app, $"ApiFiles/SampleReceiveDetail.aspx?billid={Bill}&sampleid={Sample}&cdate={Today}&ctime=09:00&sampleno={Name}-S&userid={User}");
             Assert.Equal("Sample Saved Successfully", saved.GetProperty("Message").GetString());
             const string page = "ApiFiles/Labourtary/PathologyReportingResult.aspx";
@@ -51,6 +52,13 @@ public class ApiTests
         return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }
 
+    private static string Encode(string text)
+    {
+        using var des = System.Security.Cryptography.TripleDES.Create();
+        des.Key = Encoding.UTF8.GetBytes("PLACEHOLDER-KEY1PLACEHOL");
+        return Uri.EscapeDataString(Convert.ToBase64String(des.EncryptEcb(Encoding.UTF8.GetBytes(text), System.Security.Cryptography.PaddingMode.PKCS7)));
+    }
+
     private static IEnumerable<int> Bills(JsonElement reply) => reply.GetProperty("Result").EnumerateArray().Select(r => r.GetProperty("BillID").GetInt32());
 
     [Fact]
@@ -61,6 +69,7 @@ public class ApiTests
         var detail = await Json(app, $"ApiFiles/ReceiveSampleDetail.aspx?scid=0&billid={lab.Bill}&sampleid={lab.Sample}");
         Assert.Equal(("Sample Detail Revert Successfully", Today), (detail.GetProperty("Message").GetString(), detail.GetProperty("Result").GetProperty("CollectionDate").GetString()));
         Assert.StartsWith("P", detail.GetProperty("Result").GetProperty("SampleNo").GetString());
+        Assert.Equal("Sample Data Not Saved", (await Json(app, $"ApiFiles/SampleReceiveDetail.aspx?billid={lab.Bill}&sampleid={lab.Sample}&cdate={Today}&ctime=09:00&sampleno=x&userid={lab.User}")).GetProperty("Message").GetString());
         await lab.CollectAndEnterAsync(app, "95");
         var list = (await Json(app, "ApiFiles/ReceiveSampleDetail.aspx")).GetProperty("Result").EnumerateArray().Single(r => r.GetProperty("BillID").GetInt32() == lab.Bill);
         Assert.Equal((lab.Name + "-S", true, Today), (list.GetProperty("SampleNo").GetString(), list.GetProperty("Received").GetBoolean(), list.GetProperty("CollectionDate").GetString()[..10]));
@@ -69,8 +78,14 @@ public class ApiTests
         Assert.Equal(("95", true), (results.GetProperty("Result")[0].GetProperty("DefaultResult").GetString(), results.GetProperty("Result")[0].GetProperty("IsOk").GetBoolean()));
         var byOrder = await Json(app, $"ApiFiles/Labourtary/PatientShowTestWorkload.aspx?orderid={lab.Order}&type=R&status=true&userid={lab.User}");
         Assert.Equal("Glucose", byOrder.GetProperty("Result")[0].GetProperty("ItemName").GetString());
+        Assert.Equal("Software Error Found", (await Json(app, $"ApiFiles/Labourtary/PatientShowResult.aspx?billid={lab.Bill}&type=V&status=true&userid=1")).GetProperty("Message").GetString());
+        Assert.Equal("Software Error Found", (await Json(app, $"ApiFiles/Labourtary/PatientShowTestWorkload.aspx?orderid={lab.Order}&type=V&status=true&userid=1")).GetProperty("Message").GetString());
+        Assert.Equal("C", Db.Scalar("select ResultStatus from Labourtary_PathologyReporting where BillID = @b", ("b", lab.Bill)));
         Assert.Contains(lab.Bill, Bills(await Json(app, $"ApiFiles/Labourtary/PatientShowResult.aspx?billid={lab.Bill}&type=V&status=true&userid={lab.User}")));
         Assert.Equal("V" + lab.User, Db.Scalar("select ResultStatus || ValidateBy from Labourtary_PathologyReporting where BillID = @b", ("b", lab.Bill)));
+        using var staff = await Site.SignedInAsync(lab.Name);
+        await staff.GetAsync($"Navigation/Output/OutputDisplay.aspx?@ID={Encode(lab.Bill.ToString())}&@Status={Encode("True")}&@Type={Encode("B")}&@LoginID={Encode("1")}&@Action={Encode("I")}&ProcedureName={Encode("Pro_Labourtary_ResultPrintDetail")}");
+        Assert.Equal("V", Db.Scalar("select ResultStatus from Labourtary_PathologyReporting where BillID = @b", ("b", lab.Bill)));
         var orders = await Json(app, $"ApiFiles/Labourtary/PatientShowTestWorkload.aspx?orderid={lab.Order}&type=B&status=true&userid={lab.User}");
         Assert.Equal("V", orders.GetProperty("Result").EnumerateArray().Single(r => r.GetProperty("OrderID").GetInt32() == lab.Order).GetProperty("Recheck").GetString());
 
@@ -118,9 +133,11 @@ public class ApiTests
         var test = (int)Db.Scalar("insert into LabMaster_Test (TestCode, TestName, ReportType) values ('api.radio-X', 'Chest X-Ray', 'RADIO') returning TestID");
         var order = (int)Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID) values (@b, 2, @t) returning OrderID", ("b", lab.Bill), ("t", test));
         using var app = new Site();
+        await Json(app, $"ApiFiles/ApiUserLogin.aspx?username={lab.Name}&password=admin");
         string Url(string type, int rrid = 0) => $"ApiFiles/Radiology/RadiologyWorkloadApi.aspx?orderid={order}&rrid={rrid}&billid={lab.Bill}&type={type}&status=true&userid={lab.User}";
         JsonElement Row(JsonElement reply) => reply.GetProperty("Result").EnumerateArray().Single(r => r.GetProperty("OrderID").GetInt32() == order);
         Assert.Equal((0, false), (Row(await Json(app, Url("B"))).GetProperty("RRID").GetInt32(), Row(await Json(app, Url("B"))).GetProperty("Arrived").GetBoolean()));
+        Assert.Equal("Software Error Found", (await Json(app, Url("MA").Replace($"userid={lab.User}", "userid=1"))).GetProperty("Message").GetString());
         var arrived = Row(await Json(app, Url("MA")));
         Assert.True(arrived.GetProperty("Arrived").GetBoolean());
         Assert.Equal("Result Detail Load SuccessFully", (await Json(app, Url("V", arrived.GetProperty("RRID").GetInt32()))).GetProperty("Message").GetString());

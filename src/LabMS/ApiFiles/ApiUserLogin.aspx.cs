@@ -79,6 +79,7 @@ namespace LabMS.ApiFiles
                         }
 
                     };
+                    Session["ApiLoginID"] = file.result.UserID;
                     fileContent = JsonConvert.SerializeObject(file);
                     Response.Clear();
                     Response.ContentType = "application/json; charset=utf-8";

@@ -50,6 +50,8 @@ namespace LabMS.ApiFiles
         public string BindSampleDetail(string BillID, string SampleID, string datecollection, string timecollection, string sampleno, string userid)
         {
             LabourtaryDetailList objDoctorList = new LabourtaryDetailList();
+            if (Session["ApiLoginID"] == null || Session["ApiLoginID"].ToString() != userid)
+                return "";
             try
             {
                 string sql2 = "select * from View_SampleReceiving where BillID='" + EscapeSql(BillID) + "' and SampleID='" + EscapeSql(SampleID) + "'  order by orderid desc";

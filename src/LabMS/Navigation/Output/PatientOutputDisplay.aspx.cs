@@ -81,7 +81,8 @@ namespace LabMS.Navigation.Output
                             for (int i = 0; i < queryString.Count() - 1; i++)
                                 param.Add(new SQLParameter { ParameterName = queryString[i].Name, ParameterValue = Security.Encryption.Decode(queryString[i].Value) });
                             string SqlQuery = Security.Encryption.Decode(queryString[queryString.Count() - 1].Value);
-                            ds = reports.GetReportDataMIS(SqlQuery, param);
+                            if (Convert.ToInt32(VeltaVex.AlertMessage.Get_details("select count(*) from Menu_MenuProcedure with (nolock) where ProcedureName=@Name", new System.Data.SqlClient.SqlParameter("@Name", SqlQuery))) > 0)
+                                ds = reports.GetReportDataMIS(SqlQuery, param);
                         }
                     }
                     catch { }
