@@ -179,11 +179,16 @@ public class SchoolTests
         await site.CallAsync(Exam + "ExamPaperInstruction.aspx", "StartExamPaper", new { ID = set });
         Assert.Equal(end, (await site.CallAsync(live, "TimerDetail")).GetString());
         Assert.Equal(3L, Db.Scalar("select count(*) from OnlineExam_StudentAnswerSheet where StudentID = @s", ("s", student)));
+        var third = (await site.CallAsync(live, "GetOneQuestion", new { Sno = 3 }))[0].GetProperty("QID").GetInt32();
+        Db.Scalar("update OnlineExam_PaperAssignDetail set StartDetail = 'Jan*2020*01*10*0*0' where StudentID = @s", ("s", student));
+        Assert.Equal("Exam Over", (await site.CallAsync(live, "SaveAnswerDetail", new { QID = third, ONo = 3, Answer = "A", Status = "Answered" })).GetString());
+        Db.Scalar("update OnlineExam_PaperAssignDetail set StartDetail = @e where StudentID = @s", ("e", end), ("s", student));
 
         await site.GetAsync(Exam + "ExamPaperSubmit.aspx");
         var summary = (await site.CallAsync(Exam + "ExamPaperSubmit.aspx", "GetQuestionAnsweDetail")).EnumerateArray()
             .ToDictionary(s => s.GetProperty("Status").GetString(), s => s.GetProperty("NoQuestion").GetString());
         Assert.Equal(new Dictionary<string, string> { ["Answered"] = "2", ["Not Answered"] = "1" }, summary);
+        Assert.Equal("Exam Over", (await site.CallAsync(live, "SaveAnswerDetail", new { QID = third, ONo = 3, Answer = "A", Status = "Answered" })).GetString());
         Assert.Equal(0, (await site.CallAsync(Exam + "ExamPaperSelection.aspx", "SetExamPaperSelection")).GetArrayLength());
     }
 

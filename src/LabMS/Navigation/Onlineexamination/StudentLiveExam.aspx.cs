@@ -158,7 +158,9 @@ namespace LabMS.Navigation.Onlineexamination
             try
             {
                 string output1 = "";
-             
+                string[] End = AlertMessage.Get_details("select StartDetail from OnlineExam_PaperAssignDetail with (nolock) where ExamFinish=0 and StudentID='" + Common.GlobalProperties.StudentLogin.StudentID.ToString() + "' and PaperSetID='" + HttpContext.Current.Session["PaperID"] + "'").Split('*');
+                if (End.Length < 6 || DateTime.ParseExact(End[0] + End[1] + End[2], "MMMyyyydd", null).AddHours(Convert.ToInt32(End[3])).AddMinutes(Convert.ToInt32(End[4])).AddSeconds(Convert.ToInt32(End[5])) < DateTime.Now)
+                    return "Exam Over";
                 string Sql3 = "update OnlineExam_StudentAnswerSheet set CorrectAnswer='" + (Answer ?? "").Replace("'", "''") + "',AnswerStatus='" + (Status ?? "").Replace("'", "''") + "' "
                     + " where StudentID='" + Common.GlobalProperties.StudentLogin.StudentID.ToString() + "' and " +
                     "  PaperID='" + HttpContext.Current.Session["PaperID"] + "' and " +
