@@ -1,3 +1,4 @@
+using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -252,7 +253,8 @@ public class RegistrationTests
         var chart = Assert.Single((await site.CallAsync("Navigation/CentreInformation/CentreAccountDashboard.aspx", "GetValues", new { CentreID = centre })).EnumerateArray());
         Assert.Equal(("REG-T", 2), (chart.GetProperty("TestCode").GetString(), chart.GetProperty("DataNooftest").GetInt32()));
         using var visitor = new Site();
-        var all = await visitor.CallAsync("Navigation/CentreInformation/CentreInformation.aspx", "GetValues");
+        Assert.Equal(HttpStatusCode.Forbidden, (await visitor.CallRawAsync("Navigation/CentreInformation/CentreInformation.aspx", "GetValues")).StatusCode);
+        var all = await site.CallAsync("Navigation/CentreInformation/CentreInformation.aspx", "GetValues");
         Assert.Contains(all.EnumerateArray(), c => c.GetProperty("CentreName").GetString() == "reg.account" && c.GetProperty("DataNooftest").GetInt32() == 2);
     }
 

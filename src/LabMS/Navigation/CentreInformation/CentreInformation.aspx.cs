@@ -29,6 +29,8 @@ namespace LabMS.Navigation.CentreInformation
 
         public static object GetValues()
         {
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckSession())
+                return null;
             string strquery = "select * from View_DashboardCentreDetail";
             DataTable dsinvestigation = AlertMessage.FillDataTable(strquery);
             List<Getdata> lst = new List<Getdata>();
