@@ -230,6 +230,7 @@ public class SettingsTests
         await admin.CallAsync(P + "NavigationPermission.aspx", "SavePermission", new { RoleID = 0, UserID = userId });
         await admin.CallAsync(P + "NavigationPermission.aspx", "UpdatePermissionDetail", new { UserID = userId, RoleID = 0, NavigationID = 101, Tag = "P_Access", TagValue = "True" });
         Assert.Equal("Software Error", (await admin.CallAsync(P + "NavigationPermission.aspx", "UpdatePermissionDetail", new { UserID = userId, RoleID = 0, NavigationID = 101, Tag = "P_Save=1--", TagValue = "True" })).GetProperty("MessageName").GetString());
+        Assert.Equal("Software Error", (await admin.CallAsync(P + "NavigationPermission.aspx", "UpdatePermissionDetail", new { UserID = userId, RoleID = 0, NavigationID = 101, Tag = "RoleID", TagValue = "True" })).GetProperty("MessageName").GetString());
         using var user = await Site.SignedInAsync("settings.peruser");
         Assert.Single(await MenuSearch(user, "State Master"));
         Assert.Empty(await MenuSearch(user, "City Master"));

@@ -132,7 +132,7 @@ namespace SelriNo.Navigation.SoftwareInfo {
             }
             try {
                 string msg1 = string.Empty;
-                if (!System.Text.RegularExpressions.Regex.IsMatch(Tag ?? "", "^[A-Za-z_][A-Za-z0-9_]*$")) {
+                if (!System.Text.RegularExpressions.Regex.IsMatch(Tag ?? "", "^P_(Access|Save|Update|Delete|Print)$")) {
                     msg.MessageName = "Software Error";
                     return msg;
                 }
