@@ -96,7 +96,8 @@ namespace LabMS.Navigation.About
             string contentType = "";
             try
             {
-
+                if (!UserSession.HasRight("Navigation/About/DataUpload.aspx", "P_Save"))
+                    return;
                 FileName = FileUpload1.FileName;
                 if (FileName != "")
                 {
