@@ -50,7 +50,7 @@ namespace LabMS.ApiFiles
         public string BindSampleDetail(string BillID, string SampleID, string datecollection, string timecollection, string sampleno, string userid)
         {
             LabourtaryDetailList objDoctorList = new LabourtaryDetailList();
-            if (Session["ApiLoginID"] == null || Session["ApiLoginID"].ToString() != userid)
+            if (!Security.BusinessLogic.UserAccess.UserSession.CheckApiUser(userid))
                 return "";
             try
             {

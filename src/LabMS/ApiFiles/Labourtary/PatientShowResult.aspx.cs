@@ -17,7 +17,7 @@ namespace LabMS.ApiFiles.Labourtary
             {
                 if (Request.QueryString["billid"].ToString() != null && Request.QueryString["type"].ToString() != null && Request.QueryString["status"].ToString() != null && Request.QueryString["userid"].ToString() != null)
                 {
-                    if (Session["ApiLoginID"] == null || Session["ApiLoginID"].ToString() != Request.QueryString["userid"])
+                    if (!Security.BusinessLogic.UserAccess.UserSession.CheckApiUser(Request.QueryString["userid"]))
                         throw new UnauthorizedAccessException();
                     // result show
                     if (Request.QueryString["type"].ToString() == "R")

@@ -17,7 +17,7 @@ namespace LabMS.ApiFiles.Labourtary
             {
                 if (Request.QueryString["orderid"].ToString() != null && Request.QueryString["type"].ToString() != null && Request.QueryString["status"].ToString() != null && Request.QueryString["userid"].ToString() != null)
                 {
-                    if (Session["ApiLoginID"] == null || Session["ApiLoginID"].ToString() != Request.QueryString["userid"])
+                    if (!Security.BusinessLogic.UserAccess.UserSession.CheckApiUser(Request.QueryString["userid"]))
                         throw new UnauthorizedAccessException();
                     string ItemID = VeltaVex.AlertMessage.Get_details("select ItemiD from Bill_OrderDetail where OrderID=" + Convert.ToInt32(Request.QueryString["orderid"].ToString()));
                     // result show

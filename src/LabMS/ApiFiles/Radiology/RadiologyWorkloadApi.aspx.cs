@@ -17,7 +17,7 @@ namespace LabMS.ApiFiles.Radiology
             {
                 if (Request.QueryString["orderid"].ToString() != null && Request.QueryString["rrid"].ToString() != null && Request.QueryString["billid"].ToString() != null && Request.QueryString["type"].ToString() != null && Request.QueryString["status"].ToString() != null && Request.QueryString["userid"].ToString() != null)
                 {
-                    if (Session["ApiLoginID"] == null || Session["ApiLoginID"].ToString() != Request.QueryString["userid"])
+                    if (!Security.BusinessLogic.UserAccess.UserSession.CheckApiUser(Request.QueryString["userid"]))
                         throw new UnauthorizedAccessException();
                     if (Request.QueryString["type"].ToString() == "V")
                         GetValidate(Request.QueryString["orderid"].ToString(), Convert.ToBoolean(Request.QueryString["status"]), Convert.ToInt32(Request.QueryString["userid"]));

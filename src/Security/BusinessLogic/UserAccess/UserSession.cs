@@ -44,6 +44,10 @@ namespace Security.BusinessLogic.UserAccess
             string Count = VeltaVex.AlertMessage.Get_details(Query, new SqlParameter("@Path", Path), new SqlParameter("@ID", ByRole ? Common.GlobalProperties.UserLogin.RoleID : Common.GlobalProperties.UserLogin.UserID));
             return Count != "" && Count != "0";
         }
+        public static bool CheckApiUser(string UserID)
+        {
+            return HttpContext.Current.Session["ApiLoginID"] != null && HttpContext.Current.Session["ApiLoginID"].ToString() == UserID;
+        }
         public static bool CheckStudentSession()
         {
             if (HttpContext.Current.Session["StudentInfo"] != null)
