@@ -302,6 +302,13 @@ public class LabRateAndMachineTests
         Assert.Equal("1", (await site.CallAsync(Rates, "AddNewInvestigation", new { ItemID = other, Type = "0", TypeID = third.ToString(), PatientTypeID = General })).GetString());
         Assert.DoesNotContain("RT2 | RT2 test", Lab.Names(await site.CallAsync(Rates, "BindInvestigation", new { BindFor = "ddlremaininvestigation", Code = "0", ID = third, PatientTypeID = 3000 }), "HeadDetailName"));
         Assert.Equal("RT2 | RT2 test 0.00 0.00", Rate(await site.CallAsync(Rates, "GetRateListDetail", new { PatientTypeID = 3000, Type = 0, TypeID = third }), other));
+
+        Db.CreateUser("lab.rates.none", userType: 1);
+        using var refused = await Site.SignedInAsync("lab.rates.none");
+        await refused.CallAsync(Rates, "GetTestList");
+        foreach (var method in new[] { "SaveRateList", "CopyRateList", "AddNewInvestigation" })
+            Assert.Equal(JsonValueKind.Null, (await refused.CallAsync(Rates, method, new { ItemID = test, Type = "0", TypeID = third.ToString(), PatientTypeID = General })).ValueKind);
+        Assert.Equal(1L, Db.Scalar("select count(*) from Rate_MasterRateList where TypeID = @c", ("c", third)));
     }
 
     [Fact]

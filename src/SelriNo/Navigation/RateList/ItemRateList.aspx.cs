@@ -323,7 +323,7 @@ namespace SelriNo.Navigation.RateList
         [WebMethod]
         public static string SaveRateList(string Type, string TypeID, string PatientTypeID)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RateList/ItemRateList.aspx", "P_Save"))
                 return null;
             try
             {
@@ -346,7 +346,7 @@ namespace SelriNo.Navigation.RateList
         [WebMethod]
         public static string CopyRateList(string Type, string TypeID, string PatientTypeID)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RateList/ItemRateList.aspx", "P_Save"))
                 return null;
             try
             {
@@ -369,7 +369,7 @@ namespace SelriNo.Navigation.RateList
         [WebMethod]
         public static string AddNewInvestigation(int ItemID, string Type, string TypeID, string PatientTypeID)
         {
-            if (!UserSession.CheckSession())
+            if (!UserSession.CheckSession() || !UserSession.HasRight("Navigation/RateList/ItemRateList.aspx", "P_Save"))
                 return null;
             try
             {
