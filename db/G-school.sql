@@ -426,6 +426,7 @@ begin
     end if;
 end $$;
 
+-- A modification without a password keeps the stored one (the student's page is not sent it).
 create function pro_onlineexam_studentregistration(
     INOUT p_studentid integer DEFAULT NULL, p_uhid varchar DEFAULT NULL, p_title integer DEFAULT NULL,
     p_studentcode varchar DEFAULT NULL, p_studentfname varchar DEFAULT NULL, p_studentlname varchar DEFAULT NULL,
@@ -455,7 +456,7 @@ begin
             CityID = coalesce(p_cityid, 0), AreaID = coalesce(p_areaid, 0), NationalityID = coalesce(p_nationalityid, 0),
             Remark = coalesce(p_remark, ''), StudentPhoto = coalesce(p_studentphoto, ''),
             StudentSignature = coalesce(p_studentsignature, ''), Username = coalesce(p_username, ''),
-            Password = coalesce(p_password, ''), AgeYear = coalesce(p_ageyear, 0), AgeMonth = coalesce(p_agemonth, 0),
+            Password = coalesce(nullif(p_password, ''), Password), AgeYear = coalesce(p_ageyear, 0), AgeMonth = coalesce(p_agemonth, 0),
             AgeDay = coalesce(p_ageday, 0), DOB = coalesce(p_dob, '1900-01-01'), Active = coalesce(p_active, true),
             MBY = p_loginid, MAT = now()
         where StudentID = p_studentid;

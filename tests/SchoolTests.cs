@@ -101,14 +101,18 @@ public class SchoolTests
         var found = Assert.Single((await site.CallAsync(Registration, "GetAdvanceStudentDetail", new { FromDate = today, ToDate = today, StudentFilter = "ssone" })).EnumerateArray());
         Assert.Equal(student, found.GetProperty("StudentID").GetInt32());
         var opened = await site.CallAsync(Registration, "GetStudentByID", new { ID = student });
-        Assert.Equal((a, "ssone"), (opened.GetProperty("SectionID").GetInt32(), opened.GetProperty("Username").GetString()));
+        Assert.Equal((a, "ssone", ""), (opened.GetProperty("SectionID").GetInt32(), opened.GetProperty("Username").GetString(), opened.GetProperty("Password").GetString()));
+        var modified = new { StudentID = student, StudentFName = "ssone", StudentLName = "Pupil", Username = "ssone", Password = "", EmailID = "ssone@school", Active = true };
+        Assert.Equal("Save Done", (await site.CallAsync(Registration, "Save", new { obj = modified })).GetProperty("MessageName").GetString());
+        Assert.Equal("pw-ssone", Db.Scalar("select Password from OnlineExam_StudentDetail where StudentID = @s", ("s", student)));
 
         const string Record = "Navigation/SchoolRegistration/StudentRecordDetail.aspx";
         var move = new { StudentID = student, StudentRecordID = opened.GetProperty("StudentRecordID").GetInt32(), ClassID = cls, SectionID = b, PromotionType = "Move", Active = true };
         Assert.Equal("Save Done", (await site.CallAsync(Record, "Save", new { obj = move })).GetProperty("MessageName").GetString());
         var listed = Assert.Single((await site.CallAsync(Record, "GetStudentRecordDetail", new { FromDate = today, ToDate = today, StudentFilter = "ssone" })).EnumerateArray());
         Assert.Equal("Section B", listed.GetProperty("SectionName").GetString());
-        Assert.Equal(b, (await site.CallAsync(Record, "GetStudentByID", new { ID = student })).GetProperty("SectionID").GetInt32());
+        var record = await site.CallAsync(Record, "GetStudentByID", new { ID = student });
+        Assert.Equal((b, ""), (record.GetProperty("SectionID").GetInt32(), record.GetProperty("Password").GetString()));
     }
 
     [Fact]

@@ -350,7 +350,7 @@ namespace LabMS.Navigation.SchoolRegistration
                     StudentInfo.StudentSignature = dataTable.Rows[i]["StudentSignature"].ToString();
 
                     StudentInfo.Username = dataTable.Rows[i]["Username"].ToString();
-                    StudentInfo.Password = dataTable.Rows[i]["Password"].ToString();
+                    StudentInfo.Password = string.Empty;
                     StudentInfo.AgeYear = Convert.ToInt32(dataTable.Rows[i]["AgeYear"]);
                     StudentInfo.AgeMonth = Convert.ToInt32(dataTable.Rows[i]["AgeMonth"]);
                     StudentInfo.AgeDay = Convert.ToInt32(dataTable.Rows[i]["AgeDay"]);

@@ -479,7 +479,7 @@ namespace LabMS.Navigation.SchoolRegistration
                     obj.StudentPhoto = table.Rows[Dm]["StudentPhoto"].ToString();
                     obj.StudentSignature = table.Rows[Dm]["StudentSignature"].ToString();
                     obj.Username = table.Rows[Dm]["Username"].ToString();
-                    obj.Password = table.Rows[Dm]["Password"].ToString();
+                    obj.Password = string.Empty;
                     obj.AgeYear = Convert.ToInt32(table.Rows[Dm]["AgeYear"]);
                     obj.AgeMonth = Convert.ToInt32(table.Rows[Dm]["AgeMonth"]);
                     obj.AgeDay = Convert.ToInt32(table.Rows[Dm]["AgeDay"]);
