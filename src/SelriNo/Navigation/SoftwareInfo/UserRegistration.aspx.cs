@@ -578,6 +578,8 @@ namespace SelriNo.Navigation.SoftwareInfo
             {
                 string MyRes = "";
                 AlertMessage.Insert("update User_UserDetail set Deleted=1,MAT=getdate(),MBY='"+ GlobalProperties.UserLogin.UserID.ToString() + "' where UserID=" + ID, out MyRes);
+                if (MyRes != "1")
+                    return objMessageDetail;
 
                 objMessageDetail.MessageID = 1;
                 objMessageDetail.MessageName = "Work Done";
