@@ -84,7 +84,7 @@ public class BookingTests
     {
         var b = Booking.Make("book.coupon");
         Db.Scalar("insert into Coupon_CouponDetail (CouponCode, AuthorityID, DiscountPer) values ('BOOKC1', 7, 10)");
-        Db.CreateUser("book.coupon");
+        var user = Db.CreateUser("book.coupon");
         using var site = await Site.SignedInAsync("book.coupon");
         await site.OpenAsync("Booking Modify");
         Assert.Equal("7*10.00", (await site.CallAsync(Page, "CheckCouponCode", new { Code = "BOOKC1" })).GetString());
@@ -92,6 +92,9 @@ public class BookingTests
         Assert.Equal("", (await site.CallAsync(Page, "CheckCouponCode", new { Code = "BOOKC1" })).GetString());
         Assert.Equal(b.Bill, (int)Db.Scalar("select RefID from Coupon_CouponDetail where CouponCode = 'BOOKC1'"));
 
+        Assert.Equal(0, (await site.CallAsync(Page, "DeleteBooking", new { ID = b.Bill })).GetProperty("MessageID").GetInt32());
+        Assert.Equal(false, Db.Scalar("select Deleted from Bill_BillDetail where BillID = @b", ("b", b.Bill)));
+        Db.Scalar("insert into Company_CentrePermissionDetail (UserID, CentreID, Status) values (@u, @c, true)", ("u", user), ("c", b.Centre));
         Db.Scalar("insert into Labourtary_PathologyReporting (BillID, OrderID, TestResult) values (@b, 0, '1')", ("b", b.Bill));
         var refused = await site.CallAsync(Page, "DeleteBooking", new { ID = b.Bill });
         Assert.StartsWith("Result Fill Selected Booking", refused.GetProperty("MessageName").GetString());
@@ -121,5 +124,10 @@ public class BookingTests
 
         var doctor = await site.CallAsync(Page, "SaveDoctor", new { obj = new { DoctorID = 0, DoctorCode = "BL1", DoctorName = "book.list doctor", CentreID = b.Centre } });
         Assert.Equal("book.list doctor", Db.Scalar("select DoctorName from Doctor_DoctorDetail where DoctorID = @d", ("d", doctor.GetProperty("MessageID").GetInt32())));
+
+        Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID, ItemNetAmount) values (@b, 3, @t, 0)", ("b", b.Bill), ("t", b.Tests[2]));
+        await site.CallAsync(Page, "GetBookingDetail", new { BillID = b.Bill });
+        var discounted = await site.CallAsync(Page, "DiscountInvestigation", new { Discount = "30", AuthID = 7 });
+        Assert.Equal([10m, 5m, 0m], discounted.EnumerateArray().Select(l => l.GetProperty("ItemDiscountPer").GetDecimal()));
     }
 }

@@ -314,7 +314,7 @@ namespace LabMS.Navigation.PathologyWorking
                     for (int i = 0; i < objbookingOrder.Count; i++)
                     {
                         objbookingOrder[i].ItemDiscountAmt = (System.Convert.ToDecimal(sum));
-                        objbookingOrder[i].ItemDiscountPer = (sum / objbookingOrder[i].ItemNetAmount * 100);
+                        objbookingOrder[i].ItemDiscountPer = objbookingOrder[i].ItemNetAmount == 0 ? 0 : (sum / objbookingOrder[i].ItemNetAmount * 100);
                         objbookingOrder[i].ItemDiscountAuthID = AuthID;
                     }
                 }
@@ -1658,7 +1658,8 @@ namespace LabMS.Navigation.PathologyWorking
                 return null;
 
             MessageDetail result = new MessageDetail();
-            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/PatientBookingModify.aspx", "P_Delete"))
+            if (!Security.BusinessLogic.UserAccess.UserSession.HasRight("Navigation/PathologyWorking/PatientBookingModify.aspx", "P_Delete")
+                || AlertMessage.Get_details("select count(*) from Bill_BillDetail with (nolock) where BillID=@ID and CentreID in (select CentreID from Company_CentrePermissionDetail with (nolock) where UserID=@UserID and Status=1)", new System.Data.SqlClient.SqlParameter("@ID", ID), new System.Data.SqlClient.SqlParameter("@UserID", Common.GlobalProperties.UserLogin.UserID)) == "0")
                 return result;
 
             try
