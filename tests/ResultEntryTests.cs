@@ -21,7 +21,8 @@ public class ResultEntryTests
     [Fact]
     public async Task ResultsAreFlaggedComputedSavedAndShownAgain()
     {
-        var centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName) values ('res.c', 'res.c') returning CentreID");
+        Db.Scalar("with c as (insert into Company_CentreDetail (Code, CentreName, Mobile) values ('res.o', 'res.o', '9300000002') returning CentreID) insert into Bill_BillDetail (BillNo, CentreID) select 'res.other', CentreID from c");
+        var centre = (int)Db.Scalar("insert into Company_CentreDetail (Code, CentreName, Mobile) values ('res.c', 'res.c', '9300000001') returning CentreID");
         var patient = (int)Db.Scalar("insert into Patient_PatientDetail (UHID, PatientName, GenderID) values ('res.p', 'res patient', 'Male') returning PatientID");
         Db.Scalar("insert into Patient_PatientRecord (PID, CentreID, AgeYear) values (@p, @c, 40)", ("p", patient), ("c", centre));
         var test = (int)Db.Scalar("insert into LabMaster_Test (TestCode, TestName) values ('RES-CBC', 'res blood count') returning TestID");
@@ -32,7 +33,7 @@ public class ResultEntryTests
         Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID) values (@b, 1, @t)", ("b", bill), ("t", test));
 
         var user = Db.CreateUser("res.entry", centre, userType: 1);
-        Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode = 'AVRM'", ("u", user));
+        Db.Scalar("insert into Setting_settingPermission (SettingID, RoleID, UserID, IsActive) select SettingID, 0, @u, true from Setting_SettingDetail where SettingCode in ('AVRM', 'SSMSC')", ("u", user));
         using var site = await Site.SignedInAsync("res.entry");
         await ShowDetail(site, bill);
 
@@ -46,6 +47,7 @@ public class ResultEntryTests
         Assert.Equal(JsonValueKind.Object, (await site.CallAsync(Page, "SaveResult", new { IsValid = "0", RStatus = "C", RDoctorID = "0", ResultRemark = "" })).ValueKind);
         Assert.Equal("Haemoglobin=18H Haematocrit=54.0", Rows(await site.CallAsync(Page, "GetStructure")));
         Assert.Equal("13-17", Db.Scalar("select NormalRange from Labourtary_PathologyReporting where BillID = @b and ItemID = 880001", ("b", bill)));
+        Assert.Equal("9300000001", Db.Scalar("select string_agg(Mobile, ' ') from SMS_SendMessageDetail where Mobile like '93000000__'"));
 
         Assert.Equal("1", (await site.CallAsync(Page, "DeleteResultDetail")).GetString());
         Assert.Equal(0L, Db.Scalar("select count(*) from Labourtary_PathologyReporting where BillID = @b", ("b", bill)));

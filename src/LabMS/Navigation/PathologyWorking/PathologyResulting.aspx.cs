@@ -904,7 +904,7 @@ namespace LabMS.Navigation.PathologyWorking
         {
             PathologyDetailList Data = (PathologyDetailList)HttpContext.Current.Session["TestStructure"];
             string BillID = AlertMessage.Get_details("select BillID from Bill_OrderDetail with (nolock) where Orderid='" + Data[0].BillOrderID.ToString() + "'");
-            string CentreID = AlertMessage.Get_details("select top 1 isnull((select top 1 CentreID from Bill_BillDetail with (nolock) where BillID=BillID),0)   from Bill_OrderDetail with (nolock) where Orderid='" + Data[0].BillOrderID.ToString() + "'");
+            string CentreID = AlertMessage.Get_details("select top 1 isnull((select top 1 CentreID from Bill_BillDetail with (nolock) where BillID=Bill_OrderDetail.BillID),0)   from Bill_OrderDetail with (nolock) where Orderid='" + Data[0].BillOrderID.ToString() + "'");
             MessageDetail obj = new MessageDetail();
             if (HttpContext.Current.Session["OrderID"] != null)
             {
@@ -1121,7 +1121,7 @@ namespace LabMS.Navigation.PathologyWorking
                             foreach (var l in Data)
                             {
                                 ParameterList lstParams = new ParameterList();
-                                lstParams.Add(new SQLParameter("@ID", l.OrderID));
+                                lstParams.Add(new SQLParameter("@ID", l.BillOrderID));
                                 lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                                 lstParams.Add(new SQLParameter("@Action", "V"));
 
@@ -1224,7 +1224,7 @@ namespace LabMS.Navigation.PathologyWorking
                             foreach (var l in Data)
                             {
                                 ParameterList lstParams = new ParameterList();
-                                lstParams.Add(new SQLParameter("@ID", l.OrderID));
+                                lstParams.Add(new SQLParameter("@ID", l.BillOrderID));
                                 lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                                 lstParams.Add(new SQLParameter("@Action", "V"));
 
