@@ -44,8 +44,7 @@ public class RegistrationTests
     private static async Task<int> RegisterPatient(Site site, int centre, string name, string visitNo = "V1", string saved = "Save Done")
     {
         var obj = new { PatientID = 0, PatientName = name, Mobile = "9811111111", GenderID = "F", CentreID = centre, RegistrationDate = Today, Active = true };
-        var objr = new { RecordID = 0, Type = 1, VisitNo = visitNo, AgeYear = 30, DOB = "01/02/1996", ConsultationDate = Today, InitiateDischargeDate = Today,
-            FinalizebedDischargeDate = Today, PhysicalDischargeDate = Today, Active = true };
+        var objr = new { RecordID = 0, Type = 1, VisitNo = visitNo, AgeYear = 30, DOB = "01/02/1996", ConsultationDate = Today, Active = true };
         Assert.Equal(saved, (await site.CallAsync(Patients, "Save", new { obj, objr })).GetProperty("MessageName").GetString());
         return (int)Db.Scalar("select coalesce(max(PatientID), 0) from Patient_PatientDetail where PatientName = @n", ("n", name));
     }

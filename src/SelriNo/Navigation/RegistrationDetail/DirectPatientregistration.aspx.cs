@@ -290,15 +290,15 @@ namespace SelriNo.Navigation.RegistrationDetail
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@DutyDoctorID", obj.Patientdetail.DutyDoctorID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@ReferredDoctorID",obj.Patientdetail.ReferredDoctorID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@Active",obj.Patientdetail.Active));
-                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@InitiateDischargeDate",DateTime.ParseExact(obj.Patientdetail.InitiateDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
+                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@InitiateDischargeDate", DateTime.ParseExact(obj.Patientdetail.InitiateDischargeDate == null ? "01/01/1990" : obj.Patientdetail.InitiateDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@InitiateDischargeDoctorID",obj.Patientdetail.InitiateDischargeDoctorID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@InitiateDischargeUserID",obj.Patientdetail.InitiateDischargeUserID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@InitiateDischargeRemarks", obj.Patientdetail.InitiateDischargeRemarks == null ? "" : obj.Patientdetail.InitiateDischargeRemarks));
-                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@FinalizebedDischargeDate", DateTime.ParseExact(obj.Patientdetail.FinalizebedDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
+                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@FinalizebedDischargeDate", DateTime.ParseExact(obj.Patientdetail.FinalizebedDischargeDate == null ? "01/01/1990" : obj.Patientdetail.FinalizebedDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@FinalizebedDischargeUserID",obj.Patientdetail.FinalizebedDischargeUserID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@FinalizebedDischargeRemarks",obj.Patientdetail.FinalizebedDischargeRemarks == null ? "" : obj.Patientdetail.FinalizebedDischargeRemarks));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischType",obj.Patientdetail.PhysicalDischType));
-                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischargeDate",DateTime.ParseExact(obj.Patientdetail.PhysicalDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
+                objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischargeDate", DateTime.ParseExact(obj.Patientdetail.PhysicalDischargeDate == null ? "01/01/1990" : obj.Patientdetail.PhysicalDischargeDate, "dd/MM/yyyy", CultureInfo.InvariantCulture)));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischargeDoctorID",obj.Patientdetail.PhysicalDischargeDoctorID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischargeUserID",obj.Patientdetail.PhysicalDischargeUserID));
                 objTransQueryBankDetail.SQLParameters.Add(new Database.Common.SQLParameter("@PhysicalDischargeRemarks", obj.Patientdetail.PhysicalDischargeRemarks == null ? "" : obj.Patientdetail.PhysicalDischargeRemarks));
