@@ -142,6 +142,8 @@ public class ApiTests
         Assert.True(arrived.GetProperty("Arrived").GetBoolean());
         Assert.Equal("Result Detail Load SuccessFully", (await Json(app, Url("V", arrived.GetProperty("RRID").GetInt32()))).GetProperty("Message").GetString());
         Assert.Equal("True" + lab.User, Db.Scalar("select case when LISVerified then 'True' else 'False' end || VerifiedBy from Bill_OrderDetail where OrderID = @o", ("o", order)));
+        await app.GetAsync("Logout.aspx");
+        Assert.Equal("Software Error Found", (await Json(app, Url("B"))).GetProperty("Message").GetString());
     }
 
     /// <summary>Signs a patient in through Default and PatientLogin.aspx; gives the page it ends on.</summary>

@@ -14,8 +14,8 @@ namespace SelriNo
             {
                 try
                 {
-                    logo.Src = Common.GlobalProperties.CompanyDetail.CompanyLogo.Split('.')[0] + "/" + Common.GlobalProperties.CompanyDetail.CompanyLogo;
                     HttpContext.Current.Session.Abandon();
+                    logo.Src = Common.GlobalProperties.CompanyDetail.CompanyLogo.Split('.')[0] + "/" + Common.GlobalProperties.CompanyDetail.CompanyLogo;
                     linklabel.InnerHtml = " <p style='font-size: 10px;'>Copyright &copy; " + DateTime.Now.Year.ToString() + "-" + (DateTime.Now.Year + 1).ToString() + " " + Common.GlobalProperties.CompanyDetail.SoftwareName + " Version 19.20.0. Developed and Designed by <a href=" + Common.GlobalProperties.CompanyDetail.Website + " target='_blank' style='color: #0093FF; font-weight: 800'> " + Common.GlobalProperties.CompanyDetail.CompanyName + "</a>";
                 }
                 catch (Exception)
