@@ -101,10 +101,10 @@ public class PayrollTests
         Assert.Equal(fundRow, (await site.CallAsync(Working, "GetEmployeeDetailListByID", new { EMPID = employee, ID = fund })).GetProperty("EDID").GetInt32());
         Assert.Equal(allowance, (await site.CallAsync(Working, "GetPayrollHeadDetailByID", new { ID = allowanceRow })).GetProperty("WDID").GetInt32());
 
-        var period = await Period(site, "March " + DateTime.Today.Year);
+        var period = await Period(site, "February " + DateTime.Today.Year);
         var leave = await SaveAttendance(site, employee, period, "20");
         var attendance = await site.CallAsync(Leave, "GetEmployeeLeaveDetailByEmployeeHeadID", new { ID = employee, SlipID = period });
-        Assert.Equal(("March " + DateTime.Today.Year, "20.00", "3.00"), (Text(attendance[0], "MonthDetail"), Text(attendance[0], "Present"), Text(attendance[0], "Absent")));
+        Assert.Equal(("February " + DateTime.Today.Year, "20.00", "3.00"), (Text(attendance[0], "MonthDetail"), Text(attendance[0], "Present"), Text(attendance[0], "Absent")));
         Assert.Equal(leave, (await site.CallAsync(Leave, "GetEmployeeLeaveDetailByID", new { EmpID = employee, SlipID = period })).GetProperty("WDID").GetInt32());
 
         var listed = (await site.CallAsync(Generation, "GetPayrollEmployeeDetail", new { ID = period })).EnumerateArray().Single(e => e.GetProperty("UserID").GetInt32() == employee);
@@ -113,7 +113,7 @@ public class PayrollTests
         Assert.Equal("Success", (await site.CallAsync(Generation, "GeneratePaySlipForEmployee", new { SlipID = period })).GetString());
         Assert.Equal("Success", (await site.CallAsync(Generation, "GeneratePaySlipForEmployee", new { SlipID = period })).GetString());
 
-        var days = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month);
+        var days = DateTime.DaysInMonth(DateTime.Today.Year, 2);
         const decimal paidDays = 20 + 4 + 1 + 1;
         var expected = $"{Math.Round(3100m / days * paidDays, 2):0.00} {Math.Round(30000m * 12 / 100 / days * paidDays, 2):0.00}";
         Assert.Equal(expected, (string)Db.Scalar("select string_agg(Amount::text, ' ' order by ESID) from Payroll_EmployeeSlip where EmployeeID = @e and SlipID = @s", ("e", employee), ("s", period)));
@@ -124,7 +124,7 @@ public class PayrollTests
 
         await site.OpenAsync("Pay Slip Print");
         var found = Assert.Single((await site.CallAsync(Slip, "GetEmployeeSlipDetail", new { Search = "payroll.slip" })).EnumerateArray());
-        Assert.Equal((period, employee, "March " + DateTime.Today.Year, "30000.00"), (found.GetProperty("SlipID").GetInt32(), found.GetProperty("UserID").GetInt32(), Text(found, "Paydetail"), Text(found, "BasicSalary")));
+        Assert.Equal((period, employee, "February " + DateTime.Today.Year, "30000.00"), (found.GetProperty("SlipID").GetInt32(), found.GetProperty("UserID").GetInt32(), Text(found, "Paydetail"), Text(found, "BasicSalary")));
         var print = (await site.CallAsync(Slip, "PrintPayrollEmployeeSlip", new { EmpID = employee, ID = period })).GetString();
         Assert.Matches(@"^/Navigation/Output/OutputDisplay\.aspx\?@NavigationID=[^&]+&@ID=[^&]+&@EmpID=[^&]+&ProcedureName=[^&]+$", print);
         var pdf = await site.GetAsync(print.TrimStart('/'));

@@ -185,8 +185,11 @@ namespace LabMS.Navigation.Payroll
                     PayrollWorkingDetail LeaveDetail = new PayrollWorkingDetail();
                     LeaveDetail = GetEmployeeLeaveDetailByID(EmployeeID, SlipID);
 
-                    int iYear = Convert.ToInt32(System.DateTime.Now.ToString("yyyy"));
-                    int iMonth = Convert.ToInt32(System.DateTime.Now.ToString("MM"));
+                    DateTime SlipMonth;
+                    if (!DateTime.TryParseExact(AlertMessage.Get_details("select HeadDetailCode from Master_HeadListdetail with (nolock) where HeadDetailID=@SlipID", new System.Data.SqlClient.SqlParameter("@SlipID", SlipID)), "MMyyyy", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out SlipMonth))
+                        SlipMonth = DateTime.Now;
+                    int iYear = SlipMonth.Year;
+                    int iMonth = SlipMonth.Month;
                     int numDays = DateTime.DaysInMonth(iYear, iMonth);
 
                     decimal TotalCount = Convert.ToDecimal(LeaveDetail.Present) + Convert.ToDecimal(LeaveDetail.ExtraWorking) + Convert.ToDecimal(LeaveDetail.SickLeave) + Convert.ToDecimal(LeaveDetail.Casualleave) + Convert.ToDecimal(LeaveDetail.EarnedLeave) + Convert.ToDecimal(LeaveDetail.WeeklyOff) + Convert.ToDecimal(LeaveDetail.Holidays);
