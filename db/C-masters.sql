@@ -500,7 +500,8 @@ begin
     return next i;
 end $$;
 
--- Pro_Investigation_ProfileItemdetail: a member test of profile @ProfileTestID. 'I' adds it, 'U' rewrites row @ProfileID.
+-- Pro_Investigation_ProfileItemdetail: a member test of profile @ProfileTestID. 'I' adds it, 'U' rewrites row @ProfileID,
+-- 'D' marks every member deleted (an update sends 'D' first, then 'U' for each member kept).
 create function pro_investigation_profileitemdetail(
     p_profileid integer DEFAULT NULL, p_profiletestid integer DEFAULT NULL, p_orderno integer DEFAULT NULL,
     p_testidlist varchar DEFAULT NULL, p_testlist varchar DEFAULT NULL, p_testid integer DEFAULT NULL,
@@ -511,10 +512,12 @@ begin
         insert into LabMaster_ProfileDetail (ProfileTestID, TestID, OrderNo, TestIDList, TestList)
         values (coalesce(p_profiletestid,0), coalesce(p_testid,0), coalesce(p_orderno,0), coalesce(p_testidlist,''),
                 coalesce(p_testlist,''));
+    elsif p_action = 'D' then
+        update LabMaster_ProfileDetail set Deleted = true, MAT = now() where ProfileTestID = p_profiletestid;
     else
         update LabMaster_ProfileDetail set ProfileTestID = coalesce(p_profiletestid,0), TestID = coalesce(p_testid,0),
             OrderNo = coalesce(p_orderno,0), TestIDList = coalesce(p_testidlist,''), TestList = coalesce(p_testlist,''),
-            MAT = now()
+            Deleted = false, MAT = now()
         where ProfileID = p_profileid;
     end if;
 end $$;

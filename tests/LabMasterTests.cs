@@ -214,6 +214,9 @@ public class LabPanelTests
         var opened = (await site.CallAsync(Lab.Profile, "GetInvestigationByID", new { ID = id })).GetProperty("TestItemList");
         Assert.Equal("PFA|PFC", Lab.Names(opened, "TestCode"));
         Assert.Equal($"{a},{c} PFA,PFC", $"{opened[0].GetProperty("ISN")} {opened[0].GetProperty("ItemName")}");
+        await site.CallAsync(Lab.Profile, "DeleteRow", new { RowIndex = 0 });
+        await site.CallAsync(Lab.Profile, "Save", new { obj = new { TestID = id, TestCode = "PF", TestName = "PF panel", IsProfile = true, Active = true } });
+        Assert.Equal("PFC", Lab.Names((await site.CallAsync(Lab.Profile, "GetInvestigationByID", new { ID = id })).GetProperty("TestItemList"), "TestCode"));
         Assert.Equal(0, (await site.CallAsync(Lab.Test, "GetInvestigationInfoDetail", new { InvestigationDetail = "PF panel", Detail = "C" })).GetArrayLength());
 
         Db.Scalar("insert into Bill_OrderDetail (ItemID, IsProfile) values (@t, true)", ("t", id));
@@ -235,6 +238,9 @@ public class LabPanelTests
         var id = (await site.CallAsync(Lab.Package, "Save", new { obj = new { TestID = 0, TestCode = "PKG", TestName = "PK package", IsProfile = true, IsProcedure = true, Active = true } })).GetProperty("MessageID").GetInt32();
         Assert.Equal("PKG", Lab.Names(await site.CallAsync(Lab.Package, "GetInvestigationInfoDetail", new { InvestigationDetail = "PK" }), "TestCode"));
         Assert.Equal("PKA|PKB", Lab.Names((await site.CallAsync(Lab.Package, "GetInvestigationByID", new { ID = id })).GetProperty("TestItemList"), "TestCode"));
+        await site.CallAsync(Lab.Package, "DeleteRow", new { RowIndex = 0 });
+        await site.CallAsync(Lab.Package, "Save", new { obj = new { TestID = id, TestCode = "PKG", TestName = "PK package", IsProfile = true, IsProcedure = true, Active = true } });
+        Assert.Equal("PKB", Lab.Names((await site.CallAsync(Lab.Package, "GetInvestigationByID", new { ID = id })).GetProperty("TestItemList"), "TestCode"));
         Assert.Equal((1, "Work Done"), Lab.Message(await site.CallAsync(Lab.Package, "DeleteProfileByID", new { ID = id })));
         Assert.Equal(0, (await site.CallAsync(Lab.Package, "GetInvestigationInfoDetail", new { InvestigationDetail = "PK" })).GetArrayLength());
     }

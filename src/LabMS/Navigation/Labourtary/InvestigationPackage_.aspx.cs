@@ -348,6 +348,11 @@ namespace LabMS.Navigation.Labourtary
                 qur1.SQLParameters.Add(new Database.Common.SQLParameter("@Action", "U"));
 
                 qur.Add(qur1);
+                Database.Common.TransactionQuery qurD = new Database.Common.TransactionQuery();
+                qurD.ProcedureName = "Pro_Investigation_ProfileItemdetail";
+                qurD.SQLParameters.Add(new Database.Common.SQLParameter("@ProfileTestID", obj.TestID));
+                qurD.SQLParameters.Add(new Database.Common.SQLParameter("@Action", "D"));
+                qur.Add(qurD);
                 if (obj.TestItemList != null && obj.TestItemList.Count > 0)
                 {
                     for (int i = 0; i < obj.TestItemList.Count; i++)

@@ -331,6 +331,11 @@ namespace SelriNo.Navigation.Labourtary
                 transactionQuery.SQLParameters.Add(new SQLParameter(parameterName: "@LoginID", GlobalProperties.UserLogin.UserID));
                 transactionQuery.SQLParameters.Add(new SQLParameter(parameterName: "@Action", "U"));
                 transactionQueryList.Add(transactionQuery);
+                var transactionQueryDelete = new TransactionQuery();
+                transactionQueryDelete.ProcedureName = "Pro_Investigation_ProfileItemdetail";
+                transactionQueryDelete.SQLParameters.Add(new SQLParameter(parameterName: "@ProfileTestID", obj.TestID));
+                transactionQueryDelete.SQLParameters.Add(new SQLParameter(parameterName: "@Action", "D"));
+                transactionQueryList.Add(transactionQueryDelete);
                 if (obj.TestItemList != null)
                 {
                     if (obj.TestItemList.Count > 0)
