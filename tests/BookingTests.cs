@@ -125,6 +125,22 @@ public class BookingTests
         var doctor = await site.CallAsync(Page, "SaveDoctor", new { obj = new { DoctorID = 0, DoctorCode = "BL1", DoctorName = "book.list doctor", CentreID = b.Centre } });
         Assert.Equal("book.list doctor", Db.Scalar("select DoctorName from Doctor_DoctorDetail where DoctorID = @d", ("d", doctor.GetProperty("MessageID").GetInt32())));
 
+        Db.Scalar("insert into Doctor_DoctorDetail (DoctorCode, DoctorName, CentreID, Active) values ('BL2', 'book.list gone', @c, false)", ("c", b.Centre));
+        var doctors = (await site.CallAsync(Page, "BindComboBox", new { BindFor = "ddldoctor", Code = b.Centre.ToString() })).EnumerateArray().Select(d => d.GetProperty("DoctorName").GetString()).ToList();
+        Assert.Contains("book.list |book.list", doctors);
+        Assert.DoesNotContain("BL2 |book.list gone", doctors);
+
+        Db.Scalar("insert into Rate_MasterRateList (Type, TypeID, ItemID, PrivateRate) values (1, @d, @t, 40)", ("d", b.Doctor), ("t", b.Tests[2]));
+        var rates = new List<decimal>();
+        foreach (var set in new[] { "AccountPost = true, AccountPostType = 1", "IsRateList = true", "AccountPostType = 2" })
+        {
+            Db.Scalar("update Doctor_DoctorDetail set " + set + " where DoctorID = @d", ("d", b.Doctor));
+            await site.CallAsync(Page, "GetBookingDetail", new { BillID = b.Bill });
+            var cart = await site.CallAsync(Page, "SaveInvestigation", new { ID = b.Tests[2].ToString(), Quantity = "1", PID = b.Patient.ToString(), CID = b.Centre.ToString(), DID = b.Doctor.ToString(), PCID = "0", TPAID = "0", Urgent = false });
+            rates.Add(cart.EnumerateArray().Single(l => l.GetProperty("ItemID").GetInt32() == b.Tests[2]).GetProperty("DoctorRate").GetDecimal());
+        }
+        Assert.Equal([0m, 40m, 0m], rates);
+
         Db.Scalar("insert into Bill_OrderDetail (BillID, OrderNo, ItemID, ItemNetAmount) values (@b, 3, @t, 0)", ("b", b.Bill), ("t", b.Tests[2]));
         await site.CallAsync(Page, "GetBookingDetail", new { BillID = b.Bill });
         var discounted = await site.CallAsync(Page, "DiscountInvestigation", new { Discount = "30", AuthID = 7 });

@@ -257,7 +257,7 @@ namespace LabMS.Navigation.PathologyWorking
                 string Doctorstatus = "0";
                 string RateValue = "0";
                 Centrestatus = AlertMessage.Get_details("select isnull(IsRateList,0) from Company_CentreDetail with (nolock) where CentreID='" + CID + "' and Active=1 and Deleted=0");
-                Doctorstatus = AlertMessage.Get_details("select  isnull(IsRateList,0) from Doctor_DoctorDetail with (nolock) where DoctorID='" + CID + "' and Active=1 and Deleted=0");
+                Doctorstatus = AlertMessage.Get_details("select  isnull(IsRateList,0) from Doctor_DoctorDetail with (nolock) where DoctorID='" + DID + "' and Active=1 and Deleted=0");
                 if (Doctorstatus != "False")
                     RateValue = AlertMessage.Get_details("select PrivateRate from Rate_MasterRateList with (nolock) where PatientTypeID='" + PCID + "' and  Type=1 and TypeID='" + DID + "' and ItemID='" + ID + "' and Active=1 and Deleted=0");
                 else
@@ -374,7 +374,9 @@ namespace LabMS.Navigation.PathologyWorking
                     else
                     {
                         DataTable dtCompliment = AlertMessage.FillDataTable("select top 1 * from Compliment_ComplimentDetail with (nolock)  where Type='Doctor' and TypeID='" + DID + "' and GroupID='" + dtTest.Rows[0]["GroupID"].ToString() + "' and IsDeleted=0 and IsActive=1");
-                        if (Convert.ToBoolean(dtCompliment.Rows[0]["IsPercentage"]))
+                        if (dtCompliment.Rows.Count == 0)
+                            DoctorRatevalue = "0";
+                        else if (Convert.ToBoolean(dtCompliment.Rows[0]["IsPercentage"]))
                             DoctorRatevalue = (Convert.ToDouble(PatientRatevalue) * Convert.ToDouble(dtCompliment.Rows[0]["ComplimentPercentage"]) / 100).ToString();
                         else
                             DoctorRatevalue = dtCompliment.Rows[0]["ComplimentRate"].ToString();
@@ -594,7 +596,7 @@ namespace LabMS.Navigation.PathologyWorking
                 {
                     ConsutantDetailList ConsutantDetailListList = new ConsutantDetailList();
 
-                    string str = "select * from Doctor_DoctorDetail with (nolock) where IsReporting=0 and CentreID='" + Code + "' or CentreID=0 and Active='1' and Deleted=0";
+                    string str = "select * from Doctor_DoctorDetail with (nolock) where IsReporting=0 and (CentreID='" + Code + "' or CentreID=0) and Active='1' and Deleted=0";
                     DataTable dt1 = AlertMessage.FillDataTable(str);
 
                     for (int k = 0; k < dt1.Rows.Count; k++)
@@ -1144,7 +1146,7 @@ namespace LabMS.Navigation.PathologyWorking
                 bqry.SQLParameters.Add(new SQLParameter("@BillID", 0));
                 bqry.PrimaryKeyList.Add(new Key("@BillID"));
                 bqry.SQLParameters.Add(new SQLParameter("@RefID", 0));
-                bqry.ForeignKeyList.Add(new ForeignKey("@RefID", "@RecordID"));
+                bqry.ForeignKeyList.Add(new ForeignKey("@RefID", "@PID"));
                 bqry.PrimaryKeyQueryIndex = tqid;
 
                 bqry.SQLParameters.Add(new SQLParameter("@BillType", obj.objbooking.BillType));
