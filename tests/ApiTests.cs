@@ -71,6 +71,8 @@ public class ApiTests
         Assert.StartsWith("P", detail.GetProperty("Result").GetProperty("SampleNo").GetString());
         Assert.Equal("Sample Data Not Saved", (await Json(app, $"ApiFiles/SampleReceiveDetail.aspx?billid={lab.Bill}&sampleid={lab.Sample}&cdate={Today}&ctime=09:00&sampleno=x&userid={lab.User}")).GetProperty("Message").GetString());
         await lab.CollectAndEnterAsync(app, "95");
+        await app.CallAsync("ApiFiles/Labourtary/PathologyReportingResult.aspx", "FillResult", new { index = 0, result = new string('x', 501) });
+        Assert.Equal(JsonValueKind.Null, (await app.CallAsync("ApiFiles/Labourtary/PathologyReportingResult.aspx", "SaveResult", new { IsValid = "0" })).ValueKind);
         var list = (await Json(app, "ApiFiles/ReceiveSampleDetail.aspx")).GetProperty("Result").EnumerateArray().Single(r => r.GetProperty("BillID").GetInt32() == lab.Bill);
         Assert.Equal((lab.Name + "-S", true, Today), (list.GetProperty("SampleNo").GetString(), list.GetProperty("Received").GetBoolean(), list.GetProperty("CollectionDate").GetString()[..10]));
 

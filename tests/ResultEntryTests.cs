@@ -47,9 +47,17 @@ public class ResultEntryTests
         Assert.Equal(JsonValueKind.Object, (await site.CallAsync(Page, "SaveResult", new { IsValid = "0", RStatus = "C", RDoctorID = "0", ResultRemark = "" })).ValueKind);
         Assert.Equal("Haemoglobin=18H Haematocrit=54.0", Rows(await site.CallAsync(Page, "GetStructure")));
         Assert.Equal("13-17", Db.Scalar("select NormalRange from Labourtary_PathologyReporting where BillID = @b and ItemID = 880001", ("b", bill)));
+        await site.CallAsync(Page, "FillResult", new { index = 0, result = new string('x', 501) });
+        Assert.Equal(JsonValueKind.Null, (await site.CallAsync(Page, "SaveResult", new { IsValid = "0", RStatus = "C", RDoctorID = "0", ResultRemark = "" })).ValueKind);
+        Assert.Equal("18", Db.Scalar("select TestResult from Labourtary_PathologyReporting where BillID = @b and ItemID = 880001", ("b", bill)));
         Assert.Equal("9300000001", Db.Scalar("select string_agg(Mobile, ' ') from SMS_SendMessageDetail where Mobile like '93000000__'"));
 
         Assert.Equal("1", (await site.CallAsync(Page, "DeleteResultDetail")).GetString());
         Assert.Equal(0L, Db.Scalar("select count(*) from Labourtary_PathologyReporting where BillID = @b", ("b", bill)));
+
+        Db.Scalar("update LabMaster_TestItem set Formula = 'HB/2=9' where TestID = @t and ItemID = 880002", ("t", test));
+        await site.CallAsync(Page, "GetStructure");
+        await site.CallAsync(Page, "FillResult", new { index = 0, result = "15" });
+        Assert.Equal("Your Input 7.5 < 100", (await site.CallAsync(Page, "FillResult", new { index = 1, result = "" })).GetString());
     }
 }

@@ -683,6 +683,7 @@ namespace LabMS.ApiFiles.Labourtary
             if (System.Web.HttpContext.Current.Session["OrderID"] != null)
             {
                 var param = new ParameterList();
+                var tqry = new TransactionQueryList();
                 try
                 {
                     string BillID = AlertMessage.Get_details("select BillID from Bill_OrderDetail where Orderid='" + obobj[0].OrderID.ToString() + "'");
@@ -692,7 +693,7 @@ namespace LabMS.ApiFiles.Labourtary
                         paramV.Add(new SQLParameter("@ID", obobj[0].OrderID));
                         paramV.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                         paramV.Add(new SQLParameter("@Action", "V"));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramV, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramV });
 
                     }
 
@@ -700,7 +701,7 @@ namespace LabMS.ApiFiles.Labourtary
                     paramD.Add(new SQLParameter("@ID", obobj[0].OrderID));
                     paramD.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                     paramD.Add(new SQLParameter("@Action", "D"));
-                    DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramD, 0);
+                    tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramD });
 
                     foreach (PathologyDetail pathology in obobj)
                     {
@@ -728,8 +729,9 @@ namespace LabMS.ApiFiles.Labourtary
                         param2.Add(new SQLParameter("@IsFill", pathology.IsFill));
                         param2.Add(new SQLParameter("@Action", "I"));
                         param2.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery(sql, param2, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = sql, SQLParameters = param2 });
                     }
+                    DatabaseHelper.ExecuteQuery.ExecuteNonQuery(tqry);
                     return detail;
                 }
 
@@ -741,6 +743,7 @@ namespace LabMS.ApiFiles.Labourtary
             else if (System.Web.HttpContext.Current.Session["BillID"] != null && System.Web.HttpContext.Current.Session["SampleID"] == null)
             {
                 var param = new ParameterList();
+                var tqry = new TransactionQueryList();
                 try
                 {
                     string BillID = AlertMessage.Get_details("select BillID from Bill_OrderDetail where Orderid='" + obobj[0].OrderID.ToString() + "'");
@@ -750,7 +753,7 @@ namespace LabMS.ApiFiles.Labourtary
                         paramV.Add(new SQLParameter("@ID", BillID));
                         paramV.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                         paramV.Add(new SQLParameter("@Action", "BV"));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramV, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramV });
 
                     }
 
@@ -758,7 +761,7 @@ namespace LabMS.ApiFiles.Labourtary
                     paramD.Add(new SQLParameter("@ID", BillID));
                     paramD.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                     paramD.Add(new SQLParameter("@Action", "BD"));
-                    DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramD, 0);
+                    tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramD });
 
                     foreach (PathologyDetail pathology in obobj)
                     {
@@ -786,8 +789,9 @@ namespace LabMS.ApiFiles.Labourtary
                         param2.Add(new SQLParameter("@IsFill", pathology.IsFill));
                         param2.Add(new SQLParameter("@Action", "I"));
                         param2.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery(sql, param2, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = sql, SQLParameters = param2 });
                     }
+                    DatabaseHelper.ExecuteQuery.ExecuteNonQuery(tqry);
                     return detail;
                 }
 
@@ -799,6 +803,7 @@ namespace LabMS.ApiFiles.Labourtary
             else if (System.Web.HttpContext.Current.Session["BillID"] != null && System.Web.HttpContext.Current.Session["SampleID"] != null)
             {
                 var param = new ParameterList();
+                var tqry = new TransactionQueryList();
                 try
                 {
                     string BillID = AlertMessage.Get_details("select BillID from Bill_OrderDetail where Orderid='" + obobj[0].OrderID.ToString() + "'");
@@ -810,7 +815,7 @@ namespace LabMS.ApiFiles.Labourtary
                             paramV.Add(new SQLParameter("@ID", pathology1.OrderID));
                             paramV.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                             paramV.Add(new SQLParameter("@Action", "V"));
-                            DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramV, 0);
+                            tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramV });
                         }
                     }
 
@@ -821,7 +826,7 @@ namespace LabMS.ApiFiles.Labourtary
                         paramD.Add(new SQLParameter("@ID", pathology1.OrderID));
                         paramD.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
                         paramD.Add(new SQLParameter("@Action", "D"));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", paramD, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = paramD });
                     }
 
                     foreach (PathologyDetail pathology in obobj)
@@ -850,8 +855,9 @@ namespace LabMS.ApiFiles.Labourtary
                         param2.Add(new SQLParameter("@IsFill", pathology.IsFill));
                         param2.Add(new SQLParameter("@Action", "I"));
                         param2.Add(new SQLParameter("@LoginID", System.Web.HttpContext.Current.Session["ApiUserID"]));
-                        DatabaseHelper.ExecuteQuery.ExecuteNonQuery(sql, param2, 0);
+                        tqry.Add(new TransactionQuery { ProcedureName = sql, SQLParameters = param2 });
                     }
+                    DatabaseHelper.ExecuteQuery.ExecuteNonQuery(tqry);
                     return detail;
                 }
 

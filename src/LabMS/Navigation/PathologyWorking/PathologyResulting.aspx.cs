@@ -504,7 +504,7 @@ namespace LabMS.Navigation.PathologyWorking
                     }
                     else
                     {
-                        string tempmess = Convert.ToInt32(str.ToString()) <= Convert.ToInt32(i1.ToString()) ? "Your Input " + str + " < 100" : "Your Input " + str + " > 100";
+                        string tempmess = Convert.ToDouble(str.ToString()) <= Convert.ToDouble(i1.ToString()) ? "Your Input " + str + " < 100" : "Your Input " + str + " > 100";
                         result = "";
                         retVal = tempmess;
                     }
@@ -918,6 +918,7 @@ namespace LabMS.Navigation.PathologyWorking
                 if (IsValue)
                 {
                     ParameterList lstParam = new ParameterList();
+                    TransactionQueryList tqry = new TransactionQueryList();
                     try
                     {
                         if (IsValid != "0")
@@ -927,7 +928,7 @@ namespace LabMS.Navigation.PathologyWorking
                             lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                             lstParams.Add(new SQLParameter("@Action", "V"));
 
-                            ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParams);
+                            tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParams });
 
 
                         }
@@ -937,7 +938,7 @@ namespace LabMS.Navigation.PathologyWorking
                         lstParamss.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                         lstParamss.Add(new SQLParameter("@Action", "D"));
 
-                        ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParamss);
+                        tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParamss });
 
                      
                         foreach (var l in Data)
@@ -974,9 +975,10 @@ namespace LabMS.Navigation.PathologyWorking
                         lstParam.Add(new SQLParameter("@Action", "I"));
                         lstParam.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
 
-                        ExecuteQuery.ExecuteNonQuery(strSql, lstParam);
+                        tqry.Add(new TransactionQuery { ProcedureName = strSql, SQLParameters = lstParam });
                         #endregion
                         }
+                        ExecuteQuery.ExecuteNonQuery(tqry);
                         int _CentreID = 0;
                         Int32.TryParse(CentreID, out _CentreID);
 
@@ -1018,6 +1020,7 @@ namespace LabMS.Navigation.PathologyWorking
                 {
                      
                     ParameterList lstParam = new ParameterList();
+                    TransactionQueryList tqry = new TransactionQueryList();
                     try
                     {
                         if (IsValid != "0")
@@ -1027,7 +1030,7 @@ namespace LabMS.Navigation.PathologyWorking
                             lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                             lstParams.Add(new SQLParameter("@Action", "BV"));
 
-                            ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParams);
+                            tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParams });
 
 
                         }
@@ -1037,7 +1040,7 @@ namespace LabMS.Navigation.PathologyWorking
                         lstParamss.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                         lstParamss.Add(new SQLParameter("@Action", "BD"));
 
-                        ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParamss);
+                        tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParamss });
 
                      
                         foreach (var l in Data)
@@ -1073,9 +1076,10 @@ namespace LabMS.Navigation.PathologyWorking
                             lstParam.Add(new SQLParameter("@Action", "I"));
                             lstParam.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
 
-                            ExecuteQuery.ExecuteNonQuery(strSql, lstParam);
+                            tqry.Add(new TransactionQuery { ProcedureName = strSql, SQLParameters = lstParam });
                             #endregion
                         }
+                        ExecuteQuery.ExecuteNonQuery(tqry);
                         int _CentreID = 0;
                         Int32.TryParse(CentreID, out _CentreID);
 
@@ -1114,6 +1118,7 @@ namespace LabMS.Navigation.PathologyWorking
                 if (IsValue)
                 {
                     ParameterList lstParam = new ParameterList();
+                    TransactionQueryList tqry = new TransactionQueryList();
                     try
                     {
                         if (IsValid != "0")
@@ -1125,7 +1130,7 @@ namespace LabMS.Navigation.PathologyWorking
                                 lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                                 lstParams.Add(new SQLParameter("@Action", "V"));
 
-                                ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParams);
+                                tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParams });
                             }
                         }
 
@@ -1136,7 +1141,7 @@ namespace LabMS.Navigation.PathologyWorking
                             lstParamss.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                             lstParamss.Add(new SQLParameter("@Action", "D"));
 
-                            ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParamss);
+                            tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParamss });
                         }
                     
                         foreach (var l in Data)
@@ -1173,10 +1178,11 @@ namespace LabMS.Navigation.PathologyWorking
                                 lstParam.Add(new SQLParameter("@Action", "I"));
                                 lstParam.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
 
-                                ExecuteQuery.ExecuteNonQuery(strSql, lstParam);
+                                tqry.Add(new TransactionQuery { ProcedureName = strSql, SQLParameters = lstParam });
                             #endregion
 
                         }
+                        ExecuteQuery.ExecuteNonQuery(tqry);
                         int _CentreID = 0;
                         Int32.TryParse(CentreID, out _CentreID);
 
@@ -1217,6 +1223,7 @@ namespace LabMS.Navigation.PathologyWorking
                 if (IsValue)
                 {
                     ParameterList lstParam = new ParameterList();
+                    TransactionQueryList tqry = new TransactionQueryList();
                     try
                     {
                         if (IsValid != "0")
@@ -1228,7 +1235,7 @@ namespace LabMS.Navigation.PathologyWorking
                                 lstParams.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                                 lstParams.Add(new SQLParameter("@Action", "V"));
 
-                                ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParams);
+                                tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParams });
                             }
                         }
                         foreach (var l in Data)
@@ -1238,7 +1245,7 @@ namespace LabMS.Navigation.PathologyWorking
                             lstParamss.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
                             lstParamss.Add(new SQLParameter("@Action", "D"));
 
-                            ExecuteQuery.ExecuteNonQuery("Pro_Labourtary_ResultDetailDelete", lstParamss);
+                            tqry.Add(new TransactionQuery { ProcedureName = "Pro_Labourtary_ResultDetailDelete", SQLParameters = lstParamss });
 
                         }
                         foreach (var l in Data)
@@ -1274,10 +1281,11 @@ namespace LabMS.Navigation.PathologyWorking
                                 lstParam.Add(new SQLParameter("@Action", "I"));
                                 lstParam.Add(new SQLParameter("@LoginID", Common.GlobalProperties.UserLogin.UserID));
 
-                                ExecuteQuery.ExecuteNonQuery(strSql, lstParam);
+                                tqry.Add(new TransactionQuery { ProcedureName = strSql, SQLParameters = lstParam });
                         #endregion
                         }
 
+                        ExecuteQuery.ExecuteNonQuery(tqry);
                         int _CentreID = 0;
                         Int32.TryParse(CentreID, out _CentreID);
 
